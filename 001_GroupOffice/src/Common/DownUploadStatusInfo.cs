@@ -1,0 +1,17 @@
+namespace GroupOffice.Common
+{
+    public class DownUploadStatusInfo
+    {
+        public DownUploadStatus status;
+        public int totalSize { get; set; }
+        public int currentSize { get; set; }
+        public string messageKey { get; set; }
+    }
+
+    public enum DownUploadStatus
+    {
+        Start = 0,
+        Doing = 1,
+        Finish = 2
+    }
+}

@@ -1,0 +1,7 @@
+namespace GroupOffice.AlimTalk.TransObject
+{
+    public enum NodeType
+    {
+        position, grade, duty, usergroup, user, department, subdepartment
+    }
+}

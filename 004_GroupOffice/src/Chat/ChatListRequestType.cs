@@ -1,0 +1,12 @@
+namespace GroupOffice.Chat
+{
+    public enum ChatListRequestType
+    {
+
+        InIt = 0,
+
+        Reflash = 1,
+
+        More = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace GroupOffice.Chat.Controller
+{
+    interface IChatHistorySearchController
+    {
+        void SearchHistory(string keyword);
+
+        void GetNextPage();
+    }
+}

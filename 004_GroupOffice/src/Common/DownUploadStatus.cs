@@ -1,0 +1,13 @@
+using GroupOffice.Common.Server;
+
+namespace GroupOffice.Common
+{
+    public enum DownUploadStatus
+    {
+        Start,
+
+        Doing,
+
+        Finish
+    }
+}

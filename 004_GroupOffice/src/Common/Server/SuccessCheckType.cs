@@ -1,0 +1,11 @@
+namespace GroupOffice.Common.Server
+{
+    public enum SuccessCheckType
+    {
+        SUCCESS,
+
+        FAIL,
+
+        RETRY
+    }
+}

@@ -1,0 +1,15 @@
+namespace GroupOffice.Config
+{
+    public enum MsgBoxButtonType
+    {
+        OK,
+
+        OKCANCEL,
+
+        YES,
+
+        YESNO,
+
+        RETRYDEL
+    }
+}

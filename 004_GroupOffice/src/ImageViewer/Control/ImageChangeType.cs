@@ -1,0 +1,13 @@
+namespace GroupOffice.ImageViewer.Control
+{
+    public enum ImageChangeType
+    {
+        Expand,
+
+        Reduce,
+
+        FitImage,
+
+        OriginImage
+    }
+}

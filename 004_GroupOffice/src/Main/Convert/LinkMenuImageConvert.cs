@@ -1,0 +1,65 @@
+using GroupOffice.Common;
+using GroupOffice.Common.Server;
+using GroupOffice.Properties;
+using GroupOffice.Chat.TransObject;
+using GroupOffice.Util;
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Data;
+
+namespace GroupOffice.Main.Convert
+{
+    class LinkMenuImageConvert : IMultiValueConverter
+    {
+
+        public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value == null || value.Count() < 2 || value[0] == null || value[0].ToString().Equals(""))
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resources.icon_rink.GetHbitmap(), System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+
+            if (value[0].ToString().ToLower().Contains("http://") == false && value[0].ToString().ToLower().Contains("https://") == false)
+                return value[0].ToString();
+
+            String downfile = FileUtil.GetApplicationThumnailPath()+"\\" + StringUtil.getFileNameExtractFromUrl(value[0].ToString());
+            String imageUrl = value[0].ToString();
+            String reqURL = StringUtil.getSubExtractFromUrl(imageUrl);
+            ImageBrush ib = (ImageBrush)value[1];
+
+            if (FileUtil.isValidationImageFile(downfile) == true)
+                return ImageUtil.GetBitmapImageFromLocalPath(downfile, Resources.icon_rink);
+
+            lock (ApplicationCommonData.data.UserImageReqManager)
+            {
+                if (ApplicationCommonData.data.UserImageReqManager.getDownloadRequest(reqURL) == null)
+                {
+                    ServerData serverData = new ServerData();
+
+                    DownloadFileTO dfto = null;
+                    serverData.delegateServerData += new ServerData.DelegateServer((Object obj) =>
+                    {
+                        dfto = obj as DownloadFileTO;
+                        ApplicationCommonData.data.UserImageReqManager.removeDownloadRequest(reqURL);
+                        if (dfto != null && dfto.code.Equals(GOExCode.SUCCESS) == true)
+                            ib.ImageSource = (ImageSource)ImageUtil.GetBitmapImageFromLocalPath(downfile, Resources.icon_rink);
+                        else
+                            ib.ImageSource = (ImageSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resources.icon_rink.GetHbitmap(), System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+
+                    });
+                    serverData.DownloadFile<DownloadFileTO>(reqURL, downfile, new DownloadFileTO());
+                    ApplicationCommonData.data.UserImageReqManager.addDownloadRequest(reqURL);
+
+                    GroupOffice.Util.Logger.writeDebug("MainPageConvert/LinkMenuImageConvert DownloadFile url=" + reqURL);
+                }
+            }
+
+            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resources.icon_rink.GetHbitmap(), System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

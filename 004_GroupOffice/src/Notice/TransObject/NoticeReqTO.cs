@@ -1,0 +1,11 @@
+using GroupOffice.Common;
+using System;
+
+namespace GroupOffice.Notice.TransObject
+{
+    class NoticeReqTO : BaseReqTransObject
+    {
+        public String page { get; set; }
+        public String offset { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using GroupOffice.Common;
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace GroupOffice.Organization.TransObject
+{
+    [DataContract]
+    [Serializable]
+    class UsersTO : BaseTransObject
+    {
+        [DataMember]
+        public string date { get; set; }
+        [DataMember]
+        public List<UsersData> data { get; set; }
+        [DataMember]
+        public PageData page { get; set; }
+    }
+}

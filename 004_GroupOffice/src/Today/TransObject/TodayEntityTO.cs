@@ -1,0 +1,14 @@
+using GroupOffice.Common;
+using System.Runtime.Serialization;
+using System;
+
+namespace GroupOffice.Today.TransObject
+{
+    [Serializable]
+    [DataContract]
+    class TodayEntityTO : BaseTransObject
+    {
+        public string localViewName { set; get; }
+    }
+
+}

@@ -1,0 +1,4 @@
+namespace GroupOffice.Util
+{
+    public delegate void DelegateMessage(string Reply);
+}
