@@ -1,0 +1,60 @@
+using GroupOffice.Chat;
+using GroupOffice.Common;
+using GroupOffice.Common.BaseWindow;
+using GroupOffice.Define;
+using GroupOffice.Organization.Model;
+using GroupOffice.Util;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace GroupOffice.Member
+{
+    /// <summary>
+    /// 사용자 한 명의 프로필 (ShowActiveSingleWindow 의 인자: { userId })
+    /// </summary>
+    public partial class IndividualProfileWindow : BaseWindow
+    {
+        private UserInfoModel mUserInfo;
+
+        public IndividualProfileWindow()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnBaseWindowParams(object args)
+        {
+            string userId = ((string[])args)[0];
+            mUserInfo = UsersInfoMap.Instance().usersInfoMap[userId] as UserInfoModel ?? new UserInfoModel { UserId = userId };
+            DataContext = mUserInfo;
+            _ChatButton.Visibility = ApplicationCommonData.data.GroupCompany.ExistGroupInUser(userId) ? Visibility.Collapsed : Visibility.Visible;
+            base.OnBaseWindowParams(args);
+        }
+
+        protected override void SetOnTitleLeft(ContentPresenter presenter)
+        {
+            SetTitleText(mUserInfo == null ? "" : mUserInfo.Name, presenter);
+        }
+
+        private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            initializeBaseWindow();
+            DisableMaximizeButton();
+            SetParentWindowCenterPosition();
+            this.Icon = ImageUtil.IconToBitmapFram(Properties.Resources.icon32, 0);
+        }
+
+        private void _ChatButton_Click(object sender, RoutedEventArgs e)
+        {
+            ChatWindowArg args = new ChatWindowArg();
+            args.parent = Owner;
+            args.openType = ChatWindow.ChatWindowOpenType.USER;
+            args.chatType = ChatType.single;
+            args.chatSeq = mUserInfo.UserId;
+            args.name = mUserInfo.Name;
+            args.jobTitle = mUserInfo.Position;
+            args.thumbNailPath = mUserInfo.Thumbnail;
+            args.userId = ApplicationCommonData.data.My.UserId;
+            ShowActiveSingleWindow(typeof(ChatWindow), ChatWindowManager.GetChatWindowUniqueName(args.chatType, args.chatSeq, args.userId), args);
+        }
+    }
+}
