@@ -998,7 +998,7 @@ namespace GroupOffice.Oranization
                 }
 
                 this._OrganizationTree.ItemsSource = _OrganizationDataSource;
-                this.searchTimer.Stop();
+                this.searchTimer?.Stop();
             }
             else
             {

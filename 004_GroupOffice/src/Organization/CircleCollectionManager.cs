@@ -102,7 +102,7 @@ namespace GroupOffice.Organization
 
             viewModel.id = model.id;
             viewModel.name = model.name;
-            viewModel.codeType = codeType;
+            viewModel.codeType = codeType.ToLower();
 
             if (!isExistTargetCircle(viewModel))
             {

@@ -264,6 +264,7 @@ namespace GroupOffice.Organization
                     {
                         domainCode = new DomainCodeViewModel();
                         domainCode.code = item.code;
+                        domainCode.id = item.id;
                         domainCode.name = item.name;
 
                         domains.Children.Add(domainCode);
@@ -375,7 +376,7 @@ namespace GroupOffice.Organization
 
                 _OrganizationTree.ItemsSource = _OrganizationDataSource;
 
-                searchTimer.Stop();
+                searchTimer?.Stop();
                 return;
             }
 
