@@ -1019,8 +1019,8 @@ namespace GroupOffice.Oranization
         private void SearchMember(object sender, EventArgs e)
         {
             OrganizationSqliteTask task = new OrganizationSqliteTask();
-            task.delegateTaskComplete += (obj) => {
-                SqliteResultTO resultTO = obj as SqliteResultTO;
+            task.delegateTaskComplete += (result) => {
+                SqliteResultTO resultTO = result as SqliteResultTO;
                 try
                 {
                     if (resultTO.code.Equals(GOExCode.SUCCESS) == true)
