@@ -130,6 +130,7 @@ namespace GroupOffice.Tests
             LoginWorker worker = new LoginWorker();
             CommandResultTO result = Run(worker, worker.MemberSyncCommand);
             Assert.Equal(GOExCode.SUCCESS, result.code);
+            Assert.IsType<ApnsUsersTO>(result.obj); // the whole chain ran, to the last step before MakeSiteRootOrg
         }
 
         private static List<string> FavoriteIds()

@@ -42,11 +42,12 @@ namespace GroupOffice.Organization.Data
         private const string F_SEARCHTEXT = "SEARCHTEXT";
         private const string F_CODETYPE = "CODETYPE";
 
+        // LoginWorker runs one task object twice (delete, then sync): parameters are replaced, not added
         private void push(int command, params object[] keyValues)
         {
             mCommand = command;
             for (int i = 0; i < keyValues.Length; i += 2)
-                mParamMap.Add(keyValues[i], keyValues[i + 1]);
+                mParamMap[keyValues[i]] = keyValues[i + 1];
             SqliteTaskMgt.getInstance().push(this);
         }
 
