@@ -98,7 +98,7 @@ namespace GroupOffice.Member
                 return;
             foreach (GroupViewModel item in mDataCtx.SelectedGroupCollection)
             {
-                if (item.UserInfo.UserId.Equals(person.UserInfo.UserId))
+                if (item.UserInfo != null && person.UserInfo.UserId.Equals(item.UserInfo.UserId))
                 {
                     GOMsgBox.Show(Properties.Resources.ALERT_EXIST_MEMBER, this);
                     return;
