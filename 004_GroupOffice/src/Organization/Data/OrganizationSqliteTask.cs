@@ -223,7 +223,7 @@ namespace GroupOffice.Organization.Data
 
         /// <summary>
         /// 조직도: 조직도를 쓰는 회사가 둘 이상이면 회사(OrgCompanyViewModel)별, 아니면 회사의 최상위 부서부터.
-        /// firstDeptId 까지의 경로를 펼치고 그 부서를 선택한다.
+        /// firstDeptId 까지의 경로를 펼치고 그 부서를 선택한다 (조직도 펼침 설정 UseOrgUnfoldConfig 이면 모두 펼침).
         /// </summary>
         private object MakeOrganizationModel(OrganizationSqliteData data, string firstDeptId, string companyId)
         {
@@ -266,7 +266,7 @@ namespace GroupOffice.Organization.Data
                 deptViewModel.depth = depth;
                 bool isPath = AddOrganizationChildren(data, deptViewModel.Children, dept[0], companyId, depth + 1, firstDeptId);
                 deptViewModel.IsSelected = dept[0].Equals(firstDeptId);
-                deptViewModel.IsExpanded = isPath || deptViewModel.IsSelected || depth == 0;
+                deptViewModel.IsExpanded = isPath || deptViewModel.IsSelected || depth == 0 || ApplicationCommonData.data.functionPolicy.UseOrgUnfoldConfig;
                 hasFirstDept = hasFirstDept || isPath || deptViewModel.IsSelected;
                 children.Add(deptViewModel);
             }
