@@ -38,7 +38,7 @@ namespace GroupOffice.Config
             {
                 //사용자가 입력해준 MessageBox의 버튼 타입에 따라 버튼결정
                 ButtonGrid = (Grid)FindResource("OK");
-                Button OK = (Button)FindName("_OK");
+                Button OK = (Button)LogicalTreeHelper.FindLogicalNode(ButtonGrid, "_OK");
                 //클릭이벤트 핸들러에 OK_Click이벤트를 핸들러해서 넘김.
                 OK.Click += new RoutedEventHandler(OK_Click);
 
@@ -46,8 +46,8 @@ namespace GroupOffice.Config
             else if (ButtonType == MsgBoxButtonType.YESNO)
             {
                 ButtonGrid = (Grid)FindResource("YESNO");
-                Button Yes = (Button)FindName("Yes");
-                Button No = (Button)FindName("No");
+                Button Yes = (Button)LogicalTreeHelper.FindLogicalNode(ButtonGrid, "Yes");
+                Button No = (Button)LogicalTreeHelper.FindLogicalNode(ButtonGrid, "No");
 
                 Yes.Click += new RoutedEventHandler(Yes_Click);
                 No.Click += new RoutedEventHandler(No_Click);
