@@ -3,21 +3,10 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 
 using GroupOffice.Common;
-using GroupOffice.Common.BaseWindow;
-using GroupOffice.Common.WorkerBase;
 using GroupOffice.Util;
-using GroupOffice.Sound.Worker;
-using GroupOffice.Main;
-using GroupOffice.Mobile;
 using GroupOffice.Login.Worker;
-using GroupOffice.Config.Worker;
-using GroupOffice.Common.Sqlite;
 using Microsoft.Win32;
 using GroupOffice.Properties;
-using GroupOffice.Common.Control;
-using System.Web.Script.Serialization;
-using GroupOffice.Networkcheck;
-using GroupOffice.HeadOffice;
 
 namespace GroupOffice.Config
 {
@@ -96,4 +85,135 @@ namespace GroupOffice.Config
         public bool HardwareAccel { get => hardwareAccel; set { hardwareAccel = value; OnPropertyChanged("HardwareAccel"); } }
     }
 
+    /// <summary>
+    /// 환경 설정: 자동 로그인/실행, 알림, 잠금, 다운로드 폴더, 조직도 다시 받기
+    /// </summary>
+    public partial class ConfigurationWindow : Common.BaseWindow.BaseWindow
+    {
+        private const string RUN_REGISTRY_KEY = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
+
+        public event System.Action ConfigurationWindowMemberSyncTaskCompleteDelegate = delegate { };
+
+        private ConfigurationWindowDataContext mDataContext = new ConfigurationWindowDataContext();
+
+        public ConfigurationWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            initializeBaseWindow();
+            DisableMaximizeButton();
+            SetParentWindowCenterPosition();
+            Icon = ImageUtil.IconToBitmapFram(Properties.Resources.icon32, 0);
+
+            ApplicationConfigData config = ApplicationConfigData.GetConfig();
+            mDataContext.AutoLogin = config.GetAutoLoginFlag();
+            mDataContext.AutoExecute = config.GetAutoExecuteFlag();
+            mDataContext.NoteMailAutoOpen = config.GetNoteMailAutoOpenFlag();
+            mDataContext.SavePass = config.GetSavePass();
+            mDataContext.AlimPopup = config.GetAlimPopupFlag();
+            mDataContext.AlimSound = config.GetAlimSoundFlag();
+            mDataContext.AlimAutoChatWindow = config.GetAutoChatWindowFlag();
+            mDataContext.MobileAlim = config.GetMobileAlimFlag();
+            mDataContext.DownloadPath = config.GetDownloadPath();
+            mDataContext.AwayUse = config.GetAwayUseFlag();
+            mDataContext.LockMessenger = config.GetLockMessengerFlag();
+            mDataContext.NoteMailWPFChromiumUse = config.GetNoteMailWPFChromiumUse();
+            mDataContext.HardwareAccel = config.IsHardwareAccel();
+            DataContext = mDataContext;
+        }
+
+        protected override void SetOnTitleLeft(ContentPresenter presenter)
+        {
+            SetTitleText("환경 설정", presenter);
+        }
+
+        protected override void EscCloseEvent(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+            Close();
+        }
+
+        private void _Confirm_Click(object sender, RoutedEventArgs e)
+        {
+            ApplicationConfigData config = ApplicationConfigData.GetConfig();
+            config.SetAutoLoginFlag(mDataContext.AutoLogin);
+            config.SetAutoExecuteFlag(mDataContext.AutoExecute);
+            config.SetNoteMailAutoOpenFlag(mDataContext.NoteMailAutoOpen);
+            config.SetSavePass(mDataContext.SavePass);
+            config.SetAlimPopupFlag(mDataContext.AlimPopup);
+            config.SetAlimSoundFlag(mDataContext.AlimSound);
+            config.SetAlimAutoChatWindowFlag(mDataContext.AlimAutoChatWindow);
+            config.SetMobileAlimFlag(mDataContext.MobileAlim);
+            config.SetDownloadPath(mDataContext.DownloadPath);
+            config.SetAwayUseFlag(mDataContext.AwayUse);
+            config.SetLockMessengerFlag(mDataContext.LockMessenger);
+            config.SetNoteMailWPFChromiumUse(mDataContext.NoteMailWPFChromiumUse);
+            config.SetHardwareAccel(mDataContext.HardwareAccel);
+            SetAutoExecute(mDataContext.AutoExecute);
+            Close();
+        }
+
+        private void _Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        // 윈도우 시작 시 자동 실행
+        private void SetAutoExecute(bool autoExecute)
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RUN_REGISTRY_KEY, true))
+            {
+                if (autoExecute)
+                {
+                    key.SetValue(ControlUtil.GetAppTitleString(), "\"" + System.Windows.Forms.Application.ExecutablePath + "\"");
+                }
+                else
+                {
+                    key.DeleteValue(ControlUtil.GetAppTitleString(), false);
+                }
+            }
+        }
+
+        private void _DownloadPath_Click(object sender, RoutedEventArgs e)
+        {
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+            {
+                dialog.SelectedPath = mDataContext.DownloadPath;
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    mDataContext.DownloadPath = dialog.SelectedPath;
+                }
+            }
+        }
+
+        // 조직도에 보일 프로필 항목
+        private void _ProfileVisible_Click(object sender, RoutedEventArgs e)
+        {
+            ProfileVisibleConfigWindow window = new ProfileVisibleConfigWindow();
+            window.Owner = this;
+            window.ShowDialog();
+        }
+
+        // 조직도 다시 받기
+        private void _MemberSync_Click(object sender, RoutedEventArgs e)
+        {
+            _MemberSync.IsEnabled = false;
+            LoginWorker worker = new LoginWorker();
+            worker.CommandComplete += (CommandResultTO obj) =>
+            {
+                _MemberSync.IsEnabled = true;
+                if (obj.code.Equals(GOExCode.SUCCESS))
+                {
+                    ConfigurationWindowMemberSyncTaskCompleteDelegate();
+                }
+                else
+                {
+                    GOMsgBox.Show(obj, this);
+                }
+            };
+            worker.MemberSyncCommand();
+        }
+    }
 }

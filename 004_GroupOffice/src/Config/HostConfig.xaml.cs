@@ -1,10 +1,8 @@
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Common.Sqlite;
-using GroupOffice.Common.WorkerBase;
 using GroupOffice.Login.Worker;
 using GroupOffice.Main;
-using GroupOffice.Networkcheck;
 using GroupOffice.NoteMail.TransObject;
 using GroupOffice.Properties;
 using GroupOffice.Util;
@@ -19,7 +17,7 @@ namespace GroupOffice.Config
     /// <summary>
     /// hostconfig.xaml에 대한 상호 작용 논리
     /// </summary>
-    public partial class HostConfig : BaseWindow.BaseWindow
+    public partial class HostConfig : Common.BaseWindow.BaseWindow
     {
         HostConfigDataContext dataContext = new HostConfigDataContext();
 

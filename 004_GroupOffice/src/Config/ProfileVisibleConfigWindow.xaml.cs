@@ -10,7 +10,6 @@ using GroupOffice.Common;
 using System.Xml.Linq;
 using GroupOffice.Login;
 using GroupOffice.Properties;
-using GroupOffice.XMPP;
 using GroupOffice.Config.Model;
 using System.Collections;
 
@@ -45,7 +44,7 @@ namespace GroupOffice.Config
 
         protected override void SetOnTitleLeft(ContentPresenter presenter)
         {
-            SetTitleText(Resources.SETTING_MEMBER_INDECATE_NUMBER, presenter);
+            SetTitleText(Properties.Resources.SETTING_MEMBER_INDECATE_NUMBER, presenter);
         }
 
         private void InitTargetCompanies()

@@ -6,9 +6,7 @@ using System.Windows.Forms;
 
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
-using GroupOffice.Common.WorkerBase;
 using GroupOffice.Util;
-using GroupOffice.Sound.Worker;
 using GroupOffice.Common.Control;
 using GroupOffice.Main;
 using GroupOffice.NoteMail.TransObject;
@@ -18,7 +16,7 @@ namespace GroupOffice.Config
     /// <summary>
     /// unlockconfirmwindow.xaml에 대한 상호 작용 논리
     /// </summary>
-    public partial class UnlockConfirmWindow : BaseWindow.BaseWindow
+    public partial class UnlockConfirmWindow : Common.BaseWindow.BaseWindow
     {
         // 싱글톤
         private static UnlockConfirmWindow mInstance;

@@ -9,14 +9,13 @@ using GroupOffice.Common;
 using GroupOffice.Main;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Login.Worker;
-using GroupOffice.Common.WorkerBase;
 using GroupOffice.Properties;
 using GroupOffice.NoteMail.TransObject;
 using GroupOffice.Common.Sqlite;
 
 namespace GroupOffice.Config
 {
-    public partial class UpdateAlimWindow : BaseWindow.BaseWindow
+    public partial class UpdateAlimWindow : Common.BaseWindow.BaseWindow
     {
         UpdateAlimDataContext mDataContext;
         public UpdateAlimWindow(string message) : base()
