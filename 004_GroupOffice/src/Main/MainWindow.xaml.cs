@@ -20,7 +20,6 @@ using GroupOffice.Common.Sqlite;
 
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Config;
-using GroupOffice.GroupWare.GroupMail;
 
 using GroupOffice.ImageViewer;
 using GroupOffice.Login;
@@ -29,7 +28,6 @@ using GroupOffice.Main.Status;
 using GroupOffice.NoteMail;
 using GroupOffice.NoteMail.TransObject;
 using GroupOffice.Notice.TransObject;
-using GroupOffice.Org.bouncycastle.asn1.x500;
 using GroupOffice.Organization.Model;
 using GroupOffice.Properties;
 using GroupOffice.SaveChat;
@@ -56,8 +54,6 @@ namespace GroupOffice.Main
 
        
         public System.Windows.Controls.Button _MainContextMenuButton;
-        private TextBlock mWindowTitleLabel;
-        private Image mWindowTitleButton;
 
         private MainPage mMainPage;
 

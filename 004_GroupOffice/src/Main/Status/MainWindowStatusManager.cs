@@ -8,7 +8,7 @@ using WinForms = System.Windows.Forms;
 namespace GroupOffice.Main.Status
 {
     /// <summary>
-    /// MainWindow 상태: 트레이 아이콘과 타이틀 메뉴(열기, 버전, 설정, 오늘 설정, 저장한 대화, 프로필, 로그아웃, 잠금, 서버 초기화, 종료),
+    /// MainWindow 상태: 트레이 아이콘과 타이틀 메뉴(열기, 버전, 설정, 오늘 설정, 저장한 대화, 알림톡, 프로필, 로그아웃, 잠금, 서버 초기화, 종료),
     /// 로그인/로그아웃/잠금 상태에 따라 보이는 메뉴, 로그아웃 때 로그인 페이지로
     /// </summary>
     public class MainWindowStatusManager
@@ -18,15 +18,16 @@ namespace GroupOffice.Main.Status
         public event Action<object> ConfigEvent = delegate { };
         public event Action<object> TodayConfigEvent = delegate { };
         public event Action<object> SaveChatEvent = delegate { };
+        public event Action<object> AlimTalkEvent = delegate { };
         public event Action<object> ProfileEvent = delegate { };
         public event Action<object> LogoutEvent = delegate { };
         public event Action LockEvent = delegate { };
         public event Action<object> ServerInitEvent = delegate { };
         public event Action<object> ExitEvent = delegate { };
 
-        private enum MenuType { OPEN, VERSION, CONFIG, TODAY_CONFIG, SAVE_CHAT, PROFILE, LOGOUT, LOCK, SERVER_INIT, EXIT }
+        private enum MenuType { OPEN, VERSION, CONFIG, TODAY_CONFIG, SAVE_CHAT, ALIM_TALK, PROFILE, LOGOUT, LOCK, SERVER_INIT, EXIT }
 
-        private static readonly string[] MENU_TEXT = { "열기", "버전 정보", "환경 설정", "오늘 설정", "저장한 대화", "내 프로필", "로그아웃", "잠금", "서버 초기화", "종료" };
+        private static readonly string[] MENU_TEXT = { "열기", "버전 정보", "환경 설정", "오늘 설정", "저장한 대화", "알림톡", "내 프로필", "로그아웃", "잠금", "서버 초기화", "종료" };
 
         private MainWindow mMainWindow;
         private WinForms.NotifyIcon mNotifyIcon;
@@ -47,6 +48,7 @@ namespace GroupOffice.Main.Status
                 case MenuType.CONFIG: ConfigEvent(this); break;
                 case MenuType.TODAY_CONFIG: TodayConfigEvent(this); break;
                 case MenuType.SAVE_CHAT: SaveChatEvent(this); break;
+                case MenuType.ALIM_TALK: AlimTalkEvent(this); break;
                 case MenuType.PROFILE: ProfileEvent(this); break;
                 case MenuType.LOGOUT: LogoutEvent(this); break;
                 case MenuType.LOCK: LockEvent(); break;
@@ -97,6 +99,7 @@ namespace GroupOffice.Main.Status
             visible[(int)MenuType.CONFIG] = login;
             visible[(int)MenuType.TODAY_CONFIG] = login;
             visible[(int)MenuType.SAVE_CHAT] = login;
+            visible[(int)MenuType.ALIM_TALK] = login;
             visible[(int)MenuType.PROFILE] = login;
             visible[(int)MenuType.LOGOUT] = login;
             visible[(int)MenuType.LOCK] = login || locked;
