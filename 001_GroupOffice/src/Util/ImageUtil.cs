@@ -32,5 +32,30 @@ namespace GroupOffice.Util
 
             return BitmapFrame.Create(ms);
         }
+
+        public static BitmapFrame IconToBitmapFram(Icon ico)
+        {
+            return IconToBitmapFram(ico, 0);
+        }
+
+        // the image file read whole (so the file stays free), else the given default image
+        public static System.Windows.Media.ImageSource GetBitmapImageFromLocalPath(string path, Bitmap defaultImage)
+        {
+            try
+            {
+                BitmapImage bi = new BitmapImage();
+                bi.BeginInit();
+                bi.CacheOption = BitmapCacheOption.OnLoad;
+                bi.UriSource = new System.Uri(path);
+                bi.EndInit();
+                bi.Freeze();
+                return bi;
+            }
+            catch (System.Exception ex)
+            {
+                Logger.writeError("ImageUtil/GetBitmapImageFromLocalPath path=" + path + " Exception " + ex.Message);
+                return ResourceToBitmapImage(defaultImage);
+            }
+        }
     }
 }

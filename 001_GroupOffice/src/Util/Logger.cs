@@ -76,5 +76,66 @@ namespace GroupOffice.Util
 
         }
 
+        public static void writeInfo(params String[] msgs)
+        {
+            writeInfo(String.Concat(msgs));
+        }
+
+        public static void writeDebug(params String[] msgs)
+        {
+            writeDebug(String.Concat(msgs));
+        }
+
+        public static void writeError(params String[] msgs)
+        {
+            writeError(String.Concat(msgs));
+        }
+
+        public static void writeWarn(params String[] msgs)
+        {
+            writeWarn(String.Concat(msgs));
+        }
+
+        public static bool isDebug()
+        {
+            return logger.IsDebugEnabled;
+        }
+
+        public static bool isInfo()
+        {
+            return logger.IsInfoEnabled;
+        }
+
+        public static bool isError()
+        {
+            return logger.IsErrorEnabled;
+        }
+
+        // LogViewWindow: Debug while the log window is open, Info again when it closes
+        public static void TurnOnLogging(log4net.Core.Level level)
+        {
+            ((log4net.Repository.Hierarchy.Hierarchy)LogManager.GetRepository()).Root.Level = level;
+            ((log4net.Repository.Hierarchy.Hierarchy)LogManager.GetRepository()).RaiseConfigurationChanged(EventArgs.Empty);
+        }
+
+        // delete log files not written for the given number of days
+        public static void removeLogFile(int days)
+        {
+            try
+            {
+                DirectoryInfo dir = new DirectoryInfo(FileUtil.GetApplicationLogPath());
+                if (!dir.Exists)
+                    return;
+                foreach (FileInfo file in dir.GetFiles())
+                {
+                    if (file.LastWriteTime < DateTime.Now.AddDays(-days))
+                        file.Delete();
+                }
+            }
+            catch (Exception ex)
+            {
+                writeError("removeLogFile Exception " + ex.Message);
+            }
+        }
     }
 }

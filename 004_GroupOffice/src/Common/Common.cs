@@ -18,9 +18,7 @@ using GroupOffice.Chat.Worker;
 using GroupOffice.Main.Model;
 using GroupOffice.NoteMail;
 using System.Windows.Interop;
-using Logger;
 using System.Windows.Threading;
-using GroupOffice.Drawing;
 using System.Windows.Media.Imaging;
 
 namespace GroupOffice.Common

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using GroupOffice.XMPP;
 
 namespace GroupOffice.Common
 {

@@ -91,6 +91,11 @@ namespace GroupOffice.Common
             initCommand(reportStatus);
         }
 
+        protected void initCommand(int cmdType)
+        {
+            initCommand(cmdType, false);
+        }
+
         protected void initCommandSingleton(int cmdType, bool reportStatus)
         {
             mCommand = cmdType;
@@ -215,6 +220,11 @@ namespace GroupOffice.Common
                     if (lockTaken) Monitor.Exit(instances);
                 }
             }
+        }
+
+        protected void SetResult(string code, string message, object _object)
+        {
+            SetResult(MakeResult(code, message, _object));
         }
 
         protected CommandResultTO MakeResult(string code,string message,string name, object _object)

@@ -50,9 +50,9 @@ namespace GroupOffice.Util
             bool isHttps = ( ApplicationCommonData.data.IsHttps && (ApplicationCommonData.data.HttpsScope == HttpsScope.ALL));
             
             sb.Append(UrlManager.getServerURL(isHttps, ApplicationCommonData.data.GroupCompany.GetCompanyInfo(companyId).SiteUrl));
-            if (!(UrlManager.GetServerContext() == null || UrlManager.GetServerContext().Equals("")))
+            if (!(UrlManager.GetHostContext() == null || UrlManager.GetHostContext().Equals("")))
             {
-                sb.Append("/").Append(UrlManager.GetServerContext());
+                sb.Append("/").Append(UrlManager.GetHostContext());
             }
 
             sb.Append("/tokenlogin?returnUrl=").Append(subUrl).Append("&token=").Append(CookieManager.getCurrentCookieSessionID()).Append("&companyId=").Append(companyId);

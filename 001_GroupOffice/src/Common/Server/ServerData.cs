@@ -12,7 +12,7 @@ using GroupOffice.Util;
 
 namespace GroupOffice.Common.Server
 {
-    public class ServerData : WorkerBase
+    public partial class ServerData : WorkerBase
     {
         public static string  CONTENTTYPE_JSON = "application/json;";
         public static string CONTENTTYPE_FORM_URLENCODE = "application/x-www-form-urlencoded";
@@ -36,8 +36,10 @@ namespace GroupOffice.Common.Server
         private const int UPLOAD_PACKET_SIZE = 10240;
 
         private string ContentType;
+        private int mHttpStatus = 200;
+        private bool mGOKeep = true;
 
-        protected void SetContentType(string contentType)
+        public void SetContentType(string contentType)
         {
             ContentType = contentType;
         }
@@ -144,6 +146,7 @@ namespace GroupOffice.Common.Server
                 webRequest.Headers.Add("GO-Agent", "GO-PC");
                 webRequest.UserAgent = "GO-PC/" + ControlUtil.GetAppVersionString();
                 webRequest.Method = "POST";
+                webRequest.KeepAlive = mGOKeep;
                 
                 if (ContentType == null)
                     webRequest.ContentType = CONTENTTYPE_JSON;
@@ -176,6 +179,7 @@ namespace GroupOffice.Common.Server
                 byte[] postData = enc.GetBytes(data);
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);  
                 webRequest.Method = "PUT";
+                webRequest.KeepAlive = mGOKeep;
                 if (ContentType == null)
                     webRequest.ContentType = CONTENTTYPE_JSON;
                 else
@@ -210,6 +214,7 @@ namespace GroupOffice.Common.Server
                 byte[] postData = enc.GetBytes(data);
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
                 webRequest.Method = "DELETE";
+                webRequest.KeepAlive = mGOKeep;
                 if (ContentType == null)
                     webRequest.ContentType = CONTENTTYPE_JSON;
                 else
@@ -242,12 +247,13 @@ namespace GroupOffice.Common.Server
             {
                 if (data != null && !data.Equals(""))
                 {
-                    url = url + "?" + data;
+                    url = url + (url.Contains("?") ? "&" : "?") + data;
                 }
 
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
              
-                webRequest.Method = "GET";   
+                webRequest.Method = "GET";
+                webRequest.KeepAlive = mGOKeep;
                 if (ContentType == null)
                     webRequest.ContentType = CONTENTTYPE_JSON;
                 else
@@ -383,6 +389,7 @@ namespace GroupOffice.Common.Server
                 webRequest.Headers.Add("GO-Agent", "GO-PC");
 
                 webRequest.ProtocolVersion = HttpVersion.Version10;
+                webRequest.CookieContainer = ApplicationCommonData.data.CookieContainer;
                 webRequest.ContentLength = postData.Length;
 
                  
@@ -413,7 +420,10 @@ namespace GroupOffice.Common.Server
                 }
                 else
                 {
-                    SetResult(GOExCode.ERR_C_DOWNLOAD_FAIL, String.Empty, webResponse.GetResponseStream());
+                    MemoryStream body = new MemoryStream();
+                    webResponse.GetResponseStream().CopyTo(body);
+                    body.Position = 0;
+                    SetResult(GOExCode.ERR_C_DOWNLOAD_FAIL, String.Empty, body);
                 }
             }
             catch (WebException ex)
@@ -439,15 +449,16 @@ namespace GroupOffice.Common.Server
             if (ex.Message.Contains("(405) Method Not Allowed"))
             {
                 Logger.writeError(methodName + " Exception-" + ex.Message + ",url=" + url);
-                SetResult(GOExCode.ERR_C_SERVER_NOTALLOWMETHOD, (string)Application.Current.FindResource("MSG_ERR_SERVER_NOTALLOWMETHOD"), null);
+                SetResult(GOExCode.ERR_C_SERVER_NOTALLOWMETHOD, (string)Application.Current?.TryFindResource("MSG_ERR_SERVER_NOTALLOWMETHOD"), null);
             }
             else if (ex.Response == null)
             {
-                SetResult(GOExCode.ERR_C_HTTPWEBREQUEST, (string)Application.Current.FindResource("MSG_ERR_HTTP"), null);
+                SetResult(GOExCode.ERR_C_HTTPWEBREQUEST, (string)Application.Current?.TryFindResource("MSG_ERR_HTTP"), null);
                 Logger.writeError(methodName + " Exception-" + ex.Message+",url="+url);
             }
             else
             { 
+                mHttpStatus = (int)((HttpWebResponse)ex.Response).StatusCode;
                 SetResult(GOExCode.SUCCESS, String.Empty, ex.Response.GetResponseStream());
             }
         }

@@ -4,7 +4,6 @@ using System.Windows;
 using GroupOffice.Util;
 using System.Data;
 using System.Data.SQLite;
-using GroupOffice.Common.Utils;
 
 
 namespace GroupOffice.Common.Sqlite
