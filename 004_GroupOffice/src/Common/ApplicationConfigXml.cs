@@ -28,7 +28,10 @@ namespace GroupOffice.Common
             try
             {
                 if (File.Exists(mPath))
-                    mDocument = XDocument.Load(mPath);
+                {
+                    using (FileStream stream = File.OpenRead(mPath))
+                        mDocument = XDocument.Load(stream);
+                }
             }
             catch (Exception ex)
             {
@@ -60,7 +63,8 @@ namespace GroupOffice.Common
         {
             try
             {
-                mDocument.Save(mPath);
+                using (FileStream stream = File.Create(mPath))
+                    mDocument.Save(stream);
             }
             catch (Exception ex)
             {

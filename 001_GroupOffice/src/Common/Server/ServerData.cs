@@ -443,17 +443,36 @@ namespace GroupOffice.Common.Server
             }
         }
 
+        // the message from the application's resources; none where WPF is absent (no Application, or no WPF assembly)
+        private static string FindResourceString(string key)
+        {
+            try
+            {
+                return ApplicationResourceString(key);
+            }
+            catch (FileNotFoundException)
+            {
+                return null;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static string ApplicationResourceString(string key)
+        {
+            return (string)Application.Current?.TryFindResource(key);
+        }
+
         private void WebExceptionProc(WebException ex, string url, string methodName)
         {
             Logger.writeError("WebExceptionProc Exception-" + ex.Message + ",url="+url+", Stream="+ex.Response);
             if (ex.Message.Contains("(405) Method Not Allowed"))
             {
                 Logger.writeError(methodName + " Exception-" + ex.Message + ",url=" + url);
-                SetResult(GOExCode.ERR_C_SERVER_NOTALLOWMETHOD, (string)Application.Current?.TryFindResource("MSG_ERR_SERVER_NOTALLOWMETHOD"), null);
+                SetResult(GOExCode.ERR_C_SERVER_NOTALLOWMETHOD, FindResourceString("MSG_ERR_SERVER_NOTALLOWMETHOD"), null);
             }
             else if (ex.Response == null)
             {
-                SetResult(GOExCode.ERR_C_HTTPWEBREQUEST, (string)Application.Current?.TryFindResource("MSG_ERR_HTTP"), null);
+                SetResult(GOExCode.ERR_C_HTTPWEBREQUEST, FindResourceString("MSG_ERR_HTTP"), null);
                 Logger.writeError(methodName + " Exception-" + ex.Message+",url="+url);
             }
             else

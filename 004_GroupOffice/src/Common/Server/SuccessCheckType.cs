@@ -6,6 +6,9 @@ namespace GroupOffice.Common.Server
 
         FAIL,
 
-        RETRY
+        RETRY,
+
+        // NoteMailWorker reads the success of SuccessCheckProcWithAuth under this name
+        STAY = SUCCESS
     }
 }

@@ -111,7 +111,7 @@ namespace GroupOffice.Common.BaseWindow.Data
                 
                 SQLiteDataReader reader = cmdQuery.ExecuteReader();
                                
-                if (reader.HasRows)
+                if (reader.Read())
                 {
                     resultObj.Add("width",  reader.GetValue(0).ToString());
                     resultObj.Add("height", reader.GetValue(1).ToString());
