@@ -12,7 +12,6 @@ using GroupOffice.Main;
 using System.Windows.Input;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Login.Worker;
-using GroupOffice.Common.WorkerBase;
 using GroupOffice.Properties;
 using GroupOffice.NoteMail.TransObject;
 using GroupOffice.Common.Sqlite;
@@ -22,7 +21,7 @@ namespace GroupOffice.Config
     /// <summary>
     /// GOMsgBox.xaml에 대한 상호 작용 논리
     /// </summary>
-    public partial class GOMsgBox : BaseWindow.BaseWindow
+    public partial class GOMsgBox : Common.BaseWindow.BaseWindow
     {
         private static Hashtable parentWindowQueue = new Hashtable();
         
@@ -266,6 +265,26 @@ namespace GroupOffice.Config
         public static Boolean? Show(GOException obj, Window parent)
         {
             return Show("[" + obj.GoCode + "]" + obj.GoMessage, parent, "");
+        }
+
+        public static Boolean? Show(string msg)
+        {
+            return Show(msg, (Window)null);
+        }
+
+        public static Boolean? Show(string title, string msg, MsgBoxButtonType type)
+        {
+            return Show(title, msg, type, (Window)null);
+        }
+
+        public static Boolean? Show(CommandResultTO obj)
+        {
+            return Show(obj, null);
+        }
+
+        public static Boolean? Show(SqliteResultTO obj)
+        {
+            return Show(obj, null);
         }
         #endregion
 
