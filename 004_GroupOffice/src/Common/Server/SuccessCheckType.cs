@@ -6,6 +6,9 @@ namespace GroupOffice.Common.Server
 
         FAIL,
 
-        RETRY
+        RETRY,
+
+        // NoteMailWorker's name for a successful reply that it hands on
+        STAY = SUCCESS
     }
 }

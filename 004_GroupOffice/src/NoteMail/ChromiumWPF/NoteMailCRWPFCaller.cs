@@ -59,6 +59,14 @@ namespace GroupOffice.NoteMail.ChromiumWPF
 
         public void AllCloseNoteMailWindow()
         {
+            foreach (System.Windows.Window window in System.Windows.Application.Current.Windows)
+            {
+                if (window is NoteMailWindow)
+                {
+                    window.Tag = "LOGOUT";
+                    window.Close();
+                }
+            }
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
-using GroupOffice.General.Define;
 using GroupOffice.NoteMail.TransObject;
 using GroupOffice.Util;
 
