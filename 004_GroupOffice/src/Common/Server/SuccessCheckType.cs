@@ -8,7 +8,7 @@ namespace GroupOffice.Common.Server
 
         RETRY,
 
-        // NoteMailWorker's name for a successful reply that it hands on
+        // NoteMailWorker reads the success of SuccessCheckProcWithAuth under this name
         STAY = SUCCESS
     }
 }
