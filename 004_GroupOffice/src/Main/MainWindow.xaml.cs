@@ -863,7 +863,7 @@ namespace GroupOffice.Main
         {
             Logger.writeInfo(new string[] { "MainWindow/Xmpp_OnNetworkConnectionClose xcct=" + xcct });
 
-            if (xcct == XmppConnectionCloseType.AUTH_ERROR)
+            if (xcct == XmppConnectionCloseType.Conflict)
             {
                 Logout(LogoutType.LOGOUT);
 

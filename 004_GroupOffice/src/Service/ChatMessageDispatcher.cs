@@ -10,7 +10,6 @@ using GroupOffice.Service.TransObject;
 using GroupOffice.Organization.Model;
 
 using System.Windows;
-using GroupOffice.Util.ErrorUtil;
 using GroupOffice.Common.Sqlite;
 using agsXMPP.protocol.client;
 using GroupOffice.Common;

@@ -14,7 +14,6 @@ using agsXMPP.protocol.client;
 using agsXMPP.protocol.iq.agent;
 using agsXMPP.protocol.iq.disco;
 using agsXMPP.protocol.iq.roster;
-using agsXMPP.protocol.sasl;
 using agsXMPP.sasl;
 using agsXMPP.Xml.Dom;
 using GroupOffice.Chat.TransObject;
@@ -58,7 +57,7 @@ namespace GroupOffice.Service
 
         public void ClearConnectionDelegate()
         {
-            OnNetworkConnectionClose = delegate { };
+            OnXmppConnectionResult = delegate { };
         }
 
         private void SetEnventWork()
