@@ -20,14 +20,10 @@ namespace agsXMPP
             if (at >= 0)
             {
                 User = rest.Substring(0, at);
-                rest = rest.Substring(at + 1);
             }
-            Server = rest;
         }
 
         public string User { get; private set; }
-
-        public string Server { get; private set; }
 
         public string Resource { get; private set; }
 
