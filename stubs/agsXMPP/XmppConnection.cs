@@ -17,7 +17,7 @@ namespace agsXMPP
 {
     public enum XmppConnectionState
     {
-        Disconnected, Connecting, Connected, Authenticating, Authenticated, Binding, Binded, StartSession, SessionStarted
+        Disconnected, Connecting, Connected, Authenticating, Authenticated, Binding, StartSession, SessionStarted
     }
 
     public delegate void ObjectHandler(object sender);
