@@ -45,7 +45,7 @@ namespace GroupOffice.Chat
 
         public void InitializeChatMemberList()
         {
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
                 return;
 
             _membersListBox = (ListBox)mChatWindow.FindResource("MemberList");
@@ -144,7 +144,7 @@ namespace GroupOffice.Chat
 
         public String GetCurrentChatMemberNames()
         {
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 return ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq]).Name;
             }
@@ -183,7 +183,7 @@ namespace GroupOffice.Chat
         {
             List<GroupViewModel> gvmList = new List<GroupViewModel>();
             GroupViewModel gvml = null;
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 gvml = new GroupViewModel();
                 gvml.UserInfo = (UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq];
@@ -265,7 +265,7 @@ namespace GroupOffice.Chat
                     cmm.items.Add(ConvertChatMemberModelItem(op));
             }
 
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 if (!CheckExistMember(cmm.items, ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq]).RepId))
                     cmm.items.Add(GetCurrentMemberModelItem());
@@ -335,7 +335,7 @@ namespace GroupOffice.Chat
             ChatMemberModel cmm = new ChatMemberModel();
             ChatMemberModelItem item = ConvertChatMemberModelItem(op);
 
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 if(((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq]).RepId.Equals(
                     ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq]).RepId))

@@ -47,7 +47,7 @@ namespace GroupOffice.Chat
         * */
         public static void SetChatWindowBesideParentWindow(Window parent, ChatWindow cw) {
             int targetChatWindowWidth = 300;
-            if (cw.mDataCtx.mChatType == ChatType.INSTANT) {
+            if (cw.mDataCtx.mChatType == ChatType.single) {
                 targetChatWindowWidth = 300;
             } else { 
                 targetChatWindowWidth = 440;

@@ -53,7 +53,7 @@ namespace GroupOffice.Chat
                 return;
             }
 
-            if (type == ChatListRequestType.Init || type == ChatListRequestType.Reflash)
+            if (type == ChatListRequestType.InIt || type == ChatListRequestType.Reflash)
             {
                 page = 0;
             }
@@ -80,7 +80,7 @@ namespace GroupOffice.Chat
                     // 마지막 페이지 유무 확인
                     lastPage = transObject.page.lastPage;
 
-                    if (type == ChatListRequestType.Init)
+                    if (type == ChatListRequestType.InIt)
                     {
                         // 전체 대화방 목록의 CompositeCollection
                         ChatListModel model = ChatListModel.ConvertFromTO(transObject);

@@ -210,7 +210,7 @@ namespace GroupOffice.Chat
             //일단 메시지를 채팅 히스토리에 append
             mChatWindow.chatHistoryController.AddTailChatHistory(ChatHistoryModel.convertModelFromTO(sei, this.mChatWindow.mDataCtx.mChatType, mChatWindow.mDataCtx.ChatSeq, mChatWindow.GetChatUserSeq()));
 
-            if (this.mChatWindow.mDataCtx.mChatType == ChatType.Buddy)
+            if (this.mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 mSendTextWorker.SendMessageBuddyCommand(sei);
             }
@@ -253,7 +253,7 @@ namespace GroupOffice.Chat
 
 
             mChatWindow.chatHistoryController.UpdateSendMessage(sei);
-            if (this.mChatWindow.mDataCtx.mChatType == ChatType.Buddy)
+            if (this.mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 mSendTextWorker.SendMessageBuddyCommand(sei);
             }
@@ -353,7 +353,7 @@ namespace GroupOffice.Chat
             dfe.isSaveAs = true;
 
             ChatHistoryFileEntity chfe = new ChatHistoryFileEntity();
-            if (type == FileDownType.download)
+            if (type == FileDownType.DOWNFILE)
             {
                 chfe.uploadStatus = FileDownUploadStatus.Downloading;
             }
@@ -384,7 +384,7 @@ namespace GroupOffice.Chat
             dfe.isSaveAs = false;
 
             ChatHistoryFileEntity chfe = new ChatHistoryFileEntity();
-            if (type == FileDownType.download)
+            if (type == FileDownType.DOWNFILE)
             {
                 chfe.uploadStatus = FileDownUploadStatus.Downloading;
             } else
@@ -440,7 +440,7 @@ namespace GroupOffice.Chat
                 {
                     dfe.isCancel = true;
                     ChatHistoryFileEntity chfe = new ChatHistoryFileEntity();
-                    if (dfe.type == FileDownType.download)
+                    if (dfe.type == FileDownType.DOWNFILE)
                     {
                         chfe.uploadStatus = FileDownUploadStatus.DownloadCancel;
                     }
@@ -632,7 +632,7 @@ namespace GroupOffice.Chat
             };
 
 
-            if (mChatWindow.mDataCtx.mChatType == ChatType.Buddy)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 mUploadFileWorker.SendMessageBuddyCommand(mChatWindow.mDataCtx.mChatType, mChatWindow.mDataCtx.ChatSeq, sci);
             }
@@ -710,7 +710,7 @@ namespace GroupOffice.Chat
 
             ChatHistoryFileEntity chfe = new ChatHistoryFileEntity();
 
-            if (dfe.type == FileDownType.download)
+            if (dfe.type == FileDownType.DOWNFILE)
             {
                 chfe.uploadStatus = FileDownUploadStatus.Downloading;
             }
@@ -733,7 +733,7 @@ namespace GroupOffice.Chat
                 CommandResultTO crt = obj as CommandResultTO;
                 if (crt.code.Equals(GOExCode.SUCCESS))
                 {
-                    if (dfe.type == FileDownType.download)
+                    if (dfe.type == FileDownType.DOWNFILE)
                     {
                         chfe.uploadStatus = FileDownUploadStatus.DownloadComplete;
                     }
@@ -747,7 +747,7 @@ namespace GroupOffice.Chat
                 {
                     if (crt.code.Equals(GOExCode.ERR_C_WORK_CANCEL))
                     {
-                        if (dfe.type == FileDownType.download)
+                        if (dfe.type == FileDownType.DOWNFILE)
                         {
                             chfe.uploadStatus = FileDownUploadStatus.DownloadCancel;
                         }
@@ -758,7 +758,7 @@ namespace GroupOffice.Chat
                     }
                     else
                     {
-                        if (dfe.type == FileDownType.download)
+                        if (dfe.type == FileDownType.DOWNFILE)
                         {
                             chfe.uploadStatus = FileDownUploadStatus.DownloadFail;
                         }

@@ -179,7 +179,7 @@ namespace GroupOffice.Chat.Controller
 
         public void RangeChatHistory(ChatHistoryRangeArrow arrow, string criteriaMessageId, string userSeq)
         {           
-            if (arrow == ChatHistoryRangeArrow.both)
+            if (arrow == ChatHistoryRangeArrow.center)
             {
                 //search
                 mChatWindow._LoadingGrid.Visibility = Visibility.Visible;    
@@ -214,7 +214,7 @@ namespace GroupOffice.Chat.Controller
                                 AddTailChatHistoryWithAutoScroll(ChatHistoryModel.convertModelFromRangeTO(chto, mChatWindow.mDataCtx.mChatType, mChatWindow.mDataCtx.ChatSeq, MORE_CHATHISTORY_COUNT, mChatWindow.GetChatUserSeq(), arrow), false);
                                 MoveScrollPostion(beforeCount);
                             }
-                            else if (arrow == ChatHistoryRangeArrow.both)
+                            else if (arrow == ChatHistoryRangeArrow.center)
                             {
                                 //검색
                                 int foundIndex = chto.data.FindIndex(data => data.messageId == criteriaMessageId);
@@ -535,7 +535,7 @@ namespace GroupOffice.Chat.Controller
                 }
 
                 RightTextSpeech textSpeech = (RightTextSpeech)obj;
-                if (textSpeech.SendState == SendMessageStatus.Fail || textSpeech.SendState == SendMessageStatus.SemiSuccess || textSpeech.SendState == SendMessageStatus.Cancel || textSpeech.SendState == SendMessageStatus.Normal || textSpeech.uploadFile != null)
+                if (textSpeech.SendState == SendMessageStatus.Fail || textSpeech.SendState == SendMessageStatus.SemiSuccess || textSpeech.SendState == SendMessageStatus.Cancel || textSpeech.SendState == SendMessageStatus.Success || textSpeech.uploadFile != null)
                 {
                     break;
                 }

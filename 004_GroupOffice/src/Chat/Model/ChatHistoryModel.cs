@@ -73,7 +73,7 @@ namespace GroupOffice.Chat.Model
             {
                 String beforeTime = string.Empty;
 
-                if (arrow == ChatHistoryRangeArrow.none || arrow == ChatHistoryRangeArrow.up)
+                if (arrow == ChatHistoryRangeArrow.center || arrow == ChatHistoryRangeArrow.up)
                 {
                     // 데이터가 있을 경우만 넣기 
                     if (chto.data.Count >= requestCount)
@@ -114,7 +114,7 @@ namespace GroupOffice.Chat.Model
                     }
                 }
 
-                if (arrow == ChatHistoryRangeArrow.none || arrow == ChatHistoryRangeArrow.down)
+                if (arrow == ChatHistoryRangeArrow.center || arrow == ChatHistoryRangeArrow.down)
                 {
                     // 데이터가 있을 경우만 넣기 
                     if (chto.data.Count >= requestCount)

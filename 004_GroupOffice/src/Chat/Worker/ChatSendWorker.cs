@@ -266,7 +266,7 @@ namespace GroupOffice.Chat.Worker
                 reqTO.userSeq = item.SendUserSeq;
                 reqTO.resource = ApplicationCommonData.data.Xmpp.Resource;
                 SendMessageTO responseData;
-                if (mChatType == ChatType.Buddy)
+                if (mChatType == ChatType.single)
                 {
                     responseData = csd.PostSyncCommand<SendMessageTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + mChatSeq, reqTO);
                 }

@@ -408,7 +408,7 @@ namespace GroupOffice.Chat.Worker
                     csd.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
 
                     ChatHistoryTO content;
-                    if (mChatType == ChatType.buddy)
+                    if (mChatType == ChatType.single)
                     {
                         content = csd.GetSyncCommand<ChatHistoryTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + mParamMap[F_CHAT_SEQ].ToString(), chrto);
                     }
@@ -597,7 +597,7 @@ namespace GroupOffice.Chat.Worker
             try
             {
                 SendMessageTO st;
-                if (mChatType == ChatType.buddy)
+                if (mChatType == ChatType.single)
                 {
                     st = csd.PostSyncCommand<SendMessageTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + mParamMap[F_CHAT_SEQ].ToString(), content);
                 }
@@ -649,7 +649,7 @@ namespace GroupOffice.Chat.Worker
                      csd.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
 
                      ReadConfirmTO content;
-                     if (chatType == ChatType.buddy)
+                     if (chatType == ChatType.single)
                      {
                          content = csd.PutSyncCommand<ReadConfirmTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "/" + messageId + "/before?userSeq=" + userSeq, null);
                      }
@@ -681,7 +681,7 @@ namespace GroupOffice.Chat.Worker
                 ServerData csd = new ServerData();
                 csd.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
                 EhachChatPushSettingTO content;
-                if (chatType == ChatType.buddy)
+                if (chatType == ChatType.single)
                 {
                     content = csd.PutSyncCommand<EhachChatPushSettingTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "/push" + "?userSeq=" + userSeq + "&usePush=" + pushSetting, null);
                 }
@@ -734,7 +734,7 @@ namespace GroupOffice.Chat.Worker
             try
             {
                 RemoveChatHistoryTO content;
-                if (chatType == ChatType.buddy)
+                if (chatType == ChatType.single)
                 {
                     content = csd.DeleteSyncCommand<RemoveChatHistoryTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "?userSeq=" + userSeq, null);
                 }
@@ -1017,7 +1017,7 @@ namespace GroupOffice.Chat.Worker
             try
             {
                 RoomReNameTo rrnto;
-                if (chatType == ChatType.buddy)
+                if (chatType == ChatType.single)
                 {
                     rrnto = csd.PostSyncCommand<RoomReNameTo>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "/" + UrlManager.URL_ROOM_RENAME_SUB, roomReNameReqTO);
                 }
