@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Controls;
 using System.Windows.Data;
 using GroupOffice.Chat.Model;
-using GroupOffice.Chat.Model.CustomCollection;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Chat.Worker;
 using GroupOffice.Common;

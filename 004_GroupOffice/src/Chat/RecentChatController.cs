@@ -1,6 +1,5 @@
 using GroupOffice.Chat.Worker;
 using GroupOffice.Common;
-using GroupOffice.Common.Utils;
 using GroupOffice.Chat.Model;
 using GroupOffice.Chat.TransObject;
 using System;
@@ -9,7 +8,6 @@ using System.Windows.Data;
 using GroupOffice.Chat.Data;
 using GroupOffice.Config;
 using GroupOffice.Define;
-using GroupOffice.Observer;
 
 namespace GroupOffice.Chat
 {

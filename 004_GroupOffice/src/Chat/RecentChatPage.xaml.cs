@@ -1,12 +1,9 @@
 using GroupOffice.Chat.Model;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Chat.Worker;
-using GroupOffice.CHatServer;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Common.Control;
-using GroupOffice.Common.Data;
 using GroupOffice.Config;
-using GroupOffice.Create.Chat;
 using GroupOffice.Main;
 using GroupOffice.Member;
 using GroupOffice.Util;

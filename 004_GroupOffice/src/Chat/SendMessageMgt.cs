@@ -7,7 +7,6 @@ using System.Collections.Concurrent;
 using GroupOffice.Util;
 using System.Collections.Generic;
 using GroupOffice.Define;
-using GroupOffice.Common.DownLoader;
 using System.IO;
 using GroupOffice.Chat.Model;
 using GroupOffice.Config;

@@ -897,6 +897,11 @@ namespace GroupOffice.Main
         /// <param name="stmto"></param>
         private void Xmpp_OnSystemTrayMessage(SystemTrayMessageTO stmto)
         {
+            Logger.writeInfo("MainWindow/Xmpp_OnSystemTrayMessage ", stmto.Title, " ", stmto.Message);
+            if (!this.IsActive)
+            {
+                Flash(true, 10);
+            }
         }
 
         #region Event Method

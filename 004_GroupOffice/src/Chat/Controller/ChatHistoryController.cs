@@ -12,7 +12,6 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Threading;
 using GroupOffice.Define;
-using GroupOffice.Chat.Enum;
 using GroupOffice.Common;
 using GroupOffice.ImageViewer.Entity;
 using System.Linq;

@@ -11,7 +11,6 @@ using System.Xml;
 using System.IO;
 using GroupOffice.Chat.Worker;
 using GroupOffice.Organization.Model;
-using GroupOffice.Organization.Vo;
 using GroupOffice.Define;
 using GroupOffice.Properties;
 using GroupOffice.Common.Server;

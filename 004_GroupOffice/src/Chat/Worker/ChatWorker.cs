@@ -5,10 +5,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
-using MRG.Controls.UI;
-using GroupOffice.Attachment.Model;
-using GroupOffice.Attachment.View;
-using GroupOffice.Attachment.ViewModel;
 using GroupOffice.Chat.Model;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Common;
@@ -16,11 +12,8 @@ using GroupOffice.Common.Server;
 using GroupOffice.Define;
 using GroupOffice.Properties;
 using GroupOffice.Util;
-using GroupOffice.Common.View;
-using GroupOffice.Common.ViewModel;
 using System.IO;
 using System.Collections.Specialized;
-using GroupOffice.Chat.ViewModel;
 
 /// <summary>
 /// Chat  관련 통신을 하는 Worker
