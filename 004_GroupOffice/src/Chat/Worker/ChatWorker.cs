@@ -345,7 +345,7 @@ namespace GroupOffice.Chat.Worker
                     RoomReNameToServer(mParamMap[F_CHAT_SEQ].ToString(), mParamMap[F_ROOM_RENAMEREQTO] as RoomReNameReqTO,mChatType);
                     break;
                 case CMD_SET_EACH_CHAT_ALRIM_SETTING:
-                    SetEachChatAlrimSetting(mParamMap[F_CHAT_SEQ].ToString(), mChatType,mParamMap[F_USERSEQ].ToString(),Convert.ToBoolean(mParamMap[F_PUSH_SETTINS]));
+                    SetEachChatAlrimSetting(mParamMap[F_CHAT_SEQ].ToString(), mChatType,mParamMap[F_USERSEQ].ToString(),System.Convert.ToBoolean(mParamMap[F_PUSH_SETTINS]));
                     break;
                 case CMD_SEARCH_CHATLIST:
                     SearchChatList(mParamMap[F_CHATLISTREQ_TO] as ChatListReqTO);

@@ -1,0 +1,333 @@
+using GroupOffice.Chat.Data;
+using GroupOffice.Chat.TransObject;
+using GroupOffice.Chat.Worker;
+using GroupOffice.Common;
+using GroupOffice.Common.Server;
+using GroupOffice.Common.Sqlite;
+using GroupOffice.Define;
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Web;
+using Xunit;
+
+namespace GroupOffice.Tests
+{
+    // The groupware server stands in as an HttpListener on 127.0.0.1; the program finds it through its host settings
+    // (one global setting: the test classes that change it share a collection, so they do not run at the same time).
+    [Collection("server settings")]
+    public class ChatTests : IDisposable
+    {
+        private readonly HttpListener mListener = new HttpListener();
+        private readonly List<Req> mRequests = new List<Req>();
+        private Func<Req, string> mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\"}";
+
+        private class Req
+        {
+            public string Method, Path;
+            public NameValueCollection Query, Form;
+        }
+
+        public ChatTests()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            mListener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+
+            ApplicationConfigData.GetConfig().SetInitProtocal("http");
+            ApplicationConfigData.GetConfig().SetHost("127.0.0.1:" + port);
+            ApplicationConfigData.GetConfig().SetHostContext("");
+            ApplicationCommonData.data.Xmpp.Resource = "go_pc_7_123";
+        }
+
+        public void Dispose()
+        {
+            mListener.Close();
+        }
+
+        private void Serve()
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext ctx = mListener.GetContext();
+                    Req req = new Req();
+                    req.Method = ctx.Request.HttpMethod;
+                    req.Path = ctx.Request.Url.AbsolutePath;
+                    req.Query = HttpUtility.ParseQueryString(ctx.Request.Url.Query);
+                    using (StreamReader sr = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                    {
+                        req.Form = HttpUtility.ParseQueryString(sr.ReadToEnd());
+                    }
+                    lock (mRequests) { mRequests.Add(req); }
+                    byte[] body = Encoding.UTF8.GetBytes(mReply(req));
+                    ctx.Response.ContentType = "application/json";
+                    ctx.Response.ContentLength64 = body.Length;
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            }
+            catch (Exception) { }
+        }
+
+        // a parameter sent once or as a list (repeated key or comma separated)
+        private static string[] Values(NameValueCollection form, string key)
+        {
+            return (form.GetValues(key) ?? new string[0]).SelectMany(v => v.Split(',')).ToArray();
+        }
+
+        private static CommandResultTO Run(WorkerBase worker, Action start)
+        {
+            CommandResultTO result = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            worker.CommandComplete += (r) => { result = r; done.Set(); };
+            start();
+            Assert.True(done.Wait(20000));
+            return result;
+        }
+
+        private static CommandResultTO Send(ChatSendWorker worker, Action start)
+        {
+            CommandResultTO result = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            worker.SendComplete += (r) => { result = r; done.Set(); };
+            start();
+            Assert.True(done.Wait(20000));
+            worker.CancelWorker();
+            return result;
+        }
+
+        private static SendMessageEntity TextEntity(string cid, string chatSeq, string text)
+        {
+            SendMessageEntity sme = new SendMessageEntity();
+            sme.Cid = cid;
+            sme.ChatSeq = chatSeq;
+            sme.Message = text;
+            sme.MessageType = SendMessageType.Text;
+            sme.SendState = SendMessageStatus.Sending;
+            sme.SendUserSeq = "7";
+            sme.SendUserName = "홍길동";
+            sme.CreatedTime = "2026-12-10T09:00:00.000+09:00";
+            return sme;
+        }
+
+        private static object Sqlite(Action<ChatSqliteTask> start)
+        {
+            object result = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            ChatSqliteTask task = new ChatSqliteTask();
+            task.delegateTaskComplete += (r) => { result = r; done.Set(); };
+            start(task);
+            Assert.True(done.Wait(20000));
+            SqliteResultTO srt = (SqliteResultTO)result;
+            Assert.Equal(GOExCode.SUCCESS, srt.code);
+            return srt.obj;
+        }
+
+        // the chat table as the program creates it (SqliteData.CREATE_TABLE_CHAT), without dropping the others
+        private class ChatTable : SqliteData
+        {
+            public void Ensure()
+            {
+                var cmd = mConnection.CreateCommand();
+                cmd.CommandText = "SELECT count(*) FROM sqlite_master WHERE type='table' AND name='chat'";
+                if (Convert.ToInt32(cmd.ExecuteScalar()) == 0)
+                {
+                    cmd.CommandText = CREATE_TABLE_CHAT;
+                    cmd.ExecuteNonQuery();
+                }
+                Close();
+            }
+        }
+
+        [Fact]
+        public void TextToABuddyIsPostedOnceEncodedAndGetsTheServersMessageId()
+        {
+            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"messageId\":\"m901\"}}";
+            ChatSendWorker worker = new ChatSendWorker(ChatType.single, "42");
+            CommandResultTO result = Send(worker, () => worker.SendMessageBuddyCommand(TextEntity("1765400000000", "42", "안녕 a&b=c 100%")));
+
+            Assert.Equal(GOExCode.SUCCESS, result.code);
+            SendMessageEntity sent = (SendMessageEntity)result.obj;
+            Assert.Equal("m901", sent.MessageId);
+            Assert.Equal(SendMessageStatus.SemiSuccess, sent.SendState);
+            Req sentReq = mRequests.Single();
+            Assert.Equal("POST", sentReq.Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42", sentReq.Path);
+            Assert.Equal("안녕 a&b=c 100%", sentReq.Form["message"]);
+            Assert.Equal("1765400000000", sentReq.Form["cmid"]);
+            Assert.Equal("7", sentReq.Form["userSeq"]);
+            Assert.Equal("go_pc_7_123", sentReq.Form["resource"]);
+        }
+
+        [Fact]
+        public void FirstMessageOfANewGroupCreatesTheRoomWithItsMembersThenPostsToIt()
+        {
+            mReply = (req) => req.Path.EndsWith(UrlManager.URL_CHAT_ROOMS)
+                ? "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"roomSeq\":\"555\"}}"
+                : "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"messageId\":\"m1\"}}";
+            ChatSendWorker worker = new ChatSendWorker(ChatType.room, null);
+            CreateRoomReqTO members = null;
+            CommandResultTO result = Send(worker, () =>
+            {
+                SendMessageEntity sme = TextEntity("1765400000001", null, "hello");
+                worker.SendMessageRoomCommand(sme, new List<Chat.Model.ChatMemberModelItem>
+                {
+                    new Chat.Model.ChatMemberModelItem { memberSeq = "11" },
+                    new Chat.Model.ChatMemberModelItem { memberSeq = "12" }
+                });
+                members = (CreateRoomReqTO)sme.ReqMemberObject;
+            });
+
+            Assert.Equal(GOExCode.SUCCESS, result.code);
+            Assert.Equal("555", ((SendMessageEntity)result.obj).ChatSeq);
+            Assert.Equal(new[] { "11", "12" }, members.memberSeq);
+            Assert.Equal(2, mRequests.Count);
+            Assert.EndsWith(UrlManager.URL_CHAT_ROOMS, mRequests[0].Path);
+            Assert.Equal(new[] { "11", "12" }, Values(mRequests[0].Form, "memberSeq"));
+            Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/555", mRequests[1].Path);
+            Assert.Equal("hello", mRequests[1].Form["message"]);
+        }
+
+        [Fact]
+        public void FailedSendIsKeptForItsChatAndOfferedAgainUntilDeleted()
+        {
+            mReply = (req) => "{\"code\":\"" + GOExCode.ERR_S_BAD_REQUEST + "\",\"name\":\"x\",\"message\":\"refused\"}";
+            ChatSendWorker worker = new ChatSendWorker(ChatType.room, "77");
+            CommandResultTO result = Send(worker, () => worker.SendMessageRoomCommand(TextEntity("1765400000002", "77", "not delivered"), null));
+            Assert.Equal(GOExCode.ERR_S_BAD_REQUEST, result.code);
+            SendMessageEntity failed = (SendMessageEntity)result.obj;
+            Assert.Equal(SendMessageStatus.Fail, failed.SendState);
+
+            // as SendMessageMgt.SendTextComplete and ChatHistoryController.GetSendFailMessage do
+            new ChatTable().Ensure();
+            Sqlite(t => t.InsertSendFailMessage(failed, ChatType.room));
+            Sqlite(t => t.InsertSendFailMessage(TextEntity("1765400000003", "77", "other chat type"), ChatType.single));
+
+            List<SendMessageEntity> offered = (List<SendMessageEntity>)Sqlite(t => t.GetSendFailMessage("77", ChatType.room));
+            SendMessageEntity again = offered.Single(m => m.Cid == "1765400000002");
+            Assert.Equal("not delivered", again.Message);
+            Assert.Equal(SendMessageType.Text, again.MessageType);
+            Assert.Equal(SendMessageStatus.Fail, again.SendState);
+            Assert.DoesNotContain(offered, m => m.Cid == "1765400000003");
+
+            Sqlite(t => t.DeleteSendFailMessage("1765400000002", "77", ChatType.room));
+            offered = (List<SendMessageEntity>)Sqlite(t => t.GetSendFailMessage("77", ChatType.room));
+            Assert.DoesNotContain(offered, m => m.Cid == "1765400000002");
+            Sqlite(t => t.DeleteSendFailMessage("1765400000003", "77", ChatType.single));
+        }
+
+        [Fact]
+        public void HistoryOfARoomIsReadWithItsRoomNamePushFlagAndAttachments()
+        {
+            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"extParameter\":{\"chatRoomName\":\"기획팀\",\"usePush\":false},\"data\":["
+                + "{\"messageId\":\"101\",\"message\":\"hi\",\"messageType\":\"TEXT\",\"createdAt\":\"2026-12-10T09:00:00.000+09:00\",\"sendUserSeq\":\"3\",\"needConfirmCount\":\"1\",\"confirmUsers\":[\"4\"]},"
+                + "{\"messageId\":\"102\",\"message\":\"plan.hwp\",\"messageType\":\"SENDFILE\",\"createdAt\":\"2026-12-10T09:01:00.000+09:00\",\"sendUserSeq\":\"4\",\"attache\":{\"id\":\"a1\",\"name\":\"plan.hwp\",\"size\":2048,\"thumbSmall\":\"\"}}]}";
+            ChatWorker worker = new ChatWorker();
+            CommandResultTO result = Run(worker, () => worker.GetChatHistoryCommand("55", "15", "", "9", ChatType.room));
+
+            ChatHistoryTO history = (ChatHistoryTO)result.obj;
+            Assert.Equal("기획팀", history.extParameter.chatRoomName);
+            Assert.False(history.extParameter.usePush);
+            Assert.Equal(new[] { "101", "102" }, history.data.Select(d => d.messageId));
+            Assert.Equal(new[] { "4" }, history.data[0].confirmUsers);
+            Assert.Equal("2048", history.data[1].attache.size);
+            Req sentReq = mRequests.Single();
+            Assert.Equal("GET", sentReq.Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/55", sentReq.Path);
+            Assert.Equal("15", sentReq.Query["size"]);
+            Assert.Equal("9", sentReq.Query["userSeq"]);
+        }
+
+        [Fact]
+        public void HistoryAroundASearchHitAndASearchPageAreAskedOfTheChat()
+        {
+            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":[{\"messageId\":\"300\",\"message\":\"회의 시간\",\"createdAt\":\"2026-12-10T09:00:00.000+09:00\",\"sendUserSeq\":\"3\"}]}";
+            ChatWorker search = new ChatWorker();
+            CommandResultTO found = Run(search, () => search.SearchChatCommand("20", "1", "회의", ChatType.room + "", "55"));
+            Assert.Equal("300", ((ChatHistoryTO)found.obj).data[0].messageId);
+
+            ChatWorker range = new ChatWorker();
+            CommandResultTO around = Run(range, () => range.RangeChatHistoryCommand("55", ChatType.room, ChatHistoryRangeArrow.center, "300", 15, "9"));
+            Assert.Equal(GOExCode.SUCCESS, around.code);
+
+            Assert.Equal("/api/chat/55/search", mRequests[0].Path);
+            Assert.Equal("회의", mRequests[0].Query["keyword"]);
+            Assert.Equal("1", mRequests[0].Query["page"]);
+            Assert.Equal("20", mRequests[0].Query["offset"]);
+            Assert.Equal("room", mRequests[0].Query["roomType"]);
+            Assert.Equal("/api/chat/55/range", mRequests[1].Path);
+            Assert.Equal("center", mRequests[1].Query["arrow"]);
+            Assert.Equal("300", mRequests[1].Query["criteriaMessageId"]);
+            Assert.Equal("room", mRequests[1].Query["roomType"]);
+        }
+
+        [Fact]
+        public void InviteLeaveKickoutRenameAndReadReceiptGoToTheirUrls()
+        {
+            InvitedRoomReqTO invite = new InvitedRoomReqTO();
+            invite.buddySeq.Add("3");
+            invite.buddySeq.Add("4");
+            ChatWorker w1 = new ChatWorker();
+            Run(w1, () => w1.InvitedRoomCommand("55", invite));
+            ChatWorker w2 = new ChatWorker();
+            Run(w2, () => w2.RoomKickoutCommand("55", "9", "3"));
+            ChatWorker w3 = new ChatWorker();
+            Run(w3, () => w3.RoomLeaveCommand("55", "9"));
+            ChatWorker w4 = new ChatWorker();
+            CommandResultTO renamed = Run(w4, () => w4.SetRoomReNameCommand("55", "주간 회의 & 보고", "9", ChatType.room));
+            ChatWorker w5 = new ChatWorker();
+            Run(w5, () => w5.SetRoomReNameCommand("42", "길동", "9", ChatType.single));
+            ChatWorker w6 = new ChatWorker();
+            Run(w6, () => w6.ChatConfirmCommand("42", "m5", ChatType.single, "9"));
+
+            Assert.Equal(GOExCode.SUCCESS, renamed.code);
+            Assert.Equal("POST", mRequests[0].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55", mRequests[0].Path);
+            Assert.Equal(new[] { "3", "4" }, Values(mRequests[0].Form, "buddySeq"));
+
+            Assert.Equal("DELETE", mRequests[1].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55/kickout", mRequests[1].Path);
+            Assert.Equal("9", mRequests[1].Query["userSeq"]);
+            Assert.Equal("3", mRequests[1].Query["targetUserSeq"]);
+
+            Assert.Equal("DELETE", mRequests[2].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55", mRequests[2].Path);
+            Assert.Equal("9", mRequests[2].Query["userSeq"]);
+
+            Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/55/" + UrlManager.URL_ROOM_RENAME_SUB, mRequests[3].Path);
+            Assert.Equal("주간 회의 & 보고", mRequests[3].Form["chatRoomName"]);
+            Assert.Equal("9", mRequests[3].Form["userSeq"]);
+            // a 1:1 chat is renamed and read on the buddy URL
+            Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/" + UrlManager.URL_ROOM_RENAME_SUB, mRequests[4].Path);
+            Assert.Equal("PUT", mRequests[5].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/m5/before", mRequests[5].Path);
+        }
+
+        [Fact]
+        public void ChatMessageIsReadFromTheXmppBody()
+        {
+            ChatMessageTO cmto = ChatMessageTO.DeserializeJson("{\"type\":\"chat\",\"subtype\":\"group\",\"toSeq\":\"55\",\"messageId\":\"310\",\"message\":\"점심?\",\"usePush\":\"false\","
+                + "\"resource\":\"go_pc_3_456\",\"from\":{\"userSeq\":\"3\",\"userName\":\"김철수\",\"userImg\":\"/img/3.png\",\"userPosition\":\"대리\",\"companyId\":\"1\"},"
+                + "\"file\":{\"fileId\":\"a9\",\"fileName\":\"menu.jpg\",\"filePhotoPath\":\"/thumb/a9\"}}");
+
+            Assert.Equal(ChatMessageTO.TYPE_CHAT, cmto.type.ToUpper());
+            Assert.Equal(ChatMessageTO.SUBTYPE_GROUP, cmto.subtype.ToUpper());
+            Assert.Equal("점심?", cmto.message);
+            Assert.Equal("false", cmto.usePush);
+            Assert.Equal("김철수", cmto.from.userName);
+            Assert.Equal("/thumb/a9", cmto.file.filePhotoPath);
+        }
+    }
+}
