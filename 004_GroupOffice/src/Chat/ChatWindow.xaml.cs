@@ -117,7 +117,14 @@ namespace GroupOffice.Chat
                 ChatContextMenuManager.SetChatContextMenuType(ChatContextMenuType.TYPE_SINGLE_FIRST);
             }
 
-            ChatMemberManager.InitializeChatMemberList();
+            if (mDataCtx.mChatType != ChatType.pubsub)
+            {
+                ChatMemberManager.InitializeChatMemberList();
+            }
+            if (mDataCtx.ChatTitle == null)
+            {
+                mDataCtx.ChatTitle = mDataCtx.RoomLabel;
+            }
             if (mArg is ChatPubsubRecvArg && ((ChatPubsubRecvArg)mArg).chatMessage != null)
             {
                 chatHistoryController.AddPubsubMessageOnNew(((ChatPubsubRecvArg)mArg).chatMessage as ChatMessageTO);
