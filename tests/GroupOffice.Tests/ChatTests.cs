@@ -316,6 +316,27 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void RecentChatListAndItsSearchAreReadPageByPage()
+        {
+            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"page\":{\"lastPage\":\"true\"},\"data\":["
+                + "{\"roomType\":\"room\",\"chatSeq\":\"55\",\"userSeq\":\"9\",\"chatRoomName\":\"기획팀\",\"unReadCount\":\"3\",\"joinYn\":\"Y\",\"message\":\"hi\"},"
+                + "{\"roomType\":\"single\",\"chatSeq\":\"42\",\"userSeq\":\"9\",\"chatRoomName\":\"홍길동\",\"unReadCount\":\"0\"}]}";
+            ChatWorker list = new ChatWorker();
+            ChatListTO recent = (ChatListTO)Run(list, () => list.GetRecentChatListCommand("30", "0")).obj;
+            ChatWorker search = new ChatWorker();
+            Run(search, () => search.SearchChatListCommand("30", "0", "기획"));
+
+            Assert.Equal("true", recent.page.lastPage);
+            Assert.Equal(new[] { "room", "single" }, recent.data.Select(d => d.roomType));
+            Assert.Equal("3", recent.data[0].unReadCount);
+            Assert.EndsWith(UrlManager.URL_CHAT_LIST, mRequests[0].Path);
+            Assert.Equal("30", mRequests[0].Query["offset"]);
+            Assert.Equal("0", mRequests[0].Query["page"]);
+            Assert.EndsWith(UrlManager.URL_SEARCH_CHAT_LIST, mRequests[1].Path);
+            Assert.Equal("기획", mRequests[1].Query["keyword"]);
+        }
+
+        [Fact]
         public void ChatMessageIsReadFromTheXmppBody()
         {
             ChatMessageTO cmto = ChatMessageTO.DeserializeJson("{\"type\":\"chat\",\"subtype\":\"group\",\"toSeq\":\"55\",\"messageId\":\"310\",\"message\":\"점심?\",\"usePush\":\"false\","
