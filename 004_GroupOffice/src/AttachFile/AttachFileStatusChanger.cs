@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using CefSharp.Wpf;
 using GroupOffice.attchFile;
 using GroupOffice.AttchFile.Model;
-using GroupOffice.Chat.OpenGraph;
 using GroupOffice.Util;
 
 namespace GroupOffice.AttachFile

@@ -10,6 +10,7 @@ using GroupOffice.AttchFile.TransObject;
 using GroupOffice.AttchFile.Model;
 using GroupOffice.AttchFile.Worker;
 using GroupOffice.Chat;
+using GroupOffice.Chat.Model;
 using GroupOffice.Common;
 using GroupOffice.Config;
 using GroupOffice.Define;
@@ -268,7 +269,7 @@ namespace GroupOffice.attchFile
             dfe.messageId = messageId;
             dfe.type = type;
             AttachFileFileEntity affe = new AttachFileFileEntity();
-            if (type == FileDownType.Download)
+            if (type == FileDownType.DOWNFILE)
             {
                 affe.uploadStatus = FileDownUploadStatus.Downloading;
             }
@@ -298,7 +299,7 @@ namespace GroupOffice.attchFile
                     dfe.isCancel = true;
 
                     AttachFileFileEntity affe = new AttachFileFileEntity();
-                    if (dfe.type == FileDownType.Download)
+                    if (dfe.type == FileDownType.DOWNFILE)
                     {
                         affe.uploadStatus = FileDownUploadStatus.DownloadCancel;
                     }
@@ -348,7 +349,7 @@ namespace GroupOffice.attchFile
             }
 
             AttachFileFileEntity affe = new AttachFileFileEntity();
-            if (dfe.type == FileDownType.Download)
+            if (dfe.type == FileDownType.DOWNFILE)
             {
                 affe.uploadStatus = FileDownUploadStatus.Downloading;
             }
@@ -371,7 +372,7 @@ namespace GroupOffice.attchFile
                 CommandResultTO r = obj as CommandResultTO;
                 if (r.code.Equals(GOExCode.SUCCESS))
                 {
-                    if (dfe.type == FileDownType.Download)
+                    if (dfe.type == FileDownType.DOWNFILE)
                     {
                         affe.uploadStatus = FileDownUploadStatus.DownloadComplete;
                     }
@@ -385,7 +386,7 @@ namespace GroupOffice.attchFile
                 {
                     if (r.code.Equals(GOExCode.ERR_C_WORK_CANCEL))
                     {
-                        if (dfe.type == FileDownType.Download)
+                        if (dfe.type == FileDownType.DOWNFILE)
                         {
                             affe.uploadStatus = FileDownUploadStatus.DownloadCancel;
                         }
@@ -396,7 +397,7 @@ namespace GroupOffice.attchFile
                     }
                     else
                     {
-                        if (dfe.type == FileDownType.Download)
+                        if (dfe.type == FileDownType.DOWNFILE)
                         {
                             affe.uploadStatus = FileDownUploadStatus.DownloadFail;
                         }

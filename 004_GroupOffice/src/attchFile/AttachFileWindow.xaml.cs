@@ -86,7 +86,7 @@ namespace GroupOffice.attchFile
             bool isClose = true;
             if (AttachFileManager.isWorkingProcess())
             {
-                if (GOMsgBox.Show(Resources.LAB_ALIM, Resources.ALERT_EXIST_ATTACH_WORK, MsgBoxButtonType.YESNO, this).Value)
+                if (GOMsgBox.Show(Properties.Resources.LAB_ALIM, Properties.Resources.ALERT_EXIST_ATTACH_WORK, MsgBoxButtonType.YESNO, this).Value)
                 {
                     AttachFileManager.CancelAllWorkinProcess();
                 }

@@ -1,5 +1,4 @@
 using System.Windows.Media.Imaging;
-using GroupOffice.Chat.Common.Login;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;

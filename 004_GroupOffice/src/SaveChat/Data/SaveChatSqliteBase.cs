@@ -4,7 +4,6 @@ using GroupOffice.Properties;
 using GroupOffice.Util;
 using GroupOffice.Common.Server;
 using System;
-using GroupOffice.Common.Task;
 using System.Data;
 
 namespace GroupOffice.SaveChat.Data

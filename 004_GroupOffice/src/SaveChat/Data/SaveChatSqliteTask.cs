@@ -5,7 +5,6 @@ using GroupOffice.Properties;
 using GroupOffice.SaveChat.Model;
 using GroupOffice.Util;
 
-using HtmlAgilityPack;
 using GroupOffice.Common.Sqlite;
 using System.Data.SQLite;
 
