@@ -1,5 +1,6 @@
 using GroupOffice.AttchFile.TransObject;
 using GroupOffice.AttchFile.Worker;
+using GroupOffice.Chat.Worker;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
 using GroupOffice.Define;
@@ -51,8 +52,8 @@ namespace GroupOffice.Tests
                 while (true)
                 {
                     HttpListenerContext ctx = mListener.GetContext();
-                    lock (mRequests) { mRequests.Add(ctx.Request); }
                     byte[] body = mReply(ctx.Request);
+                    lock (mRequests) { mRequests.Add(ctx.Request); }
                     ctx.Response.ContentLength64 = body.Length;
                     ctx.Response.OutputStream.Write(body, 0, body.Length);
                     ctx.Response.Close();
@@ -62,7 +63,7 @@ namespace GroupOffice.Tests
         }
 
         // runs a worker command and waits for its CommandComplete, collecting its CommandStatus reports
-        private static CommandResultTO Run(AttachFileWorker worker, Action start, List<DownUploadStatusInfo> statuses = null)
+        private static CommandResultTO Run(WorkerBase worker, Action start, List<DownUploadStatusInfo> statuses = null)
         {
             CommandResultTO result = null;
             ManualResetEventSlim done = new ManualResetEventSlim();
@@ -77,8 +78,8 @@ namespace GroupOffice.Tests
         public void AttachedFileListReturnsTheItemsOfTheServedPage()
         {
             mReply = (req) => Encoding.UTF8.GetBytes("{\"code\":\"200\",\"data\":["
-                + "{\"messageId\":\"m1\",\"createdAt\":\"2026-12-09T10:00:00.000+09:00\",\"attache\":{\"id\":\"a1\",\"name\":\"plan.hwp\",\"size\":2048,\"thumbSmall\":\"\"}},"
-                + "{\"messageId\":\"m2\",\"createdAt\":\"2026-12-10T11:30:00.000+09:00\",\"attache\":{\"id\":\"a2\",\"name\":\"photo.jpg\",\"size\":4096,\"thumbSmall\":\"/thumb/a2\"}}]}");
+                + "{\"messageId\":\"m1\",\"createdAt\":\"2026-12-09T10:00:00.000+09:00\",\"attache\":{\"id\":\"a1\",\"name\":\"plan.hwp\",\"size\":\"2048\",\"thumbSmall\":\"\"}},"
+                + "{\"messageId\":\"m2\",\"createdAt\":\"2026-12-10T11:30:00.000+09:00\",\"attache\":{\"id\":\"a2\",\"name\":\"photo.jpg\",\"size\":\"4096\",\"thumbSmall\":\"/thumb/a2\"}}]}");
             AttachFileWorker worker = new AttachFileWorker();
             CommandResultTO result = Run(worker, () => worker.GetAttachFileListCommand("55", "40", "", "9", ChatType.room));
 
@@ -118,6 +119,47 @@ namespace GroupOffice.Tests
             Assert.Contains(statuses, s => s.totalSize == served.Length);
             Assert.EndsWith(UrlManager.URL_CHAT_FILES + "/a7", mRequests[0].Url.AbsolutePath);
             Assert.Equal("9", mRequests[0].QueryString["userSeq"]);
+        }
+
+        [Fact]
+        public void UploadSendsTheFileAsMultipartWithProgressThenTheMessage()
+        {
+            CompanyInfo company = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("c1");
+            company.CompanyId = "c1";
+            company.UserId = "9";
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+            byte[] bytes = new byte[200000];
+            new Random(3).NextBytes(bytes);
+            File.WriteAllBytes(file, bytes);
+            List<string> bodies = new List<string>();
+            mReply = (req) =>
+            {
+                string body = new StreamReader(req.InputStream, Encoding.GetEncoding("ISO-8859-1")).ReadToEnd();
+                lock (bodies) { bodies.Add(req.ContentType + "\n" + body); }
+                return Encoding.UTF8.GetBytes(req.Url.AbsolutePath.EndsWith(UrlManager.URL_CHAT_FILES)
+                    ? "{\"code\":\"200\",\"data\":{\"id\":\"f1\",\"thumbnail\":\"\"}}"
+                    : "{\"code\":\"200\",\"data\":{\"messageId\":\"m9\"}}");
+            };
+            SendMessageEntity sme = new SendMessageEntity();
+            sme.Cid = "cid1";
+            sme.MessageType = SendMessageType.File;
+            sme.ClientAttPath = file;
+            sme.SendUserSeq = "9";
+            List<DownUploadStatusInfo> statuses = new List<DownUploadStatusInfo>();
+            ChatWorker worker = new ChatWorker();
+            CommandResultTO result = Run(worker, () => worker.SendMessageRoomCommand(ChatType.room, "55", sme, null), statuses);
+
+            Assert.Equal(GOExCode.SUCCESS, result.code);
+            Assert.Equal("f1", sme.AttId);
+            Assert.Equal("m9", sme.MessageId);
+            Assert.Equal(2, bodies.Count);
+            Assert.StartsWith("multipart/form-data", bodies[0]);
+            Assert.Contains("name=\"companyId\"\r\n\r\nc1\r\n", bodies[0]);
+            Assert.Contains("filename=\"" + Path.GetFileName(file) + "\"", bodies[0]);
+            Assert.Contains(Encoding.GetEncoding("ISO-8859-1").GetString(bytes), bodies[0]);
+            Assert.Contains("attId=f1", bodies[1]);
+            Assert.Contains(statuses, s => s.messageKey == "cid1" && s.totalSize > 0);
+            File.Delete(file);
         }
     }
 }
