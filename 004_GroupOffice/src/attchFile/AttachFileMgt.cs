@@ -10,6 +10,7 @@ using GroupOffice.AttchFile.TransObject;
 using GroupOffice.AttchFile.Model;
 using GroupOffice.AttchFile.Worker;
 using GroupOffice.Chat;
+using GroupOffice.Chat.Model;
 using GroupOffice.Common;
 using GroupOffice.Config;
 using GroupOffice.Define;
