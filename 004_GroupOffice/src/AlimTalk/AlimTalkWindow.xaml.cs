@@ -121,6 +121,9 @@ namespace GroupOffice.AlimTalk {
 			}
 
 			int selectPage = int.Parse( PageCombo.SelectedValue.ToString());
+			if( selectPage == pageManager.GetCurruntPage() ){
+				return;
+			}
 
 			loadTalkListPage( selectPage );
 		}

@@ -79,6 +79,7 @@ namespace GroupOffice.Main
             WindowStatusMgt.ConfigEvent += ConfigEvent;	// config 
             WindowStatusMgt.TodayConfigEvent += TodayConfigEvent;	// config
             WindowStatusMgt.SaveChatEvent += SaveChatEvent;	// save chat
+            WindowStatusMgt.AlimTalkEvent += AlimTalkEvent;	// alim talk
             WindowStatusMgt.ProfileEvent += ProfileEvent;	// profile
             WindowStatusMgt.LogoutEvent += LogoutEvent;	// logout
             WindowStatusMgt.LockEvent += LockEvent;	// lock
@@ -436,6 +437,11 @@ namespace GroupOffice.Main
         private void SaveChatEvent(object sender)
         {
             GroupOffice.SaveChat.Worker.SaveChatWindowManager.GetInstance().ShowSaveChatListWindow(false, this);
+        }
+
+        private void AlimTalkEvent(object sender)
+        {
+            ShowActiveSingleWindow(typeof(GroupOffice.AlimTalk.AlimTalkWindow), "AlimTalkWindow", null);
         }
 
         private void ProfileEvent(object sender)
