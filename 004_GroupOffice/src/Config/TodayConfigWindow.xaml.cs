@@ -1,11 +1,9 @@
-using CefSharp.Wpf;
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Config;
 using GroupOffice.Config.Today;
 using GroupOffice.Properties;
 using GroupOffice.Today;
-using GroupOffice.Today.Entity;
 using GroupOffice.Today.Worker;
 using GroupOffice.Util;
 using System;

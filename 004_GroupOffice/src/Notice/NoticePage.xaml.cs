@@ -293,6 +293,7 @@ namespace GroupOffice.Notice
 
                         EmptyView.Visibility = Visibility.Visible;
                         _Delete.Visibility = Visibility.Collapsed;
+                        _Clear.Visibility = Visibility.Collapsed;
                         mMainPage.ResetAlimNewCount();
                     }
                 }

@@ -31,6 +31,10 @@ namespace GroupOffice.Today{
         private bool checkUpdateState()
         {
             bool isUpate = false;
+            if (!ApplicationConfigData.GetConfig().IsTodayAutoRefresh())
+            {
+                return isUpate;
+            }
             int autoRefreshPeriod = ApplicationConfigData.GetConfig().GetTodayAutoRefreshPeriod();
             if ((todayMgt.GetLastUpdateDiffMinutes() > autoRefreshPeriod) && mMainWindow.GetCurrentMainTabType() == TabType.TODAY && mMainWindow.WindowState == System.Windows.WindowState.Normal)
             {

@@ -1,13 +1,8 @@
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
 using GroupOffice.Config;
-using GroupOffice.Messenger;
-using GroupOffice.Project;
-using GroupOffice.Setting;
-using GroupOffice.Today.Data;
 using GroupOffice.Today.Model;
 using GroupOffice.Util;
-using MRG.Controls.UI;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;

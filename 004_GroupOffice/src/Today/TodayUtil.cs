@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GroupOffice.Common.DTO;
 using System.IO;
 using System.Windows.Markup;
 using System.Windows.Controls;

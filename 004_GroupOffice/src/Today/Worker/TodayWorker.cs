@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Data.SQLite;
 using System.Linq;
 using System.Text;
-using GroupOffice.Util.Local;
 using GroupOffice.Util;
 using GroupOffice.Config;
 using GroupOffice.Common;
@@ -335,7 +334,7 @@ namespace GroupOffice.Today.Worker
         private string getMailRequestUrl()
         {
             StringBuilder sb = new StringBuilder();
-            if (GroupOffice.Config.Today.TodayMailBox.OFF == (GroupOffice.Config.Today.TodayMailBox)Enum.Parse(typeof(GroupOffice.Config.Today.TodayMailBox), ApplicationConfigData.GetConfig().GetTodayMailBox()))
+            if (GroupOffice.Config.Today.TodayMailBox.ALL == (GroupOffice.Config.Today.TodayMailBox)Enum.Parse(typeof(GroupOffice.Config.Today.TodayMailBox), ApplicationConfigData.GetConfig().GetTodayMailBox()))
             {
                 sb.Append("&inbox=off");
             }
@@ -343,7 +342,7 @@ namespace GroupOffice.Today.Worker
             {
                 sb.Append("&inbox=on");
             }
-            if (GroupOffice.Config.Today.TodayMailTerm.OFF == (GroupOffice.Config.Today.TodayMailTerm)Enum.Parse(typeof(GroupOffice.Config.Today.TodayMailTerm), ApplicationConfigData.GetConfig().GetTodayMailTerm()))
+            if (GroupOffice.Config.Today.TodayMailTerm.ALLDAY == (GroupOffice.Config.Today.TodayMailTerm)Enum.Parse(typeof(GroupOffice.Config.Today.TodayMailTerm), ApplicationConfigData.GetConfig().GetTodayMailTerm()))
             {
                 sb.Append("&today=off");
             }
@@ -351,7 +350,7 @@ namespace GroupOffice.Today.Worker
             {
                 sb.Append("&today=on");
             }
-            if (GroupOffice.Config.Today.TodayMailIsRead.OFF == (GroupOffice.Config.Today.TodayMailIsRead)Enum.Parse(typeof(GroupOffice.Config.Today.TodayMailIsRead), ApplicationConfigData.GetConfig().GetTodayMailIsRead()))
+            if (GroupOffice.Config.Today.TodayMailIsRead.UNREAD == (GroupOffice.Config.Today.TodayMailIsRead)Enum.Parse(typeof(GroupOffice.Config.Today.TodayMailIsRead), ApplicationConfigData.GetConfig().GetTodayMailIsRead()))
             {
                 sb.Append("&unseen=on");
             }
