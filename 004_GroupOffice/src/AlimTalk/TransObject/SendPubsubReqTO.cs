@@ -96,7 +96,7 @@ namespace GroupOffice.AlimTalk.TransObject
                     newModel.UserInfo = (UserInfoModel)UsersInfoMap.Instance().usersInfoMap[nd.nodeId];
                     newModels.Add(newModel);
                 }
-                else if (nd.nodeType.Equals(NodeType.position.ToString()) || nd.nodeType.Equals(NodeType.grade.ToString()) || nd.nodeType.Equals(NodeType.duty.ToString()))
+                else if (nd.nodeType.Equals(NodeType.position.ToString()) || nd.nodeType.Equals(NodeType.grade.ToString()) || nd.nodeType.Equals(NodeType.duty.ToString()) || nd.nodeType.Equals(NodeType.usergroup.ToString()))
                 {
                     CircleDomainCodeViewModel newModel = new CircleDomainCodeViewModel();
                     newModel.id = nd.nodeId;
