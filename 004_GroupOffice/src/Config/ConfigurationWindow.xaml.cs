@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using GroupOffice.Common;
 using GroupOffice.Util;
 using GroupOffice.Login.Worker;
-using Microsoft.Win32;
 using GroupOffice.Properties;
 
 namespace GroupOffice.Config
@@ -90,8 +89,6 @@ namespace GroupOffice.Config
     /// </summary>
     public partial class ConfigurationWindow : Common.BaseWindow.BaseWindow
     {
-        private const string RUN_REGISTRY_KEY = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-
         public event System.Action ConfigurationWindowMemberSyncTaskCompleteDelegate = delegate { };
 
         private ConfigurationWindowDataContext mDataContext = new ConfigurationWindowDataContext();
@@ -151,29 +148,20 @@ namespace GroupOffice.Config
             config.SetLockMessengerFlag(mDataContext.LockMessenger);
             config.SetNoteMailWPFChromiumUse(mDataContext.NoteMailWPFChromiumUse);
             config.SetHardwareAccel(mDataContext.HardwareAccel);
-            SetAutoExecute(mDataContext.AutoExecute);
+            if (mDataContext.AutoExecute)
+            {
+                ControlUtil.AddStartUpRegist();
+            }
+            else
+            {
+                ControlUtil.RemoveStartUpRegist();
+            }
             Close();
         }
 
         private void _Cancel_Click(object sender, RoutedEventArgs e)
         {
             Close();
-        }
-
-        // 윈도우 시작 시 자동 실행
-        private void SetAutoExecute(bool autoExecute)
-        {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RUN_REGISTRY_KEY, true))
-            {
-                if (autoExecute)
-                {
-                    key.SetValue(ControlUtil.GetAppTitleString(), "\"" + System.Windows.Forms.Application.ExecutablePath + "\"");
-                }
-                else
-                {
-                    key.DeleteValue(ControlUtil.GetAppTitleString(), false);
-                }
-            }
         }
 
         private void _DownloadPath_Click(object sender, RoutedEventArgs e)
