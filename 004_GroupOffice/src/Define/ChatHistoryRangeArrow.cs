@@ -9,6 +9,11 @@ namespace GroupOffice.Define
         up,
 
         /** 화살표 - 아래 */
-        down
+        down,
+
+        /** 양쪽 (검색: 기준 메시지의 위와 아래) */
+        both,
+
+        none = both
     }
 }
