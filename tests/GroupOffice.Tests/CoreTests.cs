@@ -49,7 +49,8 @@ namespace GroupOffice.Tests
                 string seen = null;
                 Thread server = new Thread(() =>
                 {
-                    HttpListenerContext ctx = listener.GetContext();
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch (Exception) { return; }
                     string reqBody = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                     seen = ctx.Request.HttpMethod + " " + ctx.Request.RawUrl + " " + ctx.Request.ContentType + "\n" + reqBody;
                     byte[] bytes = Encoding.UTF8.GetBytes(body);
