@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Controls;
 using System.Windows.Data;
 using GroupOffice.Chat.Model;
-using GroupOffice.Chat.Model.CustomCollection;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Chat.Worker;
 using GroupOffice.Common;
@@ -45,7 +44,7 @@ namespace GroupOffice.Chat
 
         public void InitializeChatMemberList()
         {
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
                 return;
 
             _membersListBox = (ListBox)mChatWindow.FindResource("MemberList");
@@ -144,7 +143,7 @@ namespace GroupOffice.Chat
 
         public String GetCurrentChatMemberNames()
         {
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 return ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq]).Name;
             }
@@ -183,7 +182,7 @@ namespace GroupOffice.Chat
         {
             List<GroupViewModel> gvmList = new List<GroupViewModel>();
             GroupViewModel gvml = null;
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 gvml = new GroupViewModel();
                 gvml.UserInfo = (UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq];
@@ -265,7 +264,7 @@ namespace GroupOffice.Chat
                     cmm.items.Add(ConvertChatMemberModelItem(op));
             }
 
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 if (!CheckExistMember(cmm.items, ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq]).RepId))
                     cmm.items.Add(GetCurrentMemberModelItem());
@@ -335,7 +334,7 @@ namespace GroupOffice.Chat
             ChatMemberModel cmm = new ChatMemberModel();
             ChatMemberModelItem item = ConvertChatMemberModelItem(op);
 
-            if (mChatWindow.mDataCtx.mChatType == ChatType.c2c)
+            if (mChatWindow.mDataCtx.mChatType == ChatType.single)
             {
                 if(((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[mChatWindow.mDataCtx.ChatSeq]).RepId.Equals(
                     ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq]).RepId))

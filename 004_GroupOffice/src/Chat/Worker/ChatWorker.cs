@@ -5,10 +5,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
-using MRG.Controls.UI;
-using GroupOffice.Attachment.Model;
-using GroupOffice.Attachment.View;
-using GroupOffice.Attachment.ViewModel;
 using GroupOffice.Chat.Model;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Common;
@@ -16,11 +12,8 @@ using GroupOffice.Common.Server;
 using GroupOffice.Define;
 using GroupOffice.Properties;
 using GroupOffice.Util;
-using GroupOffice.Common.View;
-using GroupOffice.Common.ViewModel;
 using System.IO;
 using System.Collections.Specialized;
-using GroupOffice.Chat.ViewModel;
 
 /// <summary>
 /// Chat  관련 통신을 하는 Worker
@@ -352,7 +345,7 @@ namespace GroupOffice.Chat.Worker
                     RoomReNameToServer(mParamMap[F_CHAT_SEQ].ToString(), mParamMap[F_ROOM_RENAMEREQTO] as RoomReNameReqTO,mChatType);
                     break;
                 case CMD_SET_EACH_CHAT_ALRIM_SETTING:
-                    SetEachChatAlrimSetting(mParamMap[F_CHAT_SEQ].ToString(), mChatType,mParamMap[F_USERSEQ].ToString(),Convert.ToBoolean(mParamMap[F_PUSH_SETTINS]));
+                    SetEachChatAlrimSetting(mParamMap[F_CHAT_SEQ].ToString(), mChatType,mParamMap[F_USERSEQ].ToString(),System.Convert.ToBoolean(mParamMap[F_PUSH_SETTINS]));
                     break;
                 case CMD_SEARCH_CHATLIST:
                     SearchChatList(mParamMap[F_CHATLISTREQ_TO] as ChatListReqTO);
@@ -408,7 +401,7 @@ namespace GroupOffice.Chat.Worker
                     csd.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
 
                     ChatHistoryTO content;
-                    if (mChatType == ChatType.buddy)
+                    if (mChatType == ChatType.single)
                     {
                         content = csd.GetSyncCommand<ChatHistoryTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + mParamMap[F_CHAT_SEQ].ToString(), chrto);
                     }
@@ -597,7 +590,7 @@ namespace GroupOffice.Chat.Worker
             try
             {
                 SendMessageTO st;
-                if (mChatType == ChatType.buddy)
+                if (mChatType == ChatType.single)
                 {
                     st = csd.PostSyncCommand<SendMessageTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + mParamMap[F_CHAT_SEQ].ToString(), content);
                 }
@@ -649,7 +642,7 @@ namespace GroupOffice.Chat.Worker
                      csd.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
 
                      ReadConfirmTO content;
-                     if (chatType == ChatType.buddy)
+                     if (chatType == ChatType.single)
                      {
                          content = csd.PutSyncCommand<ReadConfirmTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "/" + messageId + "/before?userSeq=" + userSeq, null);
                      }
@@ -681,7 +674,7 @@ namespace GroupOffice.Chat.Worker
                 ServerData csd = new ServerData();
                 csd.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
                 EhachChatPushSettingTO content;
-                if (chatType == ChatType.buddy)
+                if (chatType == ChatType.single)
                 {
                     content = csd.PutSyncCommand<EhachChatPushSettingTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "/push" + "?userSeq=" + userSeq + "&usePush=" + pushSetting, null);
                 }
@@ -734,7 +727,7 @@ namespace GroupOffice.Chat.Worker
             try
             {
                 RemoveChatHistoryTO content;
-                if (chatType == ChatType.buddy)
+                if (chatType == ChatType.single)
                 {
                     content = csd.DeleteSyncCommand<RemoveChatHistoryTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "?userSeq=" + userSeq, null);
                 }
@@ -1017,7 +1010,7 @@ namespace GroupOffice.Chat.Worker
             try
             {
                 RoomReNameTo rrnto;
-                if (chatType == ChatType.buddy)
+                if (chatType == ChatType.single)
                 {
                     rrnto = csd.PostSyncCommand<RoomReNameTo>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_BUDDY + "/" + chatSeq + "/" + UrlManager.URL_ROOM_RENAME_SUB, roomReNameReqTO);
                 }
