@@ -1,7 +1,3 @@
-// Core tests (issue 4). They need ServerData, ApplicationConfigData and SqliteData in GroupOffice's build, which waits
-// for Common/Common.cs, Util/ControlUtil.cs and Common/Server/ServerWorkerBase.cs (types of other areas). Until then
-// this file compiles to nothing; once those are in the build, delete the #if and its #endif.
-#if GROUPOFFICE_CORE_INTEGRATED
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow.Data;
 using GroupOffice.Common.Server;
@@ -166,4 +162,3 @@ namespace GroupOffice.Tests
         }
     }
 }
-#endif
