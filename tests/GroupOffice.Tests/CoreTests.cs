@@ -19,7 +19,9 @@ namespace GroupOffice.Tests
         public string page { get; set; }
     }
 
-    // one class: the tests share the settings file that points the program at the local server
+    // the settings file points the program at the local server, and SqliteData drops and creates the tables: with the
+    // other tests that do so, one at a time
+    [Collection("server settings")]
     public class CoreTests
     {
         private static int FreePort()
