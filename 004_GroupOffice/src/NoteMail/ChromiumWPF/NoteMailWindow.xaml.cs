@@ -80,6 +80,7 @@ namespace GroupOffice.NoteMail.ChromiumWPF
 
                    if (windowType == NoteWindowType.LIST)
                    {
+                       NoteMailEventHandler.Instance().Notify -= NoteMailReflashEvent;
                        NoteMailEventHandler.Instance().Notify += NoteMailReflashEvent;
                    }
                }));
@@ -432,6 +433,7 @@ namespace GroupOffice.NoteMail.ChromiumWPF
 
         protected override void OnClosed(EventArgs e)
         {
+            NoteMailEventHandler.Instance().Notify -= NoteMailReflashEvent;
             if (!isLogoutByClose(this.Tag))
             {
                 removeOptainWindowCount();
