@@ -1,3 +1,6 @@
+// Chat tests (issue 7). They need Chat/ in GroupOffice's build, which waits for the areas it uses (Login, Main, ...).
+// Until then this file compiles to nothing; once Chat/ is in the build, delete the #if and its #endif.
+#if GROUPOFFICE_CHAT_INTEGRATED
 using GroupOffice.Chat.Data;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Chat.Worker;
@@ -14,7 +17,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Web;
 using Xunit;
 
 namespace GroupOffice.Tests
@@ -65,10 +67,10 @@ namespace GroupOffice.Tests
                     Req req = new Req();
                     req.Method = ctx.Request.HttpMethod;
                     req.Path = ctx.Request.Url.AbsolutePath;
-                    req.Query = HttpUtility.ParseQueryString(ctx.Request.Url.Query);
+                    req.Query = Parse(ctx.Request.Url.Query.TrimStart('?'));
                     using (StreamReader sr = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
                     {
-                        req.Form = HttpUtility.ParseQueryString(sr.ReadToEnd());
+                        req.Form = Parse(sr.ReadToEnd());
                     }
                     lock (mRequests) { mRequests.Add(req); }
                     byte[] body = Encoding.UTF8.GetBytes(mReply(req));
@@ -79,6 +81,17 @@ namespace GroupOffice.Tests
                 }
             }
             catch (Exception) { }
+        }
+
+        private static NameValueCollection Parse(string data)
+        {
+            NameValueCollection nvc = new NameValueCollection();
+            foreach (string pair in data.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] kv = pair.Split(new[] { '=' }, 2);
+                nvc.Add(Uri.UnescapeDataString(kv[0].Replace('+', ' ')), kv.Length > 1 ? Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : "");
+            }
+            return nvc;
         }
 
         // a parameter sent once or as a list (repeated key or comma separated)
@@ -352,3 +365,4 @@ namespace GroupOffice.Tests
         }
     }
 }
+#endif
