@@ -479,6 +479,7 @@ namespace GroupOffice.Chat
         private void SearchClose_Click(object sender, RoutedEventArgs e)
         {
             _SearchContentLayer.Visibility = Visibility.Collapsed;
+            SearchResultEmptyContentView.Visibility = Visibility.Collapsed;
             _SearchBar.Visibility = Visibility.Collapsed;
         }
 
