@@ -169,6 +169,8 @@ namespace GroupOffice.Chat
         {
             chatHistoryController.DestroyMgt();
             ChatMemberManager.DestroyMgt();
+            // 최근 대화 목록 갱신 + 이 대화의 업로드 임시 폴더 삭제 (RecentChatPage.ReflashEventNotify)
+            ChatEventHandler.Instance().notyReflashRecentChatPage(mDataCtx.mChatType + mDataCtx.ChatSeq);
         }
 
         #region 외부에서 호출
