@@ -77,7 +77,7 @@ namespace GroupOffice.Tests
         [Fact]
         public void AttachedFileListReturnsTheItemsOfTheServedPage()
         {
-            mReply = (req) => Encoding.UTF8.GetBytes("{\"code\":\"200\",\"data\":["
+            mReply = (r) => Encoding.UTF8.GetBytes("{\"code\":\"200\",\"data\":["
                 + "{\"messageId\":\"m1\",\"createdAt\":\"2026-12-09T10:00:00.000+09:00\",\"attache\":{\"id\":\"a1\",\"name\":\"plan.hwp\",\"size\":\"2048\",\"thumbSmall\":\"\"}},"
                 + "{\"messageId\":\"m2\",\"createdAt\":\"2026-12-10T11:30:00.000+09:00\",\"attache\":{\"id\":\"a2\",\"name\":\"photo.jpg\",\"size\":\"4096\",\"thumbSmall\":\"/thumb/a2\"}}]}");
             AttachFileWorker worker = new AttachFileWorker();

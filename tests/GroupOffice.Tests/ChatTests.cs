@@ -1,6 +1,3 @@
-// Chat tests (issue 7). They need Chat/ in GroupOffice's build, which waits for the areas it uses (Login, Main, ...).
-// Until then this file compiles to nothing; once Chat/ is in the build, delete the #if and its #endif.
-#if GROUPOFFICE_CHAT_INTEGRATED
 using GroupOffice.Chat.Data;
 using GroupOffice.Chat.TransObject;
 using GroupOffice.Chat.Worker;
@@ -365,4 +362,3 @@ namespace GroupOffice.Tests
         }
     }
 }
-#endif

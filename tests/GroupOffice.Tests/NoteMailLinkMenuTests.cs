@@ -1,6 +1,3 @@
-// Note mail and link menu tests (issue 11). They need NoteMail/, Main/Model and Util/ControlUtil in GroupOffice's
-// build, which waits for the other areas (see CoreTests.cs): until then this file compiles to nothing.
-#if GROUPOFFICE_CORE_INTEGRATED
 using GroupOffice.Common;
 using GroupOffice.LinkMenu.TransObject;
 using GroupOffice.Main.Model;
@@ -112,4 +109,3 @@ namespace GroupOffice.Tests
         }
     }
 }
-#endif
