@@ -74,6 +74,7 @@ namespace GroupOffice.Chat
                 mDataCtx.mChatType = ChatType.room;
                 mChatUserSeq = ApplicationCommonData.data.My.UserId;
                 ChatMemberManager.mPreChatMembers = newArg.members;
+                SetChatWindowIdentity();
             }
             else
             {

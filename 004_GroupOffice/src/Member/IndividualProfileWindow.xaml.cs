@@ -2,6 +2,8 @@ using GroupOffice.Chat;
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Define;
+using GroupOffice.ImageViewer;
+using GroupOffice.ImageViewer.Entity;
 using GroupOffice.Organization.Model;
 using GroupOffice.Util;
 using System.Windows;
@@ -41,6 +43,19 @@ namespace GroupOffice.Member
             DisableMaximizeButton();
             SetParentWindowCenterPosition();
             this.Icon = ImageUtil.IconToBitmapFram(Properties.Resources.icon32, 0);
+        }
+
+        // 프로필 사진 크게 보기 (PersonImageConvert 가 받아 둔 썸네일 파일)
+        private void _PhotoImage_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (StringUtil.isEmpty(mUserInfo.Thumbnail))
+            {
+                return;
+            }
+            ImageViewerItem item = new ImageViewerItem();
+            item.attId = StringUtil.getFileNameExtractFromUrl(mUserInfo.Thumbnail);
+            item.attName = mUserInfo.Name;
+            new ImageViewerWindowManager().ShowImageViewerWindowByUniqueName(this, item, GetType().ToString() + mUserInfo.UserId);
         }
 
         private void _ChatButton_Click(object sender, RoutedEventArgs e)
