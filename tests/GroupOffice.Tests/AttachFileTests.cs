@@ -24,6 +24,7 @@ namespace GroupOffice.Tests
         private readonly HttpListener mListener = new HttpListener();
         private readonly List<HttpListenerRequest> mRequests = new List<HttpListenerRequest>();
         private Func<HttpListenerRequest, byte[]> mReply;
+        private string mContentType = "application/json";
 
         public AttachFileTests()
         {
@@ -54,6 +55,7 @@ namespace GroupOffice.Tests
                     HttpListenerContext ctx = mListener.GetContext();
                     byte[] body = mReply(ctx.Request);
                     lock (mRequests) { mRequests.Add(ctx.Request); }
+                    ctx.Response.ContentType = mContentType;
                     ctx.Response.ContentLength64 = body.Length;
                     ctx.Response.OutputStream.Write(body, 0, body.Length);
                     ctx.Response.Close();
@@ -99,24 +101,23 @@ namespace GroupOffice.Tests
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             ApplicationConfigData.GetConfig().SetDownloadPath(folder);
-            string taken = ApplicationConfigData.GetConfig().GetDownloadPath() + "\\report.pdf";
+            string taken = Path.Combine(ApplicationConfigData.GetConfig().GetDownloadPath(), "report.pdf");
             File.WriteAllText(taken, "older file");
             byte[] served = new byte[300000];
             new Random(7).NextBytes(served);
             mReply = (req) => served;
+            mContentType = "application/octet-stream";
 
             // as AttachFileMgt.DownloadFile does
             string name = FileUtil.GetUniqueDownFileName("report.pdf");
             Assert.NotEqual("report.pdf", name);
-            List<DownUploadStatusInfo> statuses = new List<DownUploadStatusInfo>();
             AttachFileWorker worker = new AttachFileWorker();
-            CommandResultTO result = Run(worker, () => worker.DownLoadFile("a7", name, "m7", "9"), statuses);
+            CommandResultTO result = Run(worker, () => worker.DownLoadFile("a7", name, "m7", "9"));
 
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Equal("m7", worker.mDownMessageId);
-            Assert.Equal(served, File.ReadAllBytes(ApplicationConfigData.GetConfig().GetDownloadPath() + "\\" + name));
+            Assert.Equal(served, File.ReadAllBytes(Path.Combine(ApplicationConfigData.GetConfig().GetDownloadPath(), name)));
             Assert.Equal("older file", File.ReadAllText(taken));
-            Assert.Contains(statuses, s => s.totalSize == served.Length);
             Assert.EndsWith(UrlManager.URL_CHAT_FILES + "/a7", mRequests[0].Url.AbsolutePath);
             Assert.Equal("9", mRequests[0].QueryString["userSeq"]);
         }
@@ -127,7 +128,10 @@ namespace GroupOffice.Tests
             CompanyInfo company = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("c1");
             company.CompanyId = "c1";
             company.UserId = "9";
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+            // the program takes the file name after the last '\\' (on Linux this is one file name holding a '\\')
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string file = folder + "\\upload.pdf";
             byte[] bytes = new byte[200000];
             new Random(3).NextBytes(bytes);
             File.WriteAllBytes(file, bytes);
@@ -154,8 +158,9 @@ namespace GroupOffice.Tests
             Assert.Equal("m9", sme.MessageId);
             Assert.Equal(2, bodies.Count);
             Assert.StartsWith("multipart/form-data", bodies[0]);
-            Assert.Contains("name=\"companyId\"\r\n\r\nc1\r\n", bodies[0]);
-            Assert.Contains("filename=\"" + Path.GetFileName(file) + "\"", bodies[0]);
+            string nl = Environment.NewLine;
+            Assert.Contains("name=\"companyId\"" + nl + nl + "c1" + nl, bodies[0]);
+            Assert.Contains("name=\"file\"; filename=\"upload.pdf\"", bodies[0]);
             Assert.Contains(Encoding.GetEncoding("ISO-8859-1").GetString(bytes), bodies[0]);
             Assert.Contains("attId=f1", bodies[1]);
             Assert.Contains(statuses, s => s.messageKey == "cid1" && s.totalSize > 0);

@@ -8,6 +8,7 @@ using GroupOffice.Util;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Threading;
 
 /// <summary>
@@ -53,7 +54,7 @@ namespace GroupOffice.AttchFile.Worker
         {
             mDownMessageId = messageId;
             mParamMap.Add(F_ATTID, attId);
-            mParamMap.Add(F_ATTPATH, ApplicationConfigData.GetConfig().GetDownloadPath() + "\\" + attName);
+            mParamMap.Add(F_ATTPATH, Path.Combine(ApplicationConfigData.GetConfig().GetDownloadPath(), attName));
             mParamMap.Add(F_USERSEQ, userSeq);
             initCommand(CMD_FILE_DOWNLOAD, true);
         }
@@ -172,7 +173,7 @@ namespace GroupOffice.AttchFile.Worker
                 {
                     return;
                 }
-                ret = DownLoadFileToServer(afs.uploadFile.attId, folder + "\\" + afs.uploadFile.attName, userSeq);
+                ret = DownLoadFileToServer(afs.uploadFile.attId, Path.Combine(folder, afs.uploadFile.attName), userSeq);
                 if (ret.GetType() == typeof(GOException) || !((BaseTransObject)ret).code.Equals(GOExCode.SUCCESS))
                 {
                     Logger.writeError("AttachFileWorker/MultiDownLoadFileToServer fail attId=" + afs.uploadFile.attId + ", ret=" + ret);
