@@ -123,6 +123,22 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void DownloadTheServerRefusesEndsWithItsCodeAndWritesNothing()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            ApplicationConfigData.GetConfig().SetDownloadPath(folder);
+            mReply = (req) => Encoding.UTF8.GetBytes("{\"code\":\"400\",\"name\":\"common.bad.request\",\"message\":\"deleted file\"}");
+
+            AttachFileWorker worker = new AttachFileWorker();
+            CommandResultTO result = Run(worker, () => worker.DownLoadFile("a8", "gone.pdf", "m8", "9"));
+
+            Assert.Equal("400", result.code);
+            Assert.Equal("deleted file", result.message);
+            Assert.False(File.Exists(Path.Combine(folder, "gone.pdf")));
+        }
+
+        [Fact]
         public void UploadSendsTheFileAsMultipartWithProgressThenTheMessage()
         {
             CompanyInfo company = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("c1");
