@@ -120,6 +120,7 @@ namespace GroupOffice.Tests
             Assert.Equal("older file", File.ReadAllText(taken));
             Assert.EndsWith(UrlManager.URL_CHAT_FILES + "/a7", mRequests[0].Url.AbsolutePath);
             Assert.Equal("9", mRequests[0].QueryString["userSeq"]);
+            Directory.Delete(folder, true);
         }
 
         [Fact]
@@ -136,6 +137,7 @@ namespace GroupOffice.Tests
             Assert.Equal("400", result.code);
             Assert.Equal("deleted file", result.message);
             Assert.False(File.Exists(Path.Combine(folder, "gone.pdf")));
+            Directory.Delete(folder, true);
         }
 
         [Fact]
@@ -181,6 +183,7 @@ namespace GroupOffice.Tests
             Assert.Contains("attId=f1", bodies[1]);
             Assert.Contains(statuses, s => s.messageKey == "cid1" && s.totalSize > 0);
             File.Delete(file);
+            Directory.Delete(folder, true);
         }
     }
 }
