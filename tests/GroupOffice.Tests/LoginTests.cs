@@ -15,7 +15,9 @@ using Xunit;
 
 namespace GroupOffice.Tests
 {
-    // Login (issue 12) against a local groupware server. One class: the tests share the settings file.
+    // Login (issue 12) against a local groupware server. The settings file points the program at it: with the other
+    // tests that do so, one at a time
+    [Collection("server settings")]
     public class LoginTests : IDisposable
     {
         private readonly HttpListener mListener = new HttpListener();
