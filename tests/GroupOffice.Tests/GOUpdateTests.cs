@@ -21,6 +21,8 @@ namespace GroupOffice.Tests
         private readonly HttpListener mListener = new HttpListener();
         private readonly List<string> mRequests = new List<string>();
         private readonly string mServer;
+        // the installer is saved as {version}.exe: a version of this process's own, as other test runs may share the folder
+        private static readonly string Version = "9.1." + System.Diagnostics.Process.GetCurrentProcess().Id;
 
         public GOUpdateTests()
         {
@@ -79,7 +81,7 @@ namespace GroupOffice.Tests
         [Fact]
         public void ServedInstallerEndsInSuccessWithItsPath()
         {
-            CommandResultTO result = Update("normal|9.1.0|" + mServer + "/ok/GOSetup.exe|WINDOWS|" + mServer);
+            CommandResultTO result = Update("normal|" + Version + "|" + mServer + "/ok/GOSetup.exe|WINDOWS|" + mServer);
 
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Equal(Installer, File.ReadAllBytes((string)result.obj));
@@ -89,7 +91,7 @@ namespace GroupOffice.Tests
         [Fact]
         public void FailedDownUrlFallsBackToServerUrlWithDeviceType()
         {
-            CommandResultTO result = Update("urgent|9.2.0|/ok/GOSetup.exe|WINDOWS|" + mServer);
+            CommandResultTO result = Update("urgent|" + Version + "|/ok/GOSetup.exe|WINDOWS|" + mServer);
 
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Contains("/ok/GOSetup.exe?deviceType=WINDOWS", mRequests);
@@ -100,7 +102,7 @@ namespace GroupOffice.Tests
         [Fact]
         public void BothUrlsFailingEndsInErrorCode()
         {
-            CommandResultTO result = Update("normal|9.3.0|/missing/GOSetup.exe|WINDOWS|" + mServer);
+            CommandResultTO result = Update("normal|" + Version + "|/missing/GOSetup.exe|WINDOWS|" + mServer);
 
             Assert.Equal(GOExCode.ERR_C_WORKFLOW, result.code);
             Assert.Equal(new[] { "/missing/GOSetup.exe?deviceType=WINDOWS" }, mRequests.ToArray());
