@@ -1,7 +1,3 @@
-// Core tests (issue 4). They need ServerData, ApplicationConfigData and SqliteData in GroupOffice's build, which waits
-// for Common/Common.cs, Util/ControlUtil.cs and Common/Server/ServerWorkerBase.cs (types of other areas). Until then
-// this file compiles to nothing; once those are in the build, delete the #if and its #endif.
-#if GROUPOFFICE_CORE_INTEGRATED
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow.Data;
 using GroupOffice.Common.Server;
@@ -23,7 +19,9 @@ namespace GroupOffice.Tests
         public string page { get; set; }
     }
 
-    // one class: the tests share the settings file that points the program at the local server
+    // the settings file points the program at the local server, and SqliteData drops and creates the tables: with the
+    // other tests that do so, one at a time
+    [Collection("server settings")]
     public class CoreTests
     {
         private static int FreePort()
@@ -49,7 +47,8 @@ namespace GroupOffice.Tests
                 string seen = null;
                 Thread server = new Thread(() =>
                 {
-                    HttpListenerContext ctx = listener.GetContext();
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch (Exception) { return; }
                     string reqBody = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                     seen = ctx.Request.HttpMethod + " " + ctx.Request.RawUrl + " " + ctx.Request.ContentType + "\n" + reqBody;
                     byte[] bytes = Encoding.UTF8.GetBytes(body);
@@ -165,4 +164,3 @@ namespace GroupOffice.Tests
         }
     }
 }
-#endif
