@@ -171,5 +171,28 @@ namespace GroupOffice.Tests
             Assert.Equal("401", result.code);
             Assert.Equal(new[] { "GET /api/user/session " }, mRequests.ToArray());
         }
+
+        // switching company (title menu): the server's session moves, then the current company follows
+        [Fact]
+        public void CompanySwitchMovesTheCurrentCompany()
+        {
+            CompanyInfo company = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("2");
+            company.CompanyId = "2";
+            company.CompanyName = "다우2";
+            ApplicationCommonData.data.CurruntCompany.CompanyId = "1";
+            Reply("POST /api/user/session/switch", 200, "{\"code\":\"200\",\"data\":{\"companyId\":\"2\"}}");
+
+            CommandResultTO result = Run<CommandResultTO>(complete =>
+            {
+                GroupOffice.Main.SessionSwitchWorker worker = new GroupOffice.Main.SessionSwitchWorker();
+                worker.CommandComplete += r => complete(r);
+                worker.sessionSwitchCommand("2");
+            });
+
+            Assert.Equal(GOExCode.SUCCESS, result.code);
+            Assert.Equal("2", ApplicationCommonData.data.CurruntCompany.CompanyId);
+            Assert.Equal("다우2", ApplicationCommonData.data.CurruntCompany.CompanyName);
+            ApplicationCommonData.data.GroupCompany.clearCompanies();
+        }
     }
 }
