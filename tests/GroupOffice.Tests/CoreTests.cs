@@ -136,13 +136,16 @@ namespace GroupOffice.Tests
         [Fact]
         public void SqliteDataCreatesTablesInEncryptedFileAndWindowSizeIsKept()
         {
+            // a new database file, as on the first start
+            string file = Path.Combine(GroupOffice.Util.FileUtil.GetApplicationDataPath(), "goupoffice.resource.xdib");
+            File.Delete(file);
             ApplicationConfigData.GetConfig().SetDatabaseVersion("");
             SqliteData data = new SqliteData();
             Assert.True(data.CheckDatabaseVersion());
             data.Close();
 
             byte[] head = new byte[15];
-            using (FileStream fs = File.OpenRead(Path.Combine(GroupOffice.Util.FileUtil.GetApplicationDataPath(), "goupoffice.resource.xdib")))
+            using (FileStream fs = File.OpenRead(file))
                 fs.Read(head, 0, head.Length);
             Assert.NotEqual("SQLite format 3", Encoding.ASCII.GetString(head));
 
