@@ -30,7 +30,7 @@ namespace GroupOffice.Util
         {
             try
             {
-                int idxDot = strPath.LastIndexOf(@"\");
+                int idxDot = strPath.LastIndexOfAny(new char[] { '\\', '/' });
                 return strPath.Substring(idxDot + 1, strPath.Length - (idxDot + 1));
             }
             catch (Exception ex)

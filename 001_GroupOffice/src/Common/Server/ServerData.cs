@@ -410,11 +410,20 @@ namespace GroupOffice.Common.Server
                     fileStream = File.Create(downloadFilPath);
                     byte[] downBuffer = new byte[1024];
                     int currentdataSize;
+                    DownUploadStatusInfo statusInfo = new DownUploadStatusInfo();
+                    statusInfo.status = DownUploadStatus.Start;
+                    statusInfo.totalSize = (int)webResponse.ContentLength;
+                    ReportStatus(0, statusInfo);
+                    statusInfo.status = DownUploadStatus.Doing;
                     while ((currentdataSize = dlStream.Read(downBuffer, 0, downBuffer.Length)) > 0)
                     {
                         fileStream.Write(downBuffer, 0, currentdataSize);
                         readBytes += currentdataSize;
+                        statusInfo.currentSize = readBytes;
+                        ReportStatus(0, statusInfo);
                     }
+                    statusInfo.status = DownUploadStatus.Finish;
+                    ReportStatus(0, statusInfo);
 
                     SetResult(GOExCode.SUCCESS, String.Empty, null);
                 }

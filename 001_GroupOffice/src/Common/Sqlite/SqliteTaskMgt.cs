@@ -35,11 +35,14 @@ namespace GroupOffice.Common.Sqlite
             if (mQueue.Count > 0)
             {
                 task = mQueue.Dequeue();
-                task.CompleteDelegate +=
+                SqliteTask.TaskComplete next = null;
+                next =
                 (obj) =>
                 {
+                    task.CompleteDelegate -= next; // a task pushed again (LoginWorker reuses one) starts the next once
                     startNext();
                 };
+                task.CompleteDelegate += next;
                 task.run();
                 IsActivated = true;
             }
