@@ -252,7 +252,7 @@ namespace GroupOffice.Common.Server
 
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
              
-                webRequest.Method = "GET";
+                webRequest.Method = "GET";   
                 webRequest.KeepAlive = mGOKeep;
                 if (ContentType == null)
                     webRequest.ContentType = CONTENTTYPE_JSON;
