@@ -14,7 +14,7 @@ namespace GroupOffice.Util
             string name = Path.GetFileNameWithoutExtension(fileName);
             string ext = Path.GetExtension(fileName);
             string result = fileName;
-            for (int i = 1; File.Exists(dir + "\\" + result); i++)
+            for (int i = 1; File.Exists(Path.Combine(dir, result)); i++)
             {
                 result = name + " (" + i + ")" + ext;
             }
