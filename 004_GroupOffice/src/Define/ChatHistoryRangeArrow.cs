@@ -9,11 +9,6 @@ namespace GroupOffice.Define
         up,
 
         /** 화살표 - 아래 */
-        down,
-
-        /** 양쪽 (검색: 기준 메시지의 위와 아래) */
-        both,
-
-        none = both
+        down
     }
 }
