@@ -106,40 +106,9 @@ namespace GroupOffice.AttchFile.Model
         }
     }
 
-    public class AttachFileFileEntity : DataContextBase
+    /// <remarks>첨부 목록의 파일: 대화 말풍선의 첨부파일과 같은 상태 표시</remarks>
+    public class AttachFileFileEntity : ChatHistoryFileEntity
     {
-        public string attId { get; set; }
-        public string attName { get; set; }
-        public string attSize { get; set; }
-        public string photoSmallFullPath { get; set; }
-
-        private string attFilePathV;
-        public string attFilePath
-        {
-            get { return attFilePathV; }
-            set { attFilePathV = value; OnPropertyChanged("attFilePath"); }
-        }
-
-        private string uploadSizeV;
-        public string uploadSize
-        {
-            get { return uploadSizeV; }
-            set { uploadSizeV = value; OnPropertyChanged("uploadSize"); }
-        }
-
-        private string totalSizeV;
-        public string totalSize
-        {
-            get { return totalSizeV; }
-            set { totalSizeV = value; OnPropertyChanged("totalSize"); }
-        }
-
-        private FileDownUploadStatus uploadStatusV;
-        public FileDownUploadStatus uploadStatus
-        {
-            get { return uploadStatusV; }
-            set { uploadStatusV = value; OnPropertyChanged("uploadStatus"); }
-        }
     }
 
     /// <remarks>목록 맨 위의 더보기</remarks>
