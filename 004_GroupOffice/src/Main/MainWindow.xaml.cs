@@ -94,6 +94,7 @@ namespace GroupOffice.Main
             TaskBarNotiEventHandler.Instance().MyNewsUpdate += MyNewsUpdateEvent;
             TaskBarNotiEventHandler.Instance().ForbiddenLogout += ForbiddenLogoutEvent;
             MyStatusChangeEventHandler.getInstance().LockMessenger += this.LockEvent;
+            MyStatusChangeEventHandler.getInstance().StatusChange += MyStatusChangeEvent;
 
             app.ReplicateExeEvent += delegate (string msg)
             {
@@ -893,17 +894,22 @@ namespace GroupOffice.Main
             WindowStatusMgt.SetLogoutUI(LogoutType.RELOGIN);
         }
 
+        // 자리 비움/온라인 자동 변경: 조직도의 내 PC 상태 (모든 계열사의 나)
+        private void MyStatusChangeEvent(XmppPresenceType status)
+        {
+            foreach (UserInfoModel uim in UsersInfoMap.Instance().GetRepUsers(ApplicationCommonData.data.My.UserId))
+            {
+                uim.PcConnectFlag = status;
+            }
+        }
+
         /// <summary>
         /// delegate - 4
         /// </summary>
         /// <param name="stmto"></param>
         private void Xmpp_OnSystemTrayMessage(SystemTrayMessageTO stmto)
         {
-            Logger.writeInfo("MainWindow/Xmpp_OnSystemTrayMessage ", stmto.Title, " ", stmto.Message);
-            if (!this.IsActive)
-            {
-                Flash(true, 10);
-            }
+            WindowStatusMgt.ShowBalloonTip(stmto.Title, stmto.Message);
         }
 
         #region Event Method

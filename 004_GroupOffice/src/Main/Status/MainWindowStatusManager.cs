@@ -145,6 +145,15 @@ namespace GroupOffice.Main.Status
             }
         }
 
+        // 새 대화 알림: 트레이 아이콘의 풍선 도움말
+        public void ShowBalloonTip(string title, string message)
+        {
+            if (mNotifyIcon != null)
+            {
+                mNotifyIcon.ShowBalloonTip(3000, title, message, WinForms.ToolTipIcon.Info);
+            }
+        }
+
         public void DisposeTrayIcon()
         {
             if (mNotifyIcon != null)
