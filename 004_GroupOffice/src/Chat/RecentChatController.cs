@@ -1,6 +1,5 @@
 using GroupOffice.Chat.Worker;
 using GroupOffice.Common;
-using GroupOffice.Common.Utils;
 using GroupOffice.Chat.Model;
 using GroupOffice.Chat.TransObject;
 using System;
@@ -9,7 +8,6 @@ using System.Windows.Data;
 using GroupOffice.Chat.Data;
 using GroupOffice.Config;
 using GroupOffice.Define;
-using GroupOffice.Observer;
 
 namespace GroupOffice.Chat
 {
@@ -53,7 +51,7 @@ namespace GroupOffice.Chat
                 return;
             }
 
-            if (type == ChatListRequestType.Init || type == ChatListRequestType.Reflash)
+            if (type == ChatListRequestType.InIt || type == ChatListRequestType.Reflash)
             {
                 page = 0;
             }
@@ -80,7 +78,7 @@ namespace GroupOffice.Chat
                     // 마지막 페이지 유무 확인
                     lastPage = transObject.page.lastPage;
 
-                    if (type == ChatListRequestType.Init)
+                    if (type == ChatListRequestType.InIt)
                     {
                         // 전체 대화방 목록의 CompositeCollection
                         ChatListModel model = ChatListModel.ConvertFromTO(transObject);

@@ -75,6 +75,7 @@ namespace GroupOffice.Main
             WindowStatusMgt.ConfigEvent += ConfigEvent;	// config 
             WindowStatusMgt.TodayConfigEvent += TodayConfigEvent;	// config
             WindowStatusMgt.SaveChatEvent += SaveChatEvent;	// save chat
+            WindowStatusMgt.AlimTalkEvent += AlimTalkEvent;	// alim talk
             WindowStatusMgt.ProfileEvent += ProfileEvent;	// profile
             WindowStatusMgt.LogoutEvent += LogoutEvent;	// logout
             WindowStatusMgt.LockEvent += LockEvent;	// lock
@@ -432,6 +433,11 @@ namespace GroupOffice.Main
         private void SaveChatEvent(object sender)
         {
             GroupOffice.SaveChat.Worker.SaveChatWindowManager.GetInstance().ShowSaveChatListWindow(false, this);
+        }
+
+        private void AlimTalkEvent(object sender)
+        {
+            ShowActiveSingleWindow(typeof(GroupOffice.AlimTalk.AlimTalkWindow), "AlimTalkWindow", null);
         }
 
         private void ProfileEvent(object sender)
@@ -859,7 +865,7 @@ namespace GroupOffice.Main
         {
             Logger.writeInfo(new string[] { "MainWindow/Xmpp_OnNetworkConnectionClose xcct=" + xcct });
 
-            if (xcct == XmppConnectionCloseType.AUTH_ERROR)
+            if (xcct == XmppConnectionCloseType.Conflict)
             {
                 Logout(LogoutType.LOGOUT);
 
@@ -893,6 +899,11 @@ namespace GroupOffice.Main
         /// <param name="stmto"></param>
         private void Xmpp_OnSystemTrayMessage(SystemTrayMessageTO stmto)
         {
+            Logger.writeInfo("MainWindow/Xmpp_OnSystemTrayMessage ", stmto.Title, " ", stmto.Message);
+            if (!this.IsActive)
+            {
+                Flash(true, 10);
+            }
         }
 
         #region Event Method
