@@ -7,7 +7,6 @@ namespace GroupOffice.Main.Model
     /// </summary>
     public class LinkMenuItem
     {
-        public int Id { get; set; }
         public string AppName { get; set; }
         public string Url { get; set; }
         public int PopupWidth { get; set; }

@@ -42,7 +42,6 @@ namespace GroupOffice.Main.Model
                 foreach (LinkMenuDataItem data in linkMenuTO.data.links)
                 {
                     LinkMenuItem item = new LinkMenuItem();
-                    item.Id = data.id;
                     item.AppName = GetLocaleName(data, linkMenuTO.data.installLocale);
                     item.Url = data.url;
                     item.PopupWidth = data.popupWidth;
