@@ -58,6 +58,16 @@ namespace GroupOffice.NoteMail
         public void callRecvNoteMail(string linkUrl)
         {
             GetCaller().ShowNoteRead(linkUrl);
+
+            // the read window just opened for a received note is placed (auto open) or flashed as received
+            foreach (System.Windows.Window window in System.Windows.Application.Current.Windows)
+            {
+                NoteMailWindow noteWindow = window as NoteMailWindow;
+                if (noteWindow != null && !noteWindow.IsLoaded && noteWindow.GetReqeustURL().Equals(linkUrl))
+                {
+                    noteWindow.SetRecvMail(true);
+                }
+            }
         }
 
         public void AllCloseNoteMailWindow()
