@@ -15,7 +15,9 @@ using Xunit;
 
 namespace GroupOffice.Tests
 {
-    // Login (issue 12) against a local groupware server. One class: the tests share the settings file.
+    // Login (issue 12) against a local groupware server. The settings file points the program at it: with the other
+    // tests that do so, one at a time
+    [Collection("server settings")]
     public class LoginTests : IDisposable
     {
         private readonly HttpListener mListener = new HttpListener();
@@ -168,6 +170,29 @@ namespace GroupOffice.Tests
 
             Assert.Equal("401", result.code);
             Assert.Equal(new[] { "GET /api/user/session " }, mRequests.ToArray());
+        }
+
+        // switching company (title menu): the server's session moves, then the current company follows
+        [Fact]
+        public void CompanySwitchMovesTheCurrentCompany()
+        {
+            CompanyInfo company = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("2");
+            company.CompanyId = "2";
+            company.CompanyName = "다우2";
+            ApplicationCommonData.data.CurruntCompany.CompanyId = "1";
+            Reply("POST /api/user/session/switch", 200, "{\"code\":\"200\",\"data\":{\"companyId\":\"2\"}}");
+
+            CommandResultTO result = Run<CommandResultTO>(complete =>
+            {
+                GroupOffice.Main.SessionSwitchWorker worker = new GroupOffice.Main.SessionSwitchWorker();
+                worker.CommandComplete += r => complete(r);
+                worker.sessionSwitchCommand("2");
+            });
+
+            Assert.Equal(GOExCode.SUCCESS, result.code);
+            Assert.Equal("2", ApplicationCommonData.data.CurruntCompany.CompanyId);
+            Assert.Equal("다우2", ApplicationCommonData.data.CurruntCompany.CompanyName);
+            ApplicationCommonData.data.GroupCompany.clearCompanies();
         }
     }
 }
