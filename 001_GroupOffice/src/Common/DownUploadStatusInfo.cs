@@ -7,11 +7,4 @@ namespace GroupOffice.Common
         public int currentSize { get; set; }
         public string messageKey { get; set; }
     }
-
-    public enum DownUploadStatus
-    {
-        Start = 0,
-        Doing = 1,
-        Finish = 2
-    }
 }
