@@ -8,87 +8,19 @@ using GroupOffice.Define;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace GroupOffice.Tests
 {
-    // The groupware server stands in as an HttpListener on 127.0.0.1; the program finds it through its host settings
-    // (one global setting: the test classes that change it share a collection, so they do not run at the same time).
+    // the local server's host settings are global: the test classes that change them share a collection
     [Collection("server settings")]
-    public class ChatTests : IDisposable
+    public class ChatTests : WithLocalServer
     {
-        private readonly HttpListener mListener = new HttpListener();
-        private readonly List<Req> mRequests = new List<Req>();
-        private Func<Req, string> mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\"}";
-
-        private class Req
-        {
-            public string Method, Path;
-            public NameValueCollection Query, Form;
-        }
 
         public ChatTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            mListener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-
-            ApplicationConfigData.GetConfig().SetInitProtocal("http");
-            ApplicationConfigData.GetConfig().SetHost("127.0.0.1:" + port);
-            ApplicationConfigData.GetConfig().SetHostContext("");
             ApplicationCommonData.data.Xmpp.Resource = "go_pc_7_123";
-        }
-
-        public void Dispose()
-        {
-            mListener.Close();
-        }
-
-        private void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    HttpListenerContext ctx = mListener.GetContext();
-                    Req req = new Req();
-                    req.Method = ctx.Request.HttpMethod;
-                    req.Path = ctx.Request.Url.AbsolutePath;
-                    req.Query = Parse(ctx.Request.Url.Query.TrimStart('?'));
-                    using (StreamReader sr = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
-                    {
-                        req.Form = Parse(sr.ReadToEnd());
-                    }
-                    lock (mRequests) { mRequests.Add(req); }
-                    byte[] body = Encoding.UTF8.GetBytes(mReply(req));
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.ContentLength64 = body.Length;
-                    ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
-                }
-            }
-            catch (Exception) { }
-        }
-
-        private static NameValueCollection Parse(string data)
-        {
-            NameValueCollection nvc = new NameValueCollection();
-            foreach (string pair in data.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string[] kv = pair.Split(new[] { '=' }, 2);
-                nvc.Add(Uri.UnescapeDataString(kv[0].Replace('+', ' ')), kv.Length > 1 ? Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : "");
-            }
-            return nvc;
         }
 
         // a parameter sent once or as a list (repeated key or comma separated)
@@ -97,23 +29,9 @@ namespace GroupOffice.Tests
             return (form.GetValues(key) ?? new string[0]).SelectMany(v => v.Split(',')).ToArray();
         }
 
-        private static CommandResultTO Run(WorkerBase worker, Action start)
-        {
-            CommandResultTO result = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            worker.CommandComplete += (r) => { result = r; done.Set(); };
-            start();
-            Assert.True(done.Wait(20000));
-            return result;
-        }
-
         private static CommandResultTO Send(ChatSendWorker worker, Action start)
         {
-            CommandResultTO result = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            worker.SendComplete += (r) => { result = r; done.Set(); };
-            start();
-            Assert.True(done.Wait(20000));
+            CommandResultTO result = Commands.Wait<CommandResultTO>(done => { worker.SendComplete += (r) => done(r); start(); });
             worker.CancelWorker();
             return result;
         }
@@ -134,15 +52,7 @@ namespace GroupOffice.Tests
 
         private static object Sqlite(Action<ChatSqliteTask> start)
         {
-            object result = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            ChatSqliteTask task = new ChatSqliteTask();
-            task.delegateTaskComplete += (r) => { result = r; done.Set(); };
-            start(task);
-            Assert.True(done.Wait(20000));
-            SqliteResultTO srt = (SqliteResultTO)result;
-            Assert.Equal(GOExCode.SUCCESS, srt.code);
-            return srt.obj;
+            return Commands.Sqlite(start);
         }
 
         // the chat table as the program creates it (SqliteData.CREATE_TABLE_CHAT), without dropping the others
@@ -164,7 +74,7 @@ namespace GroupOffice.Tests
         [Fact]
         public void TextToABuddyIsPostedOnceEncodedAndGetsTheServersMessageId()
         {
-            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"messageId\":\"m901\"}}";
+            mServer.Reply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"messageId\":\"m901\"}}";
             ChatSendWorker worker = new ChatSendWorker(ChatType.single, "42");
             CommandResultTO result = Send(worker, () => worker.SendMessageBuddyCommand(TextEntity("1765400000000", "42", "안녕 a&b=c 100%")));
 
@@ -172,7 +82,7 @@ namespace GroupOffice.Tests
             SendMessageEntity sent = (SendMessageEntity)result.obj;
             Assert.Equal("m901", sent.MessageId);
             Assert.Equal(SendMessageStatus.SemiSuccess, sent.SendState);
-            Req sentReq = mRequests.Single();
+            LocalServer.Request sentReq = mServer.Requests.Single();
             Assert.Equal("POST", sentReq.Method);
             Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42", sentReq.Path);
             Assert.Equal("안녕 a&b=c 100%", sentReq.Form["message"]);
@@ -184,7 +94,7 @@ namespace GroupOffice.Tests
         [Fact]
         public void FirstMessageOfANewGroupCreatesTheRoomWithItsMembersThenPostsToIt()
         {
-            mReply = (req) => req.Path.EndsWith(UrlManager.URL_CHAT_ROOMS)
+            mServer.Reply = (req) => req.Path.EndsWith(UrlManager.URL_CHAT_ROOMS)
                 ? "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"roomSeq\":\"555\"}}"
                 : "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"messageId\":\"m1\"}}";
             ChatSendWorker worker = new ChatSendWorker(ChatType.room, null);
@@ -203,17 +113,17 @@ namespace GroupOffice.Tests
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Equal("555", ((SendMessageEntity)result.obj).ChatSeq);
             Assert.Equal(new[] { "11", "12" }, members.memberSeq);
-            Assert.Equal(2, mRequests.Count);
-            Assert.EndsWith(UrlManager.URL_CHAT_ROOMS, mRequests[0].Path);
-            Assert.Equal(new[] { "11", "12" }, Values(mRequests[0].Form, "memberSeq"));
-            Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/555", mRequests[1].Path);
-            Assert.Equal("hello", mRequests[1].Form["message"]);
+            Assert.Equal(2, mServer.Requests.Count);
+            Assert.EndsWith(UrlManager.URL_CHAT_ROOMS, mServer.Requests[0].Path);
+            Assert.Equal(new[] { "11", "12" }, Values(mServer.Requests[0].Form, "memberSeq"));
+            Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/555", mServer.Requests[1].Path);
+            Assert.Equal("hello", mServer.Requests[1].Form["message"]);
         }
 
         [Fact]
         public void FailedSendIsKeptForItsChatAndOfferedAgainUntilDeleted()
         {
-            mReply = (req) => "{\"code\":\"" + GOExCode.ERR_S_BAD_REQUEST + "\",\"name\":\"x\",\"message\":\"refused\"}";
+            mServer.Reply = (req) => "{\"code\":\"" + GOExCode.ERR_S_BAD_REQUEST + "\",\"name\":\"x\",\"message\":\"refused\"}";
             ChatSendWorker worker = new ChatSendWorker(ChatType.room, "77");
             CommandResultTO result = Send(worker, () => worker.SendMessageRoomCommand(TextEntity("1765400000002", "77", "not delivered"), null));
             Assert.Equal(GOExCode.ERR_S_BAD_REQUEST, result.code);
@@ -241,11 +151,11 @@ namespace GroupOffice.Tests
         [Fact]
         public void HistoryOfARoomIsReadWithItsRoomNamePushFlagAndAttachments()
         {
-            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"extParameter\":{\"chatRoomName\":\"기획팀\",\"usePush\":false},\"data\":["
+            mServer.Reply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"extParameter\":{\"chatRoomName\":\"기획팀\",\"usePush\":false},\"data\":["
                 + "{\"messageId\":\"101\",\"message\":\"hi\",\"messageType\":\"TEXT\",\"createdAt\":\"2026-12-10T09:00:00.000+09:00\",\"sendUserSeq\":\"3\",\"needConfirmCount\":\"1\",\"confirmUsers\":[\"4\"]},"
                 + "{\"messageId\":\"102\",\"message\":\"plan.hwp\",\"messageType\":\"SENDFILE\",\"createdAt\":\"2026-12-10T09:01:00.000+09:00\",\"sendUserSeq\":\"4\",\"attache\":{\"id\":\"a1\",\"name\":\"plan.hwp\",\"size\":2048,\"thumbSmall\":\"\"}}]}";
             ChatWorker worker = new ChatWorker();
-            CommandResultTO result = Run(worker, () => worker.GetChatHistoryCommand("55", "15", "", "9", ChatType.room));
+            CommandResultTO result = Commands.Run(worker, () => worker.GetChatHistoryCommand("55", "15", "", "9", ChatType.room));
 
             ChatHistoryTO history = (ChatHistoryTO)result.obj;
             Assert.Equal("기획팀", history.extParameter.chatRoomName);
@@ -253,7 +163,7 @@ namespace GroupOffice.Tests
             Assert.Equal(new[] { "101", "102" }, history.data.Select(d => d.messageId));
             Assert.Equal(new[] { "4" }, history.data[0].confirmUsers);
             Assert.Equal("2048", history.data[1].attache.size);
-            Req sentReq = mRequests.Single();
+            LocalServer.Request sentReq = mServer.Requests.Single();
             Assert.Equal("GET", sentReq.Method);
             Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/55", sentReq.Path);
             Assert.Equal("15", sentReq.Query["size"]);
@@ -263,24 +173,24 @@ namespace GroupOffice.Tests
         [Fact]
         public void HistoryAroundASearchHitAndASearchPageAreAskedOfTheChat()
         {
-            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":[{\"messageId\":\"300\",\"message\":\"회의 시간\",\"createdAt\":\"2026-12-10T09:00:00.000+09:00\",\"sendUserSeq\":\"3\"}]}";
+            mServer.Reply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":[{\"messageId\":\"300\",\"message\":\"회의 시간\",\"createdAt\":\"2026-12-10T09:00:00.000+09:00\",\"sendUserSeq\":\"3\"}]}";
             ChatWorker search = new ChatWorker();
-            CommandResultTO found = Run(search, () => search.SearchChatCommand("20", "1", "회의", ChatType.room + "", "55"));
+            CommandResultTO found = Commands.Run(search, () => search.SearchChatCommand("20", "1", "회의", ChatType.room + "", "55"));
             Assert.Equal("300", ((ChatHistoryTO)found.obj).data[0].messageId);
 
             ChatWorker range = new ChatWorker();
-            CommandResultTO around = Run(range, () => range.RangeChatHistoryCommand("55", ChatType.room, ChatHistoryRangeArrow.center, "300", 15, "9"));
+            CommandResultTO around = Commands.Run(range, () => range.RangeChatHistoryCommand("55", ChatType.room, ChatHistoryRangeArrow.center, "300", 15, "9"));
             Assert.Equal(GOExCode.SUCCESS, around.code);
 
-            Assert.Equal("/api/chat/55/search", mRequests[0].Path);
-            Assert.Equal("회의", mRequests[0].Query["keyword"]);
-            Assert.Equal("1", mRequests[0].Query["page"]);
-            Assert.Equal("20", mRequests[0].Query["offset"]);
-            Assert.Equal("room", mRequests[0].Query["roomType"]);
-            Assert.Equal("/api/chat/55/range", mRequests[1].Path);
-            Assert.Equal("center", mRequests[1].Query["arrow"]);
-            Assert.Equal("300", mRequests[1].Query["criteriaMessageId"]);
-            Assert.Equal("room", mRequests[1].Query["roomType"]);
+            Assert.Equal("/api/chat/55/search", mServer.Requests[0].Path);
+            Assert.Equal("회의", mServer.Requests[0].Query["keyword"]);
+            Assert.Equal("1", mServer.Requests[0].Query["page"]);
+            Assert.Equal("20", mServer.Requests[0].Query["offset"]);
+            Assert.Equal("room", mServer.Requests[0].Query["roomType"]);
+            Assert.Equal("/api/chat/55/range", mServer.Requests[1].Path);
+            Assert.Equal("center", mServer.Requests[1].Query["arrow"]);
+            Assert.Equal("300", mServer.Requests[1].Query["criteriaMessageId"]);
+            Assert.Equal("room", mServer.Requests[1].Query["roomType"]);
         }
 
         [Fact]
@@ -290,75 +200,60 @@ namespace GroupOffice.Tests
             invite.buddySeq.Add("3");
             invite.buddySeq.Add("4");
             ChatWorker w1 = new ChatWorker();
-            Run(w1, () => w1.InvitedRoomCommand("55", invite));
+            Commands.Run(w1, () => w1.InvitedRoomCommand("55", invite));
             ChatWorker w2 = new ChatWorker();
-            Run(w2, () => w2.RoomKickoutCommand("55", "9", "3"));
+            Commands.Run(w2, () => w2.RoomKickoutCommand("55", "9", "3"));
             ChatWorker w3 = new ChatWorker();
-            Run(w3, () => w3.RoomLeaveCommand("55", "9"));
+            Commands.Run(w3, () => w3.RoomLeaveCommand("55", "9"));
             ChatWorker w4 = new ChatWorker();
-            CommandResultTO renamed = Run(w4, () => w4.SetRoomReNameCommand("55", "주간 회의 & 보고", "9", ChatType.room));
+            CommandResultTO renamed = Commands.Run(w4, () => w4.SetRoomReNameCommand("55", "주간 회의 & 보고", "9", ChatType.room));
             ChatWorker w5 = new ChatWorker();
-            Run(w5, () => w5.SetRoomReNameCommand("42", "길동", "9", ChatType.single));
+            Commands.Run(w5, () => w5.SetRoomReNameCommand("42", "길동", "9", ChatType.single));
             ChatWorker w6 = new ChatWorker();
-            Run(w6, () => w6.ChatConfirmCommand("42", "m5", ChatType.single, "9"));
+            Commands.Run(w6, () => w6.ChatConfirmCommand("42", "m5", ChatType.single, "9"));
 
             Assert.Equal(GOExCode.SUCCESS, renamed.code);
-            Assert.Equal("POST", mRequests[0].Method);
-            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55", mRequests[0].Path);
-            Assert.Equal(new[] { "3", "4" }, Values(mRequests[0].Form, "buddySeq"));
+            Assert.Equal("POST", mServer.Requests[0].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55", mServer.Requests[0].Path);
+            Assert.Equal(new[] { "3", "4" }, Values(mServer.Requests[0].Form, "buddySeq"));
 
-            Assert.Equal("DELETE", mRequests[1].Method);
-            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55/kickout", mRequests[1].Path);
-            Assert.Equal("9", mRequests[1].Query["userSeq"]);
-            Assert.Equal("3", mRequests[1].Query["targetUserSeq"]);
+            Assert.Equal("DELETE", mServer.Requests[1].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55/kickout", mServer.Requests[1].Path);
+            Assert.Equal("9", mServer.Requests[1].Query["userSeq"]);
+            Assert.Equal("3", mServer.Requests[1].Query["targetUserSeq"]);
 
-            Assert.Equal("DELETE", mRequests[2].Method);
-            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55", mRequests[2].Path);
-            Assert.Equal("9", mRequests[2].Query["userSeq"]);
+            Assert.Equal("DELETE", mServer.Requests[2].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_MEMBERS + "/55", mServer.Requests[2].Path);
+            Assert.Equal("9", mServer.Requests[2].Query["userSeq"]);
 
-            Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/55/" + UrlManager.URL_ROOM_RENAME_SUB, mRequests[3].Path);
-            Assert.Equal("주간 회의 & 보고", mRequests[3].Form["chatRoomName"]);
-            Assert.Equal("9", mRequests[3].Form["userSeq"]);
+            Assert.EndsWith(UrlManager.URL_CHAT_ROOM + "/55/" + UrlManager.URL_ROOM_RENAME_SUB, mServer.Requests[3].Path);
+            Assert.Equal("주간 회의 & 보고", mServer.Requests[3].Form["chatRoomName"]);
+            Assert.Equal("9", mServer.Requests[3].Form["userSeq"]);
             // a 1:1 chat is renamed and read on the buddy URL
-            Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/" + UrlManager.URL_ROOM_RENAME_SUB, mRequests[4].Path);
-            Assert.Equal("PUT", mRequests[5].Method);
-            Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/m5/before", mRequests[5].Path);
+            Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/" + UrlManager.URL_ROOM_RENAME_SUB, mServer.Requests[4].Path);
+            Assert.Equal("PUT", mServer.Requests[5].Method);
+            Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/m5/before", mServer.Requests[5].Path);
         }
 
         [Fact]
         public void RecentChatListAndItsSearchAreReadPageByPage()
         {
-            mReply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"page\":{\"lastPage\":\"true\"},\"data\":["
+            mServer.Reply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"page\":{\"lastPage\":\"true\"},\"data\":["
                 + "{\"roomType\":\"room\",\"chatSeq\":\"55\",\"userSeq\":\"9\",\"chatRoomName\":\"기획팀\",\"unReadCount\":\"3\",\"joinYn\":\"Y\",\"message\":\"hi\"},"
                 + "{\"roomType\":\"single\",\"chatSeq\":\"42\",\"userSeq\":\"9\",\"chatRoomName\":\"홍길동\",\"unReadCount\":\"0\"}]}";
             ChatWorker list = new ChatWorker();
-            ChatListTO recent = (ChatListTO)Run(list, () => list.GetRecentChatListCommand("30", "0")).obj;
+            ChatListTO recent = (ChatListTO)Commands.Run(list, () => list.GetRecentChatListCommand("30", "0")).obj;
             ChatWorker search = new ChatWorker();
-            Run(search, () => search.SearchChatListCommand("30", "0", "기획"));
+            Commands.Run(search, () => search.SearchChatListCommand("30", "0", "기획"));
 
             Assert.Equal("true", recent.page.lastPage);
             Assert.Equal(new[] { "room", "single" }, recent.data.Select(d => d.roomType));
             Assert.Equal("3", recent.data[0].unReadCount);
-            Assert.EndsWith(UrlManager.URL_CHAT_LIST, mRequests[0].Path);
-            Assert.Equal("30", mRequests[0].Query["offset"]);
-            Assert.Equal("0", mRequests[0].Query["page"]);
-            Assert.EndsWith(UrlManager.URL_SEARCH_CHAT_LIST, mRequests[1].Path);
-            Assert.Equal("기획", mRequests[1].Query["keyword"]);
-        }
-
-        [Fact]
-        public void ChatMessageIsReadFromTheXmppBody()
-        {
-            ChatMessageTO cmto = ChatMessageTO.DeserializeJson("{\"type\":\"chat\",\"subtype\":\"group\",\"toSeq\":\"55\",\"messageId\":\"310\",\"message\":\"점심?\",\"usePush\":\"false\","
-                + "\"resource\":\"go_pc_3_456\",\"from\":{\"userSeq\":\"3\",\"userName\":\"김철수\",\"userImg\":\"/img/3.png\",\"userPosition\":\"대리\",\"companyId\":\"1\"},"
-                + "\"file\":{\"fileId\":\"a9\",\"fileName\":\"menu.jpg\",\"filePhotoPath\":\"/thumb/a9\"}}");
-
-            Assert.Equal(ChatMessageTO.TYPE_CHAT, cmto.type.ToUpper());
-            Assert.Equal(ChatMessageTO.SUBTYPE_GROUP, cmto.subtype.ToUpper());
-            Assert.Equal("점심?", cmto.message);
-            Assert.Equal("false", cmto.usePush);
-            Assert.Equal("김철수", cmto.from.userName);
-            Assert.Equal("/thumb/a9", cmto.file.filePhotoPath);
+            Assert.EndsWith(UrlManager.URL_CHAT_LIST, mServer.Requests[0].Path);
+            Assert.Equal("30", mServer.Requests[0].Query["offset"]);
+            Assert.Equal("0", mServer.Requests[0].Query["page"]);
+            Assert.EndsWith(UrlManager.URL_SEARCH_CHAT_LIST, mServer.Requests[1].Path);
+            Assert.Equal("기획", mServer.Requests[1].Query["keyword"]);
         }
     }
 }

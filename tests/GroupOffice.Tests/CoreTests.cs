@@ -5,8 +5,7 @@ using GroupOffice.Common.Sqlite;
 using System;
 using System.Collections;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -22,93 +21,46 @@ namespace GroupOffice.Tests
     // the settings file points the program at the local server, and SqliteData drops and creates the tables: with the
     // other tests that do so, one at a time
     [Collection("server settings")]
-    public class CoreTests
+    public class CoreTests : WithLocalServer
     {
-        private static int FreePort()
+        public CoreTests() : base("/go")
         {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
-        // serves one request with the given status and body; returns "METHOD rawUrl contentType\nbody"
-        private static string ServeOnce(Func<string> call, int status, string body, out string result)
-        {
-            int port = FreePort();
-            ApplicationConfigData.GetConfig().SetInitProtocal("http");
-            ApplicationConfigData.GetConfig().SetHost("127.0.0.1:" + port);
-            ApplicationConfigData.GetConfig().SetHostContext("/go");
-            using (HttpListener listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                string seen = null;
-                Thread server = new Thread(() =>
-                {
-                    HttpListenerContext ctx;
-                    try { ctx = listener.GetContext(); } catch (Exception) { return; }
-                    string reqBody = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                    seen = ctx.Request.HttpMethod + " " + ctx.Request.RawUrl + " " + ctx.Request.ContentType + "\n" + reqBody;
-                    byte[] bytes = Encoding.UTF8.GetBytes(body);
-                    ctx.Response.StatusCode = status;
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    ctx.Response.Close();
-                });
-                server.Start();
-                result = call();
-                server.Join(10000);
-                return seen;
-            }
-        }
 
         [Fact]
         public void GetSendsQueryAfterExistingQueryAndReadsReply()
         {
-            string code;
-            string seen = ServeOnce(() =>
-            {
-                CoreReqTO req = new CoreReqTO { companyId = "7", page = "1" };
-                return new ServerData().GetSyncCommand<BaseTransObject>(UrlManager.GetServerContext() + UrlManager.URL_VERSION + "?lang=ko", req).code;
-            }, 200, "{\"code\":\"200\",\"message\":\"ok\"}", out code);
+            CoreReqTO to = new CoreReqTO { companyId = "7", page = "1" };
+            string code = new ServerData().GetSyncCommand<BaseTransObject>(UrlManager.GetServerContext() + UrlManager.URL_VERSION + "?lang=ko", to).code;
 
             Assert.Equal(GOExCode.SUCCESS, code);
-            Assert.StartsWith("GET /go" + UrlManager.URL_VERSION + "?lang=ko&companyId=7&page=1 ", seen);
+            Assert.StartsWith("GET /go" + UrlManager.URL_VERSION + "?lang=ko&companyId=7&page=1\n", mServer.Requests.Single().ToString());
         }
 
         [Fact]
         public void PostSendsJsonBody()
         {
-            string code;
-            string seen = ServeOnce(() =>
-            {
-                CoreReqTO req = new CoreReqTO { companyId = "7", IsQueryString = false };
-                return new ServerData().PostSyncCommand<BaseTransObject>(UrlManager.GetServerContext() + UrlManager.URL_LOGIN, req).code;
-            }, 200, "{\"code\":\"200\"}", out code);
+            CoreReqTO to = new CoreReqTO { companyId = "7", IsQueryString = false };
+            string code = new ServerData().PostSyncCommand<BaseTransObject>(UrlManager.GetServerContext() + UrlManager.URL_LOGIN, to).code;
 
             Assert.Equal(GOExCode.SUCCESS, code);
-            Assert.StartsWith("POST /go" + UrlManager.URL_LOGIN + " application/json", seen);
-            Assert.Contains("\"companyId\":\"7\"", seen);
-            Assert.DoesNotContain("IsQueryString", seen);
+            LocalServer.Request seen = mServer.Requests.Single();
+            Assert.StartsWith("POST /go" + UrlManager.URL_LOGIN + "\n", seen.ToString());
+            Assert.StartsWith("application/json", seen.ContentType);
+            Assert.Contains("\"companyId\":\"7\"", seen.Body);
+            Assert.DoesNotContain("IsQueryString", seen.Body);
         }
 
         [Fact]
         public void HttpErrorGivesItsCodeAndNetworkErrorCallsBack()
         {
-            string name = null;
-            string code;
-            ServeOnce(() =>
-            {
-                BaseTransObject bto = new ServerData().GetSyncCommand<BaseTransObject>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION);
-                name = bto.name;
-                return bto.code;
-            }, 401, "{\"name\":\"common.unauthenticated\"}", out code);
-            Assert.Equal(GOExCode.ERR_S_UNAUTHORIZED, code);
-            Assert.Equal(GOExCode.EXP_NAME_UNAUTHENTICATED, name);
+            mServer.Reply = (req) => new LocalServer.Response(401, "{\"name\":\"common.unauthenticated\"}");
+            BaseTransObject bto = new ServerData().GetSyncCommand<BaseTransObject>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION);
+            Assert.Equal(GOExCode.ERR_S_UNAUTHORIZED, bto.code);
+            Assert.Equal(GOExCode.EXP_NAME_UNAUTHENTICATED, bto.name);
 
-            string closed = "http://127.0.0.1:" + FreePort() + "/api/logout";
+            string closed = "http://127.0.0.1:" + LocalServer.FreePort() + "/api/logout";
             GOException sync = Assert.Throws<GOException>(() => new ServerData().GetSyncCommand<BaseTransObject>(closed));
             Assert.Equal(GOExCode.ERR_C_HTTPWEBREQUEST, sync.GoCode);
 
@@ -149,21 +101,10 @@ namespace GroupOffice.Tests
                 fs.Read(head, 0, head.Length);
             Assert.NotEqual("SQLite format 3", Encoding.ASCII.GetString(head));
 
-            Assert.Equal(GOExCode.SUCCESS, RunTask(t => t.SaveWindowSize("CoreTests.Window", 640, 480)).code);
-            SqliteResultTO read = RunTask(t => t.GetWindowSize("CoreTests.Window"));
-            Assert.Equal("640", ((Hashtable)read.obj)["width"]);
-            Assert.Equal("480", ((Hashtable)read.obj)["height"]);
-        }
-
-        private static SqliteResultTO RunTask(Action<BaseWindowSqliteTask> command)
-        {
-            SqliteResultTO result = null;
-            ManualResetEvent done = new ManualResetEvent(false);
-            BaseWindowSqliteTask task = new BaseWindowSqliteTask();
-            task.delegateTaskComplete += (obj) => { result = obj as SqliteResultTO; done.Set(); };
-            command(task);
-            Assert.True(done.WaitOne(10000));
-            return result;
+            Commands.Sqlite<BaseWindowSqliteTask>(t => t.SaveWindowSize("CoreTests.Window", 640, 480));
+            Hashtable read = (Hashtable)Commands.Sqlite<BaseWindowSqliteTask>(t => t.GetWindowSize("CoreTests.Window"));
+            Assert.Equal("640", read["width"]);
+            Assert.Equal("480", read["height"]);
         }
     }
 }

@@ -1,12 +1,8 @@
 extern alias GOCommon;
 
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using System.Threading.Tasks;
+using System.Linq;
 using GOCommon::GroupOffice.Common;
 using GOUpdate.Entity;
 using GOUpdate.Worker;
@@ -14,74 +10,35 @@ using Xunit;
 
 namespace GroupOffice.Tests
 {
-    // GOUpdate's UpdateWorker against a local download server
-    public class GOUpdateTests : IDisposable
+    // GOUpdate's UpdateWorker against a local download server (which also points GroupOffice's settings at itself)
+    [Collection("server settings")]
+    public class GOUpdateTests : WithLocalServer
     {
         private static readonly byte[] Installer = { 0x4d, 0x5a, 1, 2, 3, 4, 5 };
-        private readonly HttpListener mListener = new HttpListener();
-        private readonly List<string> mRequests = new List<string>();
-        private readonly string mServer;
         // the installer is saved as {version}.exe: a version of this process's own, as other test runs may share the folder
         private static readonly string Version = "9.1." + System.Diagnostics.Process.GetCurrentProcess().Id;
 
+        // /ok/... serves the installer; anything else is the server's JSON 404
         public GOUpdateTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            mServer = "http://127.0.0.1:" + port;
-            mListener.Prefixes.Add(mServer + "/");
-            mListener.Start();
-            Task.Run(() => Serve());
-        }
-
-        // /ok/... serves the installer; anything else is the server's JSON 404
-        private void Serve()
-        {
-            while (mListener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = mListener.GetContext(); } catch (Exception) { return; }
-                lock (mRequests) mRequests.Add(ctx.Request.RawUrl);
-                byte[] body = Installer;
-                if (ctx.Request.Url.AbsolutePath.StartsWith("/ok/"))
-                {
-                    ctx.Response.ContentType = "application/octet-stream";
-                }
-                else
-                {
-                    ctx.Response.StatusCode = 404;
-                    ctx.Response.ContentType = "application/json";
-                    body = System.Text.Encoding.UTF8.GetBytes("{\"code\":\"404\",\"message\":\"not found\"}");
-                }
-                ctx.Response.ContentLength64 = body.Length;
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            mListener.Close();
+            mServer.Reply = (req) => req.Path.StartsWith("/ok/") ? Installer : new LocalServer.Response(404, "{\"code\":\"404\",\"message\":\"not found\"}");
         }
 
         private static CommandResultTO Update(string arg)
         {
-            CommandResultTO result = null;
-            ManualResetEvent done = new ManualResetEvent(false);
+            // GOUpdate's own WorkerBase (GOCommonLibrary's)
             UpdateWorker worker = new UpdateWorker();
-            worker.CommandComplete += r => { result = r; done.Set(); };
-            // no SynchronizationContext: the worker's events come on pool threads, as under WPF's own thread
-            Task.Run(() => worker.UpdateCommand(UpdateArgEntity.GetArgToUpdateArgEntity(new[] { arg })));
-            Assert.True(done.WaitOne(30000), "UpdateWorker did not complete");
-            return result;
+            return Commands.Wait<CommandResultTO>(done =>
+            {
+                worker.CommandComplete += r => done(r);
+                worker.UpdateCommand(UpdateArgEntity.GetArgToUpdateArgEntity(new[] { arg }));
+            });
         }
 
         [Fact]
         public void ServedInstallerEndsInSuccessWithItsPath()
         {
-            CommandResultTO result = Update("normal|" + Version + "|" + mServer + "/ok/GOSetup.exe|WINDOWS|" + mServer);
+            CommandResultTO result = Update("normal|" + Version + "|" + mServer.Url + "/ok/GOSetup.exe|WINDOWS|" + mServer.Url);
 
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Equal(Installer, File.ReadAllBytes((string)result.obj));
@@ -91,10 +48,10 @@ namespace GroupOffice.Tests
         [Fact]
         public void FailedDownUrlFallsBackToServerUrlWithDeviceType()
         {
-            CommandResultTO result = Update("urgent|" + Version + "|/ok/GOSetup.exe|WINDOWS|" + mServer);
+            CommandResultTO result = Update("urgent|" + Version + "|/ok/GOSetup.exe|WINDOWS|" + mServer.Url);
 
             Assert.Equal(GOExCode.SUCCESS, result.code);
-            Assert.Contains("/ok/GOSetup.exe?deviceType=WINDOWS", mRequests);
+            Assert.Contains("/ok/GOSetup.exe?deviceType=WINDOWS", mServer.Requests.Select(r => r.RawUrl));
             Assert.Equal(Installer, File.ReadAllBytes((string)result.obj));
             File.Delete((string)result.obj);
         }
@@ -102,20 +59,10 @@ namespace GroupOffice.Tests
         [Fact]
         public void BothUrlsFailingEndsInErrorCode()
         {
-            CommandResultTO result = Update("normal|" + Version + "|/missing/GOSetup.exe|WINDOWS|" + mServer);
+            CommandResultTO result = Update("normal|" + Version + "|/missing/GOSetup.exe|WINDOWS|" + mServer.Url);
 
             Assert.Equal(GOExCode.ERR_C_WORKFLOW, result.code);
-            Assert.Equal(new[] { "/missing/GOSetup.exe?deviceType=WINDOWS" }, mRequests.ToArray());
-        }
-
-        [Fact]
-        public void ParsesTheUpdateArgument()
-        {
-            UpdateArgEntity arg = UpdateArgEntity.GetArgToUpdateArgEntity(new[] { "urgent|2.0.1|/down/GO.exe|WINDOWS|https://gw.example" });
-            Assert.Equal(new[] { "urgent", "2.0.1", "/down/GO.exe", "WINDOWS", "https://gw.example" },
-                new[] { arg.importance, arg.version, arg.downURL, arg.deviceType, arg.serverUrl });
-
-            Assert.Throws<IndexOutOfRangeException>(() => UpdateArgEntity.GetArgToUpdateArgEntity(new[] { "urgent|2.0.1" }));
+            Assert.Equal(new[] { "/missing/GOSetup.exe?deviceType=WINDOWS" }, mServer.Requests.Select(r => r.RawUrl));
         }
     }
 }

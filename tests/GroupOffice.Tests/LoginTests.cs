@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Linq;
 using System.Security;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
 using GroupOffice.Login.TransObject;
@@ -18,89 +13,40 @@ namespace GroupOffice.Tests
     // Login (issue 12) against a local groupware server. The settings file points the program at it: with the other
     // tests that do so, one at a time
     [Collection("server settings")]
-    public class LoginTests : IDisposable
+    public class LoginTests : WithLocalServer
     {
-        private readonly HttpListener mListener = new HttpListener();
-        private readonly List<string> mRequests = new List<string>();
-        // "METHOD path" -> replies served in turn (the last one repeats): status and JSON body
-        private readonly Dictionary<string, Queue<KeyValuePair<int, string>>> mReplies = new Dictionary<string, Queue<KeyValuePair<int, string>>>();
+        // "METHOD path" -> replies served in turn (the last one repeats)
+        private readonly Dictionary<string, Queue<LocalServer.Response>> mReplies = new Dictionary<string, Queue<LocalServer.Response>>();
 
         public LoginTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            ApplicationConfigData.GetConfig().SetInitProtocal("http");
-            ApplicationConfigData.GetConfig().SetHost("127.0.0.1:" + port);
-            ApplicationConfigData.GetConfig().SetHostContext("");
             ApplicationCommonData.data.IsHttps = false;
-            mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            mListener.Start();
-            Task.Run(() => Serve());
+            mServer.Reply = (req) =>
+            {
+                Queue<LocalServer.Response> replies;
+                if (!mReplies.TryGetValue(req.Method + " " + req.Path, out replies))
+                {
+                    return new LocalServer.Response(404, "{\"code\":\"404\"}");
+                }
+                return replies.Count > 1 ? replies.Dequeue() : replies.Peek();
+            };
         }
 
         private void Reply(string methodPath, int status, string body)
         {
             if (!mReplies.ContainsKey(methodPath))
             {
-                mReplies[methodPath] = new Queue<KeyValuePair<int, string>>();
+                mReplies[methodPath] = new Queue<LocalServer.Response>();
             }
-            mReplies[methodPath].Enqueue(new KeyValuePair<int, string>(status, body));
-        }
-
-        private void Serve()
-        {
-            while (mListener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = mListener.GetContext(); } catch (Exception) { return; }
-                string key = ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath;
-                string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                lock (mRequests) mRequests.Add(key + " " + body);
-                KeyValuePair<int, string> reply = new KeyValuePair<int, string>(404, "{\"code\":\"404\"}");
-                lock (mReplies)
-                {
-                    Queue<KeyValuePair<int, string>> replies;
-                    if (mReplies.TryGetValue(key, out replies))
-                    {
-                        reply = replies.Count > 1 ? replies.Dequeue() : replies.Peek();
-                    }
-                }
-                byte[] bytes = Encoding.UTF8.GetBytes(reply.Value);
-                ctx.Response.StatusCode = reply.Key;
-                ctx.Response.ContentType = "application/json";
-                ctx.Response.ContentLength64 = bytes.Length;
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            mListener.Close();
-        }
-
-        // runs a command on a pool thread (no SynchronizationContext) and waits for its completion
-        private static T Run<T>(Action<Action<T>> command)
-        {
-            T result = default(T);
-            ManualResetEvent done = new ManualResetEvent(false);
-            Task.Run(() => command(r => { result = r; done.Set(); }));
-            Assert.True(done.WaitOne(30000), "no completion");
-            return result;
+            mReplies[methodPath].Enqueue(new LocalServer.Response(status, body));
         }
 
         private static CommandResultTO Login(string id, string password)
         {
-            return Run<CommandResultTO>(complete =>
-            {
-                LoginWorker worker = new LoginWorker();
-                worker.CommandComplete += r => complete(r);
-                SecureString secure = new SecureString();
-                foreach (char c in password) secure.AppendChar(c);
-                worker.loginCommand(new LoginReqTO { username = id, companyId = "1", locale = "ko" }, secure);
-            });
+            SecureString secure = new SecureString();
+            foreach (char c in password) secure.AppendChar(c);
+            LoginWorker worker = new LoginWorker();
+            return Commands.Run(worker, () => worker.loginCommand(new LoginReqTO { username = id, companyId = "1", locale = "ko" }, secure));
         }
 
         [Fact]
@@ -109,12 +55,8 @@ namespace GroupOffice.Tests
             Reply("GET /api/messenger/version", 200,
                 "{\"code\":\"200\",\"data\":{\"importance\":\"normal\",\"version\":\"9.1.0\",\"deviceType\":\"pc\",\"linkUrl\":\"/download/GOSetup.exe\"}}");
 
-            CommandResultTO result = Run<CommandResultTO>(complete =>
-            {
-                LoginWorker worker = new LoginWorker();
-                worker.CommandComplete += r => complete(r);
-                worker.GetLoginConfigCommand();
-            });
+            LoginWorker worker = new LoginWorker();
+            CommandResultTO result = Commands.Run(worker, worker.GetLoginConfigCommand);
 
             Assert.Equal(GOExCode.ERR_C_UPDATE_REQ, result.code);
             VersionTO version = (VersionTO)result.obj;
@@ -131,7 +73,7 @@ namespace GroupOffice.Tests
 
             Assert.Equal("401", result.code);
             Assert.Equal("common.invalid.login", result.name);
-            Assert.Contains(mRequests, r => r.StartsWith("POST /api/login ") && r.Contains("\"username\":\"hong\"") && r.Contains("\"password\":\"wrong\""));
+            Assert.Contains(mServer.Requests, r => r.Method + " " + r.Path == "POST /api/login" && r.Body.Contains("\"username\":\"hong\"") && r.Body.Contains("\"password\":\"wrong\""));
         }
 
         [Fact]
@@ -152,12 +94,12 @@ namespace GroupOffice.Tests
             Reply("GET /api/user/session", 200, "{\"code\":\"200\"}");
             Reply("POST /api/login", 200, "{\"code\":\"200\",\"data\":{}}");
 
-            AliveTO alive = Run<AliveTO>(complete => SessionCheckerTask.GetInstance().SessionCheckerCommand(complete));
+            AliveTO alive = Commands.Wait<AliveTO>(complete => SessionCheckerTask.GetInstance().SessionCheckerCommand(complete));
 
             Assert.Equal(GOExCode.SUCCESS, alive.code);
-            Assert.Equal(3, mRequests.Count);
-            Assert.StartsWith("POST /api/login ", mRequests[1]);
-            Assert.Contains("\"password\":\"secret\"", mRequests[1]);
+            Assert.Equal(3, mServer.Requests.Count);
+            Assert.Equal("POST /api/login", mServer.Requests[1].Method + " " + mServer.Requests[1].Path);
+            Assert.Contains("\"password\":\"secret\"", mServer.Requests[1].Body);
         }
 
         // another PC's login (XMPP "auth" with its session id): our session is asked for, without logging in again
@@ -166,10 +108,10 @@ namespace GroupOffice.Tests
         {
             Reply("GET /api/user/session", 401, "{\"code\":\"401\",\"name\":\"common.unauthenticated\"}");
 
-            LoginTO result = Run<LoginTO>(complete => ReLoginTask.GetInstance().CheckConflictSessionCommand("other-pc-session", complete));
+            LoginTO result = Commands.Wait<LoginTO>(complete => ReLoginTask.GetInstance().CheckConflictSessionCommand("other-pc-session", complete));
 
             Assert.Equal("401", result.code);
-            Assert.Equal(new[] { "GET /api/user/session " }, mRequests.ToArray());
+            Assert.Equal(new[] { "GET /api/user/session " }, mServer.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
         }
 
         // switching company (title menu): the server's session moves, then the current company follows
@@ -182,12 +124,8 @@ namespace GroupOffice.Tests
             ApplicationCommonData.data.CurruntCompany.CompanyId = "1";
             Reply("POST /api/user/session/switch", 200, "{\"code\":\"200\",\"data\":{\"companyId\":\"2\"}}");
 
-            CommandResultTO result = Run<CommandResultTO>(complete =>
-            {
-                GroupOffice.Main.SessionSwitchWorker worker = new GroupOffice.Main.SessionSwitchWorker();
-                worker.CommandComplete += r => complete(r);
-                worker.sessionSwitchCommand("2");
-            });
+            GroupOffice.Main.SessionSwitchWorker worker = new GroupOffice.Main.SessionSwitchWorker();
+            CommandResultTO result = Commands.Run(worker, () => worker.sessionSwitchCommand("2"));
 
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Equal("2", ApplicationCommonData.data.CurruntCompany.CompanyId);

@@ -5,61 +5,28 @@ using GroupOffice.NoteMail.TransObject;
 using GroupOffice.NoteMail.Worker;
 using GroupOffice.Util;
 using System;
-using System.IO;
+using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace GroupOffice.Tests
 {
     [Collection("server settings")]
-    public class NoteMailLinkMenuTests
+    public class NoteMailLinkMenuTests : WithLocalServer
     {
-        private static int PointAtLocalServer(string context)
+        public NoteMailLinkMenuTests() : base("/go")
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            ApplicationConfigData.GetConfig().SetInitProtocal("http");
-            ApplicationConfigData.GetConfig().SetHost("127.0.0.1:" + port);
-            ApplicationConfigData.GetConfig().SetHostContext(context);
-            return port;
         }
+
 
         [Fact]
         public void NoteMailWorkerReturnsServedUnreadCount()
         {
-            int port = PointAtLocalServer("/go");
-            string seen = null;
-            CommandResultTO result = null;
-            using (HttpListener listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                Thread server = new Thread(() =>
-                {
-                    HttpListenerContext ctx = listener.GetContext();
-                    seen = ctx.Request.HttpMethod + " " + ctx.Request.RawUrl;
-                    byte[] bytes = Encoding.UTF8.GetBytes("{\"code\":\"200\",\"message\":\"OK\",\"data\":\"7\"}");
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    ctx.Response.Close();
-                });
-                server.IsBackground = true;
-                server.Start();
+            mServer.Reply = (req) => "{\"code\":\"200\",\"message\":\"OK\",\"data\":\"7\"}";
+            NoteMailWorker worker = new NoteMailWorker();
+            CommandResultTO result = Commands.Run(worker, worker.GetNoteMailCountCommand);
 
-                ManualResetEvent done = new ManualResetEvent(false);
-                NoteMailWorker worker = new NoteMailWorker();
-                worker.CommandComplete += (r) => { result = r; done.Set(); };
-                worker.GetNoteMailCountCommand();
-                Assert.True(done.WaitOne(10000));
-                server.Join(10000);
-            }
-
-            Assert.Equal("GET /go/api/notemail/newcount", seen);
+            Assert.Equal("GET /go/api/notemail/newcount\n", mServer.Requests.Single().ToString());
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Equal("7", ((NoteMailCountTO)result.obj).data);
         }
@@ -67,7 +34,6 @@ namespace GroupOffice.Tests
         [Fact]
         public void LoadLinkMenuNamesItemsForInstallLocaleWithLocationTypes()
         {
-            PointAtLocalServer("/go");
             string links = "[{\"id\":1,\"koname\":\"메일\",\"enname\":\"Mail\",\"url\":\"/app/mail\",\"popupWidth\":800,\"popupHeight\":600,"
                 + "\"location\":\"SELF\",\"systemLink\":\"true\",\"attach\":{\"id\":3,\"thumbSmall\":\"/thumb/3\"}},"
                 + "{\"id\":2,\"koname\":\"그룹웨어\",\"enname\":\"\",\"url\":\"http://portal.test\",\"location\":\"new\",\"systemLink\":\"false\"},"
@@ -84,7 +50,7 @@ namespace GroupOffice.Tests
             Assert.True(model.Items[0].IsSystemLink());
             Assert.False(model.Items[1].IsSystemLink());
             Assert.Equal(800, model.Items[0].PopupWidth);
-            Assert.Equal("http://127.0.0.1:" + ApplicationConfigData.GetConfig().GetHost().Split(':')[1] + "/go/thumb/3", model.Items[0].ImageUrl);
+            Assert.Equal(mServer.Url + "/go/thumb/3", model.Items[0].ImageUrl);
 
             model.LoadLinkMenu(BaseTransObject.DeserializeJson<LinkMenuTO>("{\"code\":\"200\",\"data\":{\"installLocale\":\"ko\",\"links\":" + links + "}}"));
             Assert.Equal(3, model.Items.Count);
@@ -97,7 +63,6 @@ namespace GroupOffice.Tests
         [Fact]
         public void GOGateUrlIsTokenLoginOnCompanySiteWithAndWithoutContext()
         {
-            PointAtLocalServer("/go");
             ApplicationCommonData.data.IsHttps = false;
             ApplicationCommonData.data.GroupCompany.GetCompanyInfo("9").SiteUrl = "site.test";
             ApplicationCommonData.data.CookieContainer.Add(new Uri(Common.Server.UrlManager.getDefaultServerURL()), new Cookie("GOSSOcookie", "tok1"));

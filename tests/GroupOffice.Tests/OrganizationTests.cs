@@ -9,12 +9,7 @@ using GroupOffice.Organization.TransObject;
 using GroupOffice.Organization.Worker;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace GroupOffice.Tests
@@ -23,11 +18,9 @@ namespace GroupOffice.Tests
     // collections (PresentationFramework, absent under Mono), so the tree and search are read back through
     // OrganizationSqliteData, the queries OrganizationSqliteTask builds them from.
     [Collection("server settings")]
-    public class OrganizationTests : IDisposable
+    public class OrganizationTests : WithLocalServer
     {
         private static readonly string OK = "\"code\":\"" + GOExCode.SUCCESS + "\"";
-        private readonly HttpListener mListener = new HttpListener();
-        private readonly List<string> mRequests = new List<string>();
         private readonly Dictionary<string, string> mReplies = new Dictionary<string, string>
         {
             { UrlManager.URL_DEPARTMENT, "{" + OK + ",\"date\":\"20261211\",\"page\":{\"lastPage\":\"true\"},\"data\":[" +
@@ -35,7 +28,7 @@ namespace GroupOffice.Tests
                 "{\"id\":\"10\",\"name\":\"개발팀\",\"searchName\":\"개발팀\",\"email\":\"dev@go.local\",\"sortOrder\":\"1\"}]}" },
             { UrlManager.URL_USERS, "{" + OK + ",\"date\":\"20261211\",\"page\":{\"lastPage\":\"true\"},\"data\":[" +
                 "{\"userId\":\"101\",\"repId\":\"101\",\"name\":\"홍길동\",\"searchName\":\"홍길동\",\"position\":\"과장\"}," +
-                "{\"userId\":\"102\",\"repId\":\"102\",\"name\":\"김철수\",\"searchName\":\"김철수\",\"position\":\"부장\"}]}" },
+                "{\"userId\":\"102\",\"repId\":\"102\",\"name\":\"김철수\",\"searchName\":\"Kim Cheolsu\",\"position\":\"부장\"}]}" },
             { UrlManager.URL_RELATION_ORG, "{" + OK + ",\"date\":\"20261211\",\"page\":{\"lastPage\":\"true\"},\"extParameter\":{},\"data\":[" +
                 "{\"id\":\"11\",\"root\":\"true\",\"sortFlag\":\"false\",\"sortOrder\":\"0\",\"depts\":[{\"id\":\"10\",\"sortOrder\":\"1\"}]," +
                 "\"deptMembers\":[{\"userId\":\"102\",\"memberType\":\"0\",\"sortOrder\":\"1\"}]}," +
@@ -48,18 +41,11 @@ namespace GroupOffice.Tests
 
         public OrganizationTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            mListener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-
-            ApplicationConfigData.GetConfig().SetInitProtocal("http");
-            ApplicationConfigData.GetConfig().SetHost("127.0.0.1:" + port);
-            ApplicationConfigData.GetConfig().SetHostContext("");
-
+            mServer.Reply = (req) =>
+            {
+                string key = mReplies.Keys.Where(k => req.Path.EndsWith(k)).OrderByDescending(k => k.Length).FirstOrDefault();
+                return req.Method == "GET" && key != null ? mReplies[key] : "{" + OK + ",\"data\":[{\"id\":\"\",\"name\":\"홍길동\",\"companyId\":\"1\"}]}";
+            };
             ApplicationConfigData.GetConfig().SetCompanyConfigs(new List<CompanyConfigInfo> { new CompanyConfigInfo { CompanyId = "1" } });
             ApplicationCommonData.data.CurruntCompany.CompanyId = "1";
             ApplicationCommonData.data.GroupCompany.clearCompanies();
@@ -74,61 +60,10 @@ namespace GroupOffice.Tests
             UsersInfoMap.Instance().usersInfoMap.Clear();
         }
 
-        public void Dispose()
-        {
-            mListener.Close();
-        }
-
-        private void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    HttpListenerContext ctx = mListener.GetContext();
-                    string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    lock (mRequests) { mRequests.Add(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + body); }
-                    string path = ctx.Request.Url.AbsolutePath;
-                    string key = mReplies.Keys.Where(k => path.EndsWith(k)).OrderByDescending(k => k.Length).FirstOrDefault();
-                    string reply = ctx.Request.HttpMethod == "GET" && key != null ? mReplies[key]
-                        : "{" + OK + ",\"data\":[{\"id\":\"\",\"name\":\"홍길동\",\"companyId\":\"1\"}]}";
-                    byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.ContentLength64 = bytes.Length;
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    ctx.Response.Close();
-                }
-            }
-            catch (Exception) { }
-        }
-
-        private static SqliteResultTO Task(Action<OrganizationSqliteTask> start)
-        {
-            object result = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            OrganizationSqliteTask task = new OrganizationSqliteTask();
-            task.delegateTaskComplete += (r) => { result = r; done.Set(); };
-            start(task);
-            Assert.True(done.Wait(20000));
-            SqliteResultTO srt = (SqliteResultTO)result;
-            Assert.Equal(GOExCode.SUCCESS, srt.code);
-            return srt;
-        }
-
-        private static CommandResultTO Run(WorkerBase worker, Action start)
-        {
-            CommandResultTO result = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            worker.CommandComplete += (r) => { result = r; done.Set(); };
-            start();
-            Assert.True(done.Wait(30000));
-            return result;
-        }
-
         private void MemberSync()
         {
             LoginWorker worker = new LoginWorker();
-            CommandResultTO result = Run(worker, worker.MemberSyncCommand);
+            CommandResultTO result = Commands.Run(worker, worker.MemberSyncCommand);
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.IsType<ApnsUsersTO>(result.obj); // the whole chain ran, to the last step before MakeSiteRootOrg
         }
@@ -163,19 +98,22 @@ namespace GroupOffice.Tests
             Assert.Equal("2", hong.Depts.Single(d => d.DepartmentId == "10").MemberType);
             Assert.Equal(FavoriteStatusType.Off, hong.FavoriteFlag);
             Assert.Equal(FavoriteStatusType.On, ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap["102"]).FavoriteFlag);
-            Assert.Equal("1", (string)Task(t => t.GetMemberFromCompany("101")).obj);
+            Assert.Equal("1", (string)Commands.Sqlite<OrganizationSqliteTask>(t => t.GetMemberFromCompany("101")));
         }
 
         [Fact]
-        public void SearchFindsByFullNameAndByInitialsButNotByAnUnrelatedString()
+        public void SearchFindsByNameInitialsOrLatinSearchNameButNotByAnUnrelatedString()
         {
             MemberSync();
 
             OrganizationSqliteData data = new OrganizationSqliteData();
             Assert.Equal(new[] { "101" }, data.searchMembers("홍길동", ""));
+            Assert.Equal(new[] { "101" }, data.searchMembers("길동", ""));
             Assert.Equal(new[] { "101" }, data.searchMembers("ㅎㄱㄷ", ""));
             Assert.Equal(new[] { "102" }, data.searchMembers("ㄱㅊ", "1"));
+            Assert.Equal(new[] { "102" }, data.searchMembers("kIM c", ""));
             Assert.Empty(data.searchMembers("박영희", ""));
+            Assert.Empty(data.searchMembers("ㅎㄷ", ""));
             Assert.Empty(data.searchMembers("ㅎㄱㄷ", "2"));
             data.Close();
         }
@@ -186,10 +124,10 @@ namespace GroupOffice.Tests
             MemberSync();
             Assert.Equal(new[] { "102" }, FavoriteIds());
 
-            Task(t => t.AddFavorite("101"));
+            Commands.Sqlite<OrganizationSqliteTask>(t => t.AddFavorite("101"));
             Assert.Equal(new[] { "102", "101" }, FavoriteIds().OrderByDescending(id => id));
 
-            Task(t => t.DeleteFavorite("102"));
+            Commands.Sqlite<OrganizationSqliteTask>(t => t.DeleteFavorite("102"));
             Assert.Equal(new[] { "101" }, FavoriteIds());
         }
 
@@ -197,19 +135,19 @@ namespace GroupOffice.Tests
         public void FavoriteWorkerPostsAndDeletesTheUserOnTheServer()
         {
             FavoriteWorker add = new FavoriteWorker();
-            CommandResultTO added = Run(add, () => add.AddFavoriteUserCommand("101"));
+            CommandResultTO added = Commands.Run(add, () => add.AddFavoriteUserCommand("101"));
             Assert.Equal(GOExCode.SUCCESS, added.code);
             Assert.Equal("101", ((AddFavoriteUserTO)added.obj).data[0].id);
 
             FavoriteWorker delete = new FavoriteWorker();
-            CommandResultTO deleted = Run(delete, () => delete.DeleteFavoriteUserCommand("101"));
+            CommandResultTO deleted = Commands.Run(delete, () => delete.DeleteFavoriteUserCommand("101"));
             Assert.Equal(GOExCode.SUCCESS, deleted.code);
             Assert.Equal("101", ((DeleteFavoriteUserTO)deleted.obj).ids.Single());
 
-            Assert.Equal(2, mRequests.Count);
-            Assert.StartsWith("POST " + UrlManager.URL_USER_FAVORITE, mRequests[0]);
-            Assert.StartsWith("DELETE " + UrlManager.URL_USER_FAVORITE, mRequests[1]);
-            Assert.All(mRequests, r => Assert.Contains("\"ids\":[\"101\"]", r));
+            Assert.Equal(2, mServer.Requests.Count);
+            Assert.StartsWith("POST " + UrlManager.URL_USER_FAVORITE, mServer.Requests[0].ToString());
+            Assert.StartsWith("DELETE " + UrlManager.URL_USER_FAVORITE, mServer.Requests[1].ToString());
+            Assert.All(mServer.Requests, r => Assert.Contains("\"ids\":[\"101\"]", r.Body));
         }
     }
 }

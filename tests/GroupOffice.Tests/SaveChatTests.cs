@@ -1,5 +1,4 @@
 using GroupOffice.Common;
-using GroupOffice.Common.Sqlite;
 using GroupOffice.SaveChat.Data;
 using GroupOffice.SaveChat.Model;
 using GroupOffice.SaveChat.Worker;
@@ -8,7 +7,6 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using Xunit;
 
 namespace GroupOffice.Tests
@@ -22,17 +20,9 @@ namespace GroupOffice.Tests
             ApplicationCommonData.data.My.LoginId = "tester";
         }
 
-        // one SaveChatSqliteTask command, as the SaveChat windows run it
         private static object Run(Action<SaveChatSqliteTask> command)
         {
-            SaveChatSqliteTask task = new SaveChatSqliteTask();
-            SqliteResultTO result = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            task.delegateTaskComplete += (obj) => { result = obj as SqliteResultTO; done.Set(); };
-            command(task);
-            Assert.True(done.Wait(20000));
-            Assert.Equal(GOExCode.SUCCESS, result.code);
-            return result.obj;
+            return Commands.Sqlite(command);
         }
 
         // List and search build a SaveChatListModel (a WPF CompositeCollection), which Mono cannot load:

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Security;
 using System.Threading;
@@ -34,10 +33,7 @@ namespace GroupOffice.Tests
         {
             mDir = Path.Combine(Path.GetTempPath(), "go-prosody-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(mDir, "data"));
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            Port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            Port = LocalServer.FreePort();
 
             string config = Path.Combine(mDir, "prosody.cfg.lua");
             File.WriteAllText(config, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(ProsodyServer).Assembly.Location), "Xmpp", "prosody.cfg.lua"))
