@@ -56,21 +56,6 @@ namespace GroupOffice.Tests
         }
 
         // the chat table as the program creates it (SqliteData.CREATE_TABLE_CHAT), without dropping the others
-        private class ChatTable : SqliteData
-        {
-            public void Ensure()
-            {
-                var cmd = mConnection.CreateCommand();
-                cmd.CommandText = "SELECT count(*) FROM sqlite_master WHERE type='table' AND name='chat'";
-                if (Convert.ToInt32(cmd.ExecuteScalar()) == 0)
-                {
-                    cmd.CommandText = CREATE_TABLE_CHAT;
-                    cmd.ExecuteNonQuery();
-                }
-                Close();
-            }
-        }
-
         [Fact]
         public void TextToABuddyIsPostedOnceEncodedAndGetsTheServersMessageId()
         {
@@ -131,7 +116,7 @@ namespace GroupOffice.Tests
             Assert.Equal(SendMessageStatus.Fail, failed.SendState);
 
             // as SendMessageMgt.SendTextComplete and ChatHistoryController.GetSendFailMessage do
-            new ChatTable().Ensure();
+            new SqliteData().CheckDatabaseVersion();
             Sqlite(t => t.InsertSendFailMessage(failed, ChatType.room));
             Sqlite(t => t.InsertSendFailMessage(TextEntity("1765400000003", "77", "other chat type"), ChatType.single));
 
