@@ -64,5 +64,15 @@ namespace GroupOffice.Tests
             Assert.Equal(GOExCode.ERR_C_WORKFLOW, result.code);
             Assert.Equal(new[] { "/missing/GOSetup.exe?deviceType=WINDOWS" }, mServer.Requests.Select(r => r.RawUrl));
         }
+
+        [Fact]
+        public void ParsesTheUpdateArgument()
+        {
+            UpdateArgEntity arg = UpdateArgEntity.GetArgToUpdateArgEntity(new[] { "urgent|2.0.1|/down/GO.exe|WINDOWS|https://gw.example" });
+            Assert.Equal(new[] { "urgent", "2.0.1", "/down/GO.exe", "WINDOWS", "https://gw.example" },
+                new[] { arg.importance, arg.version, arg.downURL, arg.deviceType, arg.serverUrl });
+
+            Assert.Throws<IndexOutOfRangeException>(() => UpdateArgEntity.GetArgToUpdateArgEntity(new[] { "urgent|2.0.1" }));
+        }
     }
 }
