@@ -24,6 +24,17 @@ namespace GroupOffice.AttchFile.Model
         /// <remarks>파일 목록: 날짜가 바뀌면 TimeLine, 요청한 만큼 왔으면 맨 위에 더보기</remarks>
         public static AttachFileListModel convertModelFromTOForFile(AttachFilListTO aflto, ChatType chatType, string chatSeq, int requestCount, string chatUserSeq)
         {
+            return convertModelFromTO(aflto, requestCount, chatUserSeq, true);
+        }
+
+        /// <remarks>이미지 목록: TimeLine 없이, 요청한 만큼 왔으면 맨 위에 더보기</remarks>
+        public static AttachFileListModel convertModelFromTOForImage(AttachFilListTO aflto, ChatType chatType, string chatSeq, int requestCount, string chatUserSeq)
+        {
+            return convertModelFromTO(aflto, requestCount, chatUserSeq, false);
+        }
+
+        private static AttachFileListModel convertModelFromTO(AttachFilListTO aflto, int requestCount, string chatUserSeq, bool withTimeLine)
+        {
             AttachFileListModel aflm = new AttachFileListModel();
             if (aflto.data == null)
             {
@@ -38,7 +49,7 @@ namespace GroupOffice.AttchFile.Model
             string beforeTime = "";
             foreach (ChatHistoryData chd in aflto.data)
             {
-                if (!TimeUtil.CompareDay(beforeTime, chd.createdAt))
+                if (withTimeLine && !TimeUtil.CompareDay(beforeTime, chd.createdAt))
                 {
                     TimeLine timeLine = new TimeLine();
                     timeLine.day = TimeUtil.ConvertChatTimeLine(chd.createdAt);
@@ -46,27 +57,6 @@ namespace GroupOffice.AttchFile.Model
                     aflm.items.Add(timeLine);
                 }
                 beforeTime = chd.createdAt;
-                aflm.items.Add(GetAttachFileSpeech(chd, chatUserSeq));
-            }
-            return aflm;
-        }
-
-        /// <remarks>이미지 목록: TimeLine 없이, 요청한 만큼 왔으면 맨 위에 더보기</remarks>
-        public static AttachFileListModel convertModelFromTOForImage(AttachFilListTO aflto, ChatType chatType, string chatSeq, int requestCount, string chatUserSeq)
-        {
-            AttachFileListModel aflm = new AttachFileListModel();
-            if (aflto.data == null)
-            {
-                return aflm;
-            }
-
-            if (aflto.data.Count == requestCount)
-            {
-                aflm.items.Add(new PreAttachFile());
-            }
-
-            foreach (ChatHistoryData chd in aflto.data)
-            {
                 aflm.items.Add(GetAttachFileSpeech(chd, chatUserSeq));
             }
             return aflm;
