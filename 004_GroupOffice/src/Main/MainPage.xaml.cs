@@ -53,6 +53,11 @@ namespace GroupOffice.Main
             {
                 _LinkMenuPanel.Visibility = Visibility.Visible;
                 _LinkMenuList.ItemsSource = linkMenu.Items;
+                if (!linkMenu.IsLoadFail)
+                {
+                    _LinkMenuPanel.Children.Remove(_LinkMenuLoadFail);
+                }
+                _LinkMenuToggle.IsChecked = ApplicationConfigData.GetConfig().GetLinkMenuOpenState();
             }
 
             if (mnto != null)
@@ -104,10 +109,7 @@ namespace GroupOffice.Main
                     {
                         mNoticePage = new NoticePage(this);
                     }
-                    else
-                    {
-                        mNoticePage.CheckNewNotice();
-                    }
+                    mNoticePage.CheckNewNotice();
                     _TabFrame.Navigate(mNoticePage);
                     break;
                 case TabType.TODAY:
@@ -257,6 +259,14 @@ namespace GroupOffice.Main
         private void _NoteMail_Click(object sender, RoutedEventArgs e)
         {
             NoteWindowCallManager.GetInstance().callNoteUrl(UrlManager.APP_NOTEMAIL);
+        }
+
+        // 링크 메뉴 열기/닫기: 다음 실행에도 같은 상태로
+        private void _LinkMenuToggle_Changed(object sender, RoutedEventArgs e)
+        {
+            bool isOpen = _LinkMenuToggle.IsChecked == true;
+            ApplicationConfigData.GetConfig().SetLinkMenuOpenState(isOpen);
+            mDataContext.LegacyLinkMenuButtonTooltip = isOpen ? Properties.Resources.LAB_LINKMENU_CLOSE : Properties.Resources.LAB_LINKMENU_OPEN;
         }
 
         private void LinkMenuItem_Click(object sender, RoutedEventArgs e)

@@ -314,6 +314,12 @@ namespace GroupOffice.Properties {
             }
         }
 
+        public static string LAB_LINKMENU_CLOSE {
+            get {
+                return ResourceManager.GetString("LAB_LINKMENU_CLOSE", resourceCulture);
+            }
+        }
+
         public static string LAB_LINKMENU_OPEN {
             get {
                 return ResourceManager.GetString("LAB_LINKMENU_OPEN", resourceCulture);
