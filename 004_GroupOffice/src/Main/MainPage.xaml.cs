@@ -88,7 +88,9 @@ namespace GroupOffice.Main
                 case TabType.ORG:
                     if (mOrganizationPage == null)
                     {
-                        mOrganizationPage = new OrganizationPage(mMainWindow, null);
+                        // 내 부서(첫 번째 소속 부서)를 펼쳐 선택한다
+                        Organization.Model.UserInfoModel my = Organization.Model.UsersInfoMap.Instance().usersInfoMap[ApplicationCommonData.data.My.UserId] as Organization.Model.UserInfoModel;
+                        mOrganizationPage = new OrganizationPage(mMainWindow, my == null ? null : System.Linq.Enumerable.FirstOrDefault(my.Depts)?.DepartmentId);
                     }
                     _TabFrame.Navigate(mOrganizationPage);
                     break;
