@@ -338,7 +338,10 @@ namespace GroupOffice.Chat
         {
             if (e.Data.GetDataPresent(typeof(OrgaPersonViewModel)))
             {
-                ChatMemberManager.InvitedChatMemberFromDrop((OrgaPersonViewModel)e.Data.GetData(typeof(OrgaPersonViewModel)));
+                // 부서도 이 형식으로 오므로 사용자만 초대한다
+                OrgaPersonViewModel person = e.Data.GetData(typeof(OrgaPersonViewModel)) as OrgaPersonViewModel;
+                if (person != null)
+                    ChatMemberManager.InvitedChatMemberFromDrop(person);
             }
             else if (e.Data.GetDataPresent(typeof(List<OrgaPersonViewModel>)))
             {

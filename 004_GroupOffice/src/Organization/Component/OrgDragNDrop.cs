@@ -10,7 +10,7 @@ namespace GroupOffice.Organization.Component
 {
     /// <summary>
     /// 조직도에서 사용자/부서를 쪽지, 대화창으로 드래그.
-    /// 사용자는 OrgaPersonViewModel, 부서는 OrgaDepartmentViewModel, 여러 명 선택은 List&lt;OrgaPersonViewModel&gt; 형식으로 넘긴다.
+    /// 한 항목은 OrgaPersonViewModel 형식(부서 포함, NoteMailWindow 가 부서 이름/메일을 읽는다), 여러 명 선택은 List&lt;OrgaPersonViewModel&gt; 형식으로 넘긴다.
     /// </summary>
     class OrgDragNDrop
     {
@@ -46,10 +46,8 @@ namespace GroupOffice.Organization.Component
             DataObject dataObject;
             if (mPage.mMultiSelectedUser.GetItems().Count > 1)
                 dataObject = new DataObject(typeof(List<OrgaPersonViewModel>), new List<OrgaPersonViewModel>(mPage.mMultiSelectedUser.GetItems()));
-            else if (mDragItem is OrgaPersonViewModel)
+            else if (mDragItem is OrgaPersonViewModel || mDragItem.GetType() == typeof(OrgaDepartmentViewModel))
                 dataObject = new DataObject(typeof(OrgaPersonViewModel), mDragItem);
-            else if (mDragItem.GetType() == typeof(OrgaDepartmentViewModel))
-                dataObject = new DataObject(typeof(OrgaDepartmentViewModel), mDragItem);
             else
                 return;
 
