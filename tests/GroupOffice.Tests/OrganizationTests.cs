@@ -27,12 +27,12 @@ namespace GroupOffice.Tests
                 "{\"id\":\"11\",\"name\":\"본부\",\"searchName\":\"본부\",\"sortOrder\":\"0\"}," +
                 "{\"id\":\"10\",\"name\":\"개발팀\",\"searchName\":\"개발팀\",\"email\":\"dev@go.local\",\"sortOrder\":\"1\"}]}" },
             { UrlManager.URL_USERS, "{" + OK + ",\"date\":\"20261211\",\"page\":{\"lastPage\":\"true\"},\"data\":[" +
-                "{\"userId\":\"101\",\"repId\":\"101\",\"name\":\"홍길동\",\"searchName\":\"홍길동\",\"position\":\"과장\"}," +
+                "{\"userId\":\"101\",\"repId\":\"101\",\"name\":\"홍길동\",\"searchName\":\"홍길동\",\"position\":\"과장\",\"mobileNo\":\"010-1234-5678\",\"directTel\":\"02-123-4567\",\"job\":\"배포\"}," +
                 "{\"userId\":\"102\",\"repId\":\"102\",\"name\":\"김철수\",\"searchName\":\"Kim Cheolsu\",\"position\":\"부장\"}]}" },
             { UrlManager.URL_RELATION_ORG, "{" + OK + ",\"date\":\"20261211\",\"page\":{\"lastPage\":\"true\"},\"extParameter\":{},\"data\":[" +
                 "{\"id\":\"11\",\"root\":\"true\",\"sortFlag\":\"false\",\"sortOrder\":\"0\",\"depts\":[{\"id\":\"10\",\"sortOrder\":\"1\"}]," +
                 "\"deptMembers\":[{\"userId\":\"102\",\"memberType\":\"0\",\"sortOrder\":\"1\"}]}," +
-                "{\"id\":\"10\",\"root\":\"false\",\"depts\":[],\"deptMembers\":[{\"userId\":\"101\",\"memberType\":\"2\",\"sortOrder\":\"1\"}]}]}" },
+                "{\"id\":\"10\",\"root\":\"false\",\"depts\":[],\"deptMembers\":[{\"userId\":\"101\",\"memberType\":\"2\",\"dutyName\":\"파트장\",\"sortOrder\":\"1\"}]}]}" },
             { UrlManager.URL_POSITION_LIST, "{" + OK + ",\"data\":{\"companyId\":\"1\",\"positions\":[],\"grades\":[{\"id\":\"501\",\"name\":\"과장\"}],\"duties\":[]}}" },
             { UrlManager.URL_PROFILE_VISIBLE_ITEMS, "{" + OK + ",\"data\":{\"allowed\":\"true\",\"visibleProfileItems\":\"\"}}" },
             { UrlManager.URL_USER_FAVORITE, "{" + OK + ",\"page\":{\"lastPage\":\"true\"},\"data\":[{\"id\":\"102\",\"name\":\"김철수\",\"companyId\":\"1\"}]}" },
@@ -116,6 +116,16 @@ namespace GroupOffice.Tests
             Assert.Empty(data.searchMembers("ㅎㄷ", ""));
             Assert.Empty(data.searchMembers("ㅎㄱㄷ", "2"));
             data.Close();
+        }
+
+        [Fact]
+        public void ProfileReadsTheSyncedUsersItemsThatHisCompanyChoseInThatOrder()
+        {
+            MemberSync();
+            ApplicationConfigData.GetConfig().SetCompanyProfileVisibleItems("1", "mobileNo,duty,job"); // directTel is stored but hidden
+
+            List<string[]> items = (List<string[]>)Commands.Sqlite<OrganizationSqliteTask>(t => t.SelectProfileItems("101", "1"));
+            Assert.Equal(new[] { new[] { "휴대 전화", "010-1234-5678" }, new[] { "직책", "파트장" }, new[] { "담당 업무", "배포" } }, items);
         }
 
         [Fact]

@@ -120,6 +120,9 @@ namespace GroupOffice.Config
             mDataContext.NoteMailWPFChromiumUse = config.GetNoteMailWPFChromiumUse();
             mDataContext.HardwareAccel = config.IsHardwareAccel();
             DataContext = mDataContext;
+
+            // 프로필 표시 항목 설정은 서버의 프로필 공개 정책(로그인 때 받음)이 허용할 때만
+            _ProfileVisible.Visibility = ApplicationCommonData.data.GroupCompany.GetCompanyInfo(ApplicationCommonData.data.CurruntCompany.CompanyId).profileVisiblePolicy.allowed ? Visibility.Visible : Visibility.Collapsed;
         }
 
         protected override void SetOnTitleLeft(ContentPresenter presenter)

@@ -1,9 +1,11 @@
 using GroupOffice.Chat;
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
+using GroupOffice.Common.Sqlite;
 using GroupOffice.Define;
 using GroupOffice.ImageViewer;
 using GroupOffice.ImageViewer.Entity;
+using GroupOffice.Organization.Data;
 using GroupOffice.Organization.Model;
 using GroupOffice.Util;
 using System.Windows;
@@ -29,6 +31,16 @@ namespace GroupOffice.Member
             mUserInfo = UsersInfoMap.Instance().usersInfoMap[userId] as UserInfoModel ?? new UserInfoModel { UserId = userId };
             DataContext = mUserInfo;
             _ChatButton.Visibility = ApplicationCommonData.data.GroupCompany.ExistGroupInUser(userId) ? Visibility.Collapsed : Visibility.Visible;
+
+            // 프로필 표시 항목 설정에서 이 사용자의 회사에 고른 항목 (로컬 DB 의 사용자 값)
+            OrganizationSqliteTask task = new OrganizationSqliteTask();
+            task.delegateTaskComplete += (obj) =>
+            {
+                SqliteResultTO resultTO = obj as SqliteResultTO;
+                if (resultTO.code.Equals(GOExCode.SUCCESS))
+                    _ProfileItems.ItemsSource = (System.Collections.IEnumerable)resultTO.obj;
+            };
+            task.SelectProfileItems(userId, mUserInfo.CompanyId);
             base.OnBaseWindowParams(args);
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using GroupOffice.Common;
 using GroupOffice.Common.Sqlite;
+using GroupOffice.Config;
 using GroupOffice.Define;
 using GroupOffice.Organization.Model;
 using GroupOffice.Organization.TransObject;
@@ -333,6 +334,26 @@ namespace GroupOffice.Organization.Data
                     result.Add(row[0]);
             }
             return result;
+        }
+
+        /// <summary>
+        /// 프로필에 보일 항목 (라벨, 값): 회사에서 고른 항목(ProfileVisibleItems, 쉼표 구분) 순서대로, 값이 있는 것만.
+        /// 열은 POSSBLE_VISIBLE_ITEMS 순서, 직책(duty)은 관계의 duty_name
+        /// </summary>
+        public List<string[]> selectProfileItems(string userId, string visibleItems)
+        {
+            List<string[]> items = new List<string[]>();
+            foreach (string[] row in Query("SELECT m.grade, (SELECT r.duty_name FROM " + TABLE_RELATION + " r WHERE r.child_member_id=m.mem_id AND r.duty_name<>''), m.job, m.directTel," +
+                " m.mobileNo, m.repTel, m.fax, m.selfInfo, m.birthday, m.anniversary FROM " + TABLE_MEMBER + " m WHERE m.mem_id=?", userId))
+            {
+                foreach (string item in (visibleItems ?? "").Split(','))
+                {
+                    int i = Array.IndexOf(ProfileVisibleItemManager.POSSBLE_VISIBLE_ITEMS, item);
+                    if (i > -1 && row[i] != "")
+                        items.Add(new string[] { ProfileVisibleItemManager.POSSBLE_ITEM_NAMES[item].ToString(), row[i] });
+                }
+            }
+            return items;
         }
 
         public List<DomainCodeViewModel> selectDomainCodes(string codeType, string companyId)

@@ -33,6 +33,7 @@ namespace GroupOffice.Organization.Data
         private const int ADD_FAVORITE = 17;
         private const int DELETE_FAVORITE = 18;
         private const int GET_DOMAIN_CODES = 19;
+        private const int SELECT_PROFILE_ITEMS = 20;
 
         private const string F_DATA = "DATA";
         private const string F_COMPANYID = "COMPANYID";
@@ -92,6 +93,8 @@ namespace GroupOffice.Organization.Data
         public void DeleteFavorite(string userId) { push(DELETE_FAVORITE, F_USERID, userId); }
 
         public void GetDomainCodes(string codeType, string companyId) { push(GET_DOMAIN_CODES, F_CODETYPE, codeType, F_COMPANYID, companyId); }
+
+        public void SelectProfileItems(string userId, string companyId) { push(SELECT_PROFILE_ITEMS, F_USERID, userId, F_COMPANYID, companyId); }
 
         public override void worker(object sender, DoWorkEventArgs e)
         {
@@ -159,6 +162,11 @@ namespace GroupOffice.Organization.Data
                         break;
                     case GET_DOMAIN_CODES:
                         result.obj = data.selectDomainCodes(mParamMap[F_CODETYPE] as string, companyId);
+                        break;
+                    case SELECT_PROFILE_ITEMS:
+                        // 프로필 표시 항목 설정(ProfileVisibleConfigWindow)에서 그 회사에 고른 항목
+                        CompanyConfigInfo config = ApplicationConfigData.GetConfig().GetCompanyConfig(companyId);
+                        result.obj = data.selectProfileItems(mParamMap[F_USERID] as string, config == null ? "" : config.ProfileVisibleItems);
                         break;
                 }
 
