@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
@@ -11,6 +12,7 @@ using GroupOffice.NoteMail.TransObject;
 using GroupOffice.Notice;
 using GroupOffice.Notice.TransObject;
 using GroupOffice.Oranization;
+using GroupOffice.Organization.Model;
 using GroupOffice.Today;
 
 namespace GroupOffice.Main
@@ -94,8 +96,8 @@ namespace GroupOffice.Main
                     if (mOrganizationPage == null)
                     {
                         // 내 부서(첫 번째 소속 부서)를 펼쳐 선택한다
-                        Organization.Model.UserInfoModel my = Organization.Model.UsersInfoMap.Instance().usersInfoMap[ApplicationCommonData.data.My.UserId] as Organization.Model.UserInfoModel;
-                        mOrganizationPage = new OrganizationPage(mMainWindow, my == null ? null : System.Linq.Enumerable.FirstOrDefault(my.Depts)?.DepartmentId);
+                        UserInfoModel my = UsersInfoMap.Instance().usersInfoMap[ApplicationCommonData.data.My.UserId] as UserInfoModel;
+                        mOrganizationPage = new OrganizationPage(mMainWindow, my == null ? null : my.Depts.FirstOrDefault()?.DepartmentId);
                     }
                     _TabFrame.Navigate(mOrganizationPage);
                     break;
