@@ -82,6 +82,23 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void DownloadCancelledUnderWayEndsCancelledAndLeavesNoFile()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            ApplicationConfigData.GetConfig().SetDownloadPath(folder);
+            AttachFileWorker worker = new AttachFileWorker();
+            // cancelled (as AttachFileMgt.DownFileCancel does) once the request has reached the server
+            mServer.Reply = (req) => { worker.CancelWorker(); return new byte[300000]; };
+
+            CommandResultTO result = Commands.Run(worker, () => worker.DownLoadFile("a9", "big.zip", "m9", "9"));
+
+            Assert.Equal(GOExCode.ERR_C_WORK_CANCEL, result.code);
+            Assert.Empty(Directory.GetFiles(folder));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void UploadSendsTheFileAsMultipartWithProgressThenTheMessage()
         {
             CompanyInfo company = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("c1");

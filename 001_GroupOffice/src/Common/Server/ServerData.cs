@@ -415,12 +415,20 @@ namespace GroupOffice.Common.Server
                     statusInfo.totalSize = (int)webResponse.ContentLength;
                     ReportStatus(0, statusInfo);
                     statusInfo.status = DownUploadStatus.Doing;
-                    while ((currentdataSize = dlStream.Read(downBuffer, 0, downBuffer.Length)) > 0)
+                    while (!isWorkerCancel && (currentdataSize = dlStream.Read(downBuffer, 0, downBuffer.Length)) > 0)
                     {
                         fileStream.Write(downBuffer, 0, currentdataSize);
                         readBytes += currentdataSize;
                         statusInfo.currentSize = readBytes;
                         ReportStatus(0, statusInfo);
+                    }
+                    if (isWorkerCancel)
+                    {
+                        // cancelled: the partial file is not kept
+                        fileStream.Close();
+                        File.Delete(downloadFilPath);
+                        SetResult(GOExCode.ERR_C_WORK_CANCEL, String.Empty, null);
+                        return;
                     }
                     statusInfo.status = DownUploadStatus.Finish;
                     ReportStatus(0, statusInfo);
