@@ -170,7 +170,7 @@ namespace GroupOffice.Chat
         }
 
         /// <summary>
-        /// 읽은 사람(from)이 begin 초과 ~ end 이하 메시지를 읽음: 아직 안 읽은 것으로 되어 있으면 안읽음 수를 줄인다.
+        /// 읽은 사람(from)이 begin 초과 ~ end 이하 메시지를 읽음: 아직 안 읽은 것으로 되어 있으면 안읽음 수를 줄인다 (읽은 사람이 보낸 메시지는 빼고).
         /// </summary>
         private void UpdateConfirm(ChatMessageTO cmto)
         {
@@ -183,7 +183,8 @@ namespace GroupOffice.Chat
             for (int i = 0; i < _chatHistoryData.Count; i++)
             {
                 BubbleBase bubble = _chatHistoryData[i] as BubbleBase;
-                if (bubble == null || bubble is NotyLine || !long.TryParse(bubble.messageId, out id) || id <= begin || id > end || bubble.readUsers.ContainsKey(reader))
+                if (bubble == null || bubble is NotyLine || !long.TryParse(bubble.messageId, out id) || id <= begin || id > end || bubble.readUsers.ContainsKey(reader)
+                    || reader.Equals((bubble as RightTextSpeech)?.sendUserSeq ?? (bubble as LeftTextSpeech)?.sendUserSeq))
                 {
                     continue;
                 }
