@@ -97,6 +97,10 @@ namespace GroupOffice.Main
                     {
                         mRecentChatPage = new RecentChatPage(mMainWindow, this);
                     }
+                    else
+                    {
+                        mRecentChatPage.Reflash();
+                    }
                     _TabFrame.Navigate(mRecentChatPage);
                     break;
                 case TabType.Alim:
