@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -509,7 +510,7 @@ namespace GroupOffice.Chat
         private void MenuInvite_Click(object sender, RoutedEventArgs e)
         {
             GroupWindow gw = new GroupWindow(ChatMemberManager.GetCurrentChatMemberList());
-            if (gw.ShowDialog() != true || gw.mDataCtx.SelectedGroupCollection.Count == 0)
+            if (gw.ShowDialog() != true || !gw.mDataCtx.SelectedGroupCollection.Any(m => !m.isConCreate))
             {
                 return;
             }
