@@ -154,6 +154,15 @@ namespace GroupOffice.Chat
             }
         }
 
+        // 창 크기가 바뀌면 말풍선 폭을 다시 맞춘다
+        private void BaseWindow_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            foreach (DependencyObject d in bubbleRichTextVeiwser)
+            {
+                ((Common.Control.RichTextViewer)d).ReSetWidth(d, this);
+            }
+        }
+
         private void BaseWindow_Closing(object sender, CancelEventArgs e)
         {
             if (mSendMessageMgt.isWorkingProcess())
