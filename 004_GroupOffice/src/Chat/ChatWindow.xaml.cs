@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -150,6 +151,15 @@ namespace GroupOffice.Chat
             {
                 ConfirmManager.confirmChatMessage(mRecvChatMessageId);
                 mRecvChatMessageId = null;
+            }
+        }
+
+        // 창 크기가 바뀌면 말풍선 폭을 다시 맞춘다
+        private void BaseWindow_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            foreach (DependencyObject d in bubbleRichTextVeiwser)
+            {
+                ((Common.Control.RichTextViewer)d).ReSetWidth(d, this);
             }
         }
 
@@ -512,7 +522,7 @@ namespace GroupOffice.Chat
         private void MenuInvite_Click(object sender, RoutedEventArgs e)
         {
             GroupWindow gw = new GroupWindow(ChatMemberManager.GetCurrentChatMemberList());
-            if (gw.ShowDialog() != true || gw.mDataCtx.SelectedGroupCollection.Count == 0)
+            if (gw.ShowDialog() != true || !gw.mDataCtx.SelectedGroupCollection.Any(m => !m.isConCreate))
             {
                 return;
             }
