@@ -554,9 +554,21 @@ namespace GroupOffice.Properties {
             }
         }
 
+        public static string MSG_ERR_HTTP {
+            get {
+                return ResourceManager.GetString("MSG_ERR_HTTP", resourceCulture);
+            }
+        }
+
         public static string MSG_ERR_JSONPARSER {
             get {
                 return ResourceManager.GetString("MSG_ERR_JSONPARSER", resourceCulture);
+            }
+        }
+
+        public static string MSG_ERR_SERVER_NOTALLOWMETHOD {
+            get {
+                return ResourceManager.GetString("MSG_ERR_SERVER_NOTALLOWMETHOD", resourceCulture);
             }
         }
 
