@@ -22,17 +22,11 @@ namespace CefSharp
         Task<bool> SetCookieAsync(string url, Cookie cookie);
     }
 
-    // Keeps the cookies handed to it by url, as the browser's cookie store would.
+    // The browser's cookie store: there is no browser to read the cookies, so they are dropped.
     internal class CookieStore : ICookieManager
     {
-        private readonly Dictionary<string, Cookie> mCookies = new Dictionary<string, Cookie>();
-
         public Task<bool> SetCookieAsync(string url, Cookie cookie)
         {
-            lock (mCookies)
-            {
-                mCookies[url + " " + cookie.Name] = cookie;
-            }
             return Task.FromResult(true);
         }
     }

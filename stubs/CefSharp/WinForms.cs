@@ -9,12 +9,10 @@ namespace CefSharp.WinForms
     {
         private readonly IBrowser mBrowser = new NoBrowser();
 
+        // no page loads (see CefSharp.cs)
         public ChromiumWebBrowser(string address)
         {
-            Address = address;
         }
-
-        public string Address { get; private set; }
 
         public IContextMenuHandler MenuHandler { get; set; }
 
@@ -22,7 +20,6 @@ namespace CefSharp.WinForms
 
         public void Load(string url)
         {
-            Address = url;
         }
 
         public IBrowser GetBrowser()

@@ -1,6 +1,9 @@
 // Stand-in for the SignGate toolkit's COM type library (SIGNGATETOOLKITLib interop assembly).
 // It only declares the interop types that SecuCertToolGate uses; the real toolkit is a Windows COM
 // server that is activated by CLSID at run time and is not rebuilt here.
+// Its interface GUIDs are placeholders (and SecuTool carries the toolkit's CLSID as its IID), so against the
+// real toolkit the cast in Program.cs would fail: on Windows SecuCertToolGate is built against the interop
+// assembly that tlbimp makes from the installed toolkit's type library.
 using System.Runtime.InteropServices;
 
 namespace SIGNGATETOOLKITLib
