@@ -4,6 +4,7 @@ using GroupOffice.Common.Server;
 using GroupOffice.Common.Sqlite;
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -25,6 +26,19 @@ namespace GroupOffice.Tests
     {
         public CoreTests() : base("/go")
         {
+        }
+
+        // a command and a SQLite task whose body throws, as any one's may
+        private class ThrowingWorker : WorkerBase
+        {
+            public void Start() { initCommandSingleton(901, false); }
+            protected override void excuteCommand(object sender, DoWorkEventArgs e) { throw new InvalidOperationException("fails"); }
+        }
+
+        private class ThrowingTask : SqliteTask
+        {
+            public void Start() { SqliteTaskMgt.getInstance().push(this); }
+            public override void worker(object sender, DoWorkEventArgs e) { throw new InvalidOperationException("fails"); }
         }
 
 
@@ -105,6 +119,21 @@ namespace GroupOffice.Tests
             Hashtable read = (Hashtable)Commands.Sqlite<BaseWindowSqliteTask>(t => t.GetWindowSize("CoreTests.Window"));
             Assert.Equal("640", read["width"]);
             Assert.Equal("480", read["height"]);
+        }
+
+        [Fact]
+        public void CommandOrTaskThatThrowsEndsInErrorCode()
+        {
+            // twice: the failed single-instance command does not block its next start
+            for (int i = 0; i < 2; i++)
+            {
+                ThrowingWorker worker = new ThrowingWorker();
+                Assert.Equal(GOExCode.ERR_C_SYSTEM, Commands.Run(worker, worker.Start).code);
+            }
+
+            ThrowingTask task = new ThrowingTask();
+            object result = Commands.Wait<object>(done => { task.delegateTaskComplete += (r) => done(r); task.Start(); });
+            Assert.Equal(GOExCode.ERR_C_SQL, ((SqliteResultTO)result).code);
         }
     }
 }

@@ -1,6 +1,7 @@
 extern alias GOCommon;
 
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using GOCommon::GroupOffice.Common;
@@ -22,6 +23,13 @@ namespace GroupOffice.Tests
         public GOUpdateTests()
         {
             mServer.Reply = (req) => req.Path.StartsWith("/ok/") ? Installer : new LocalServer.Response(404, "{\"code\":\"404\",\"message\":\"not found\"}");
+        }
+
+        // GOCommonLibrary's WorkerBase with a command whose body throws
+        private class ThrowingWorker : WorkerBase
+        {
+            public void Start() { initCommand(901, false); }
+            protected override void excuteCommand(object sender, DoWorkEventArgs e) { throw new InvalidOperationException("fails"); }
         }
 
         private static CommandResultTO Update(string arg)
@@ -63,6 +71,19 @@ namespace GroupOffice.Tests
 
             Assert.Equal(GOExCode.ERR_C_WORKFLOW, result.code);
             Assert.Equal(new[] { "/missing/GOSetup.exe?deviceType=WINDOWS" }, mServer.Requests.Select(r => r.RawUrl));
+        }
+
+        [Fact]
+        public void CommandThatThrowsEndsInErrorCode()
+        {
+            ThrowingWorker worker = new ThrowingWorker();
+            CommandResultTO result = Commands.Wait<CommandResultTO>(done =>
+            {
+                worker.CommandComplete += r => done(r);
+                worker.Start();
+            });
+
+            Assert.Equal(GOExCode.ERR_C_SYSTEM, result.code);
         }
 
         [Fact]

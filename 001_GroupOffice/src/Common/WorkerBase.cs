@@ -27,6 +27,11 @@ namespace GroupOffice.Common
 
         protected void CommandTaskComplete(Object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Logger.writeError("WorkerBase/CommandTaskComplete Command=" + mCommand + ", Exception msg - " + e.Error.Message);
+                SetResult(GOExCode.ERR_C_SYSTEM, e.Error.Message, null);
+            }
             if (mResultObject == null && isWorkerCancel)
             {
                 CommandResultTO commandResult = new CommandResultTO();

@@ -1,3 +1,4 @@
+using GroupOffice.Properties;
 using GroupOffice.Util;
 using System;
 using System.Collections;
@@ -70,7 +71,12 @@ namespace GroupOffice.Common
         
         protected void CommandTaskComplete(object sender, RunWorkerCompletedEventArgs e)
         {
-           
+            if (e.Error != null)
+            {
+                Logger.writeError("WorkerBase/CommandTaskComplete Command=" + mCommand + ", Exception msg - " + e.Error.Message);
+                SetResult(MakeResult(GOExCode.ERR_C_SYSTEM, Resources.MSG_ERR_SYSTEM, null));
+            }
+
             if (mResultObject == null)
             {
                 if (isWorkerCancel)
@@ -135,7 +141,7 @@ namespace GroupOffice.Common
         protected bool isCommandInstance(int cmdType)
         {
 
-            return instances.Contains(mCommand);
+            return instances.Contains(cmdType);
         }
 
         protected void initCommand(bool reportStatus)

@@ -32,6 +32,14 @@ namespace GroupOffice.Common.Sqlite
 
         protected void TaskWorkComplete(object sender, RunWorkerCompletedEventArgs e)
         {
+           if (e.Error != null)
+           {
+               Logger.writeError("SqliteTask/TaskWorkComplete Command=" + mCommand + ", Exception msg - " + e.Error.Message);
+               SqliteResultTO result = new SqliteResultTO();
+               result.code = GOExCode.ERR_C_SQL;
+               result.message = e.Error.Message;
+               mResultObject = result;
+           }
            delegateTaskComplete(mResultObject);
            CompleteDelegate(null);
         } 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using GroupOffice.Properties;
 using GroupOffice.Util;
 using System.Collections;
 
@@ -28,6 +29,14 @@ namespace GroupOffice.Common.Sqlite
         }
         protected void TaskWorkComplete(Object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Logger.writeError("SqliteTask/TaskWorkComplete Command=" + mCommand + ", Exception msg - " + e.Error.Message);
+                SqliteResultTO result = new SqliteResultTO();
+                result.code = GOExCode.ERR_C_SQL;
+                result.message = Resources.MSG_ERR_SQL;
+                mResultObject = result;
+            }
             delegateTaskComplete(mResultObject);
             CompleteDelegate(null);
         }
