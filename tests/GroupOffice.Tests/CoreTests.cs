@@ -41,6 +41,12 @@ namespace GroupOffice.Tests
             public override void worker(object sender, DoWorkEventArgs e) { throw new InvalidOperationException("fails"); }
         }
 
+        // a download that sends data with its request
+        private class DataDownload : ServerData
+        {
+            public void Start(string url, string data, string path) { DownloadFileCommand(url, data, path); }
+        }
+
 
         [Fact]
         public void GetSendsQueryAfterExistingQueryAndReadsReply()
@@ -134,6 +140,19 @@ namespace GroupOffice.Tests
             ThrowingTask task = new ThrowingTask();
             object result = Commands.Wait<object>(done => { task.delegateTaskComplete += (r) => done(r); task.Start(); });
             Assert.Equal(GOExCode.ERR_C_SQL, ((SqliteResultTO)result).code);
+        }
+
+        [Fact]
+        public void DownloadWithDataSendsItAndSavesTheFile()
+        {
+            mServer.Reply = (req) => new byte[] { 1, 2, 3 };
+            string path = Path.GetTempFileName();
+            DataDownload server = new DataDownload();
+
+            Assert.Equal(GOExCode.SUCCESS, Commands.Run(server, () => server.Start(mServer.Url + "/go/down", "fileId=5", path)).code);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(path));
+            Assert.Equal("fileId=5", mServer.Requests.Single().Body);
+            File.Delete(path);
         }
     }
 }

@@ -378,7 +378,8 @@ namespace GroupOffice.Common.Server
             try
             {
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
-                webRequest.Method = "GET";
+                // a GET cannot carry a body: data goes as a POST body
+                webRequest.Method = postData.Length > 0 ? "POST" : "GET";
                 if (ContentType == null)
                     webRequest.ContentType = CONTENTTYPE_JSON;
                 else
