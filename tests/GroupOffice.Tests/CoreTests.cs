@@ -7,6 +7,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -153,6 +154,15 @@ namespace GroupOffice.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(path));
             Assert.Equal("fileId=5", mServer.Requests.Single().Body);
             File.Delete(path);
+        }
+
+        [Fact]
+        public void IgnoreSslSetBackToFalseRestoresCertificateChecks()
+        {
+            ServerData server = new ServerData();
+            server.SetIgnoreSSL(true);
+            server.SetIgnoreSSL(false);
+            Assert.Null(ServicePointManager.ServerCertificateValidationCallback);
         }
     }
 }

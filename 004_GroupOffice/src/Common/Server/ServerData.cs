@@ -36,6 +36,8 @@ namespace GroupOffice.Common.Server
         {
             if (ignoreSSL)
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
+            else
+                ServicePointManager.ServerCertificateValidationCallback = null;
         }
 
         public T GetSyncCommand<T>(string url)
