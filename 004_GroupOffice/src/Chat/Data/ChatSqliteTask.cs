@@ -68,8 +68,6 @@ namespace GroupOffice.Chat.Data
                         result.obj = data.deleteSendFailMessage(mParamMap[F_CID] as string, mParamMap[F_CHAT_SEQ] as string, mParamMap[F_CHAT_TYPE] as string);
                         break;
                 }
-
-                data.Close();
             }
             catch (SQLiteException se)
             {
@@ -82,6 +80,10 @@ namespace GroupOffice.Chat.Data
                 result.code = GOExCode.ERR_C_SQL;
                 result.message = Resources.MSG_ERR_SQL;
                 Logger.writeError("ChatSqliteTask/worker Command=" + mCommand + ", NullReferenceException msg - " + ne.Message + ", Source=" + ne.Source);
+            }
+            finally
+            {
+                data.Close();
             }
 
             mResultObject = result;

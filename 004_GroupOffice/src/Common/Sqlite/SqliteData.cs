@@ -291,6 +291,9 @@ namespace GroupOffice.Common.Sqlite
             {
                 String path = FileUtil.GetApplicationDataPath() + "/goupoffice.resource.xdib";
 
+                if (mConnection != null)
+                    mConnection.Close();
+
                 mConnection = new SQLiteConnection("Data Source=" + path + ";Version=3;New=True;Compress=True;" +
                     "Password=YOUR_DATABASE_PASSWORD");
                 mConnection.Open();
@@ -303,9 +306,11 @@ namespace GroupOffice.Common.Sqlite
 
         private Int32 ExecuteQuery(String txtQuery)
         {
-            SQLiteCommand cmd = mConnection.CreateCommand();
-            cmd.CommandText = txtQuery;
-            return cmd.ExecuteNonQuery();
+            using (SQLiteCommand cmd = mConnection.CreateCommand())
+            {
+                cmd.CommandText = txtQuery;
+                return cmd.ExecuteNonQuery();
+            }
         }
 
         public void Close()

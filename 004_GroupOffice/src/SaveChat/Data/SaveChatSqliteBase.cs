@@ -92,6 +92,8 @@ namespace GroupOffice.SaveChat.Data
             try
             {
                 string dbPath = FileUtil.GetApplicationDataPath() + "/groupoffice_chat_resource.xdib";
+                if (mConnection != null)
+                    mConnection.Close();
                 mConnection = new SQLiteConnection("Data Source=" + dbPath +
                         ";Version=3;New=True;Compress=True;Password=YOUR_DB_PASSWORD");
 
@@ -105,9 +107,11 @@ namespace GroupOffice.SaveChat.Data
 
         private int ExecuteQuery(String txtQuery)
         {
-            SQLiteCommand command = mConnection.CreateCommand();
-            command.CommandText = txtQuery;
-            return (int)command.ExecuteNonQuery();
+            using (SQLiteCommand command = mConnection.CreateCommand())
+            {
+                command.CommandText = txtQuery;
+                return (int)command.ExecuteNonQuery();
+            }
         }
 
         public void Close()

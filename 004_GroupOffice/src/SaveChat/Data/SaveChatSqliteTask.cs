@@ -116,6 +116,10 @@ namespace GroupOffice.SaveChat.Data
                 resultTO.message = Resources.MSG_ERR_SQL;
                 Logger.writeError("SaveChatSqliteTask/worker Command=" + mCommand + ", NullReferenceException msg - " + nullException.Message + ", Source=" + nullException.Source);
             }
+            finally
+            {
+                data.Close();
+            }
             mResultObject = resultTO;
         }
     }

@@ -79,6 +79,9 @@ namespace GroupOffice.Common.BaseWindow.Data
                     result = cmdUpdate.ExecuteNonQuery();
                 }
                 
+                cmdCheck.Dispose();
+                cmdInsert.Dispose();
+                cmdUpdate.Dispose();
                 transaction.Commit();
                 Logger.writeDebug("BaseWindowSqliteData/saveWindowSize result=" + result);
             }

@@ -48,8 +48,6 @@ namespace GroupOffice.Common.BaseWindow.Data
                         result.obj = data.getWindowSize(mParamMap[F_IDENTITY] as string);
                         break;
                 }
-
-                data.Close();
             }
             catch (SQLiteException se)
             {
@@ -62,6 +60,10 @@ namespace GroupOffice.Common.BaseWindow.Data
                 result.code = GOExCode.ERR_C_SQL;
                 result.message = Resources.MSG_ERR_SQL;
                 Logger.writeError("BaseWindowSqliteTask/worker Command=" + mCommand + ", NullReferenceException msg - " + ne.Message + ", Source=" + ne.Source);
+            }
+            finally
+            {
+                data.Close();
             }
 
             mResultObject = result;
