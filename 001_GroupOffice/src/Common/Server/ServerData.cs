@@ -323,31 +323,33 @@ namespace GroupOffice.Common.Server
                         formitembytes = Encoding.ASCII.GetBytes(String.Format("Content-Type: {0}{1}{1}", info.ContentType, Environment.NewLine));
                         reqStream.Write(formitembytes, 0, formitembytes.Length);
 
-                        var fileStream = new FileStream(info.Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                        statusInfo.status = DownUploadStatus.Start;
-                        statusInfo.totalSize = (int)fileStream.Length;
-                        statusInfo.currentSize = 0;
-                        ReportStatus(0, statusInfo);
-                        
-                        const int bufferLength = UPLOAD_PACKET_SIZE;
-                        byte[] buffer = new byte[bufferLength];
-                        int bytesRead = fileStream.Read(buffer, 0, UPLOAD_PACKET_SIZE);
-                        
-                        statusInfo.status = DownUploadStatus.Doing;   
-                        statusInfo.currentSize += bytesRead;
-                        while (bytesRead > 0)
+                        using (var fileStream = new FileStream(info.Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
+                            statusInfo.status = DownUploadStatus.Start;
+                            statusInfo.totalSize = (int)fileStream.Length;
+                            statusInfo.currentSize = 0;
                             ReportStatus(0, statusInfo);
-                            reqStream.Write(buffer, 0, bytesRead);
-                            bytesRead = fileStream.Read(buffer, 0, bufferLength);
-                            statusInfo.currentSize +=  bytesRead;
-                        }
-                        statusInfo.status = DownUploadStatus.Finish;
-                        ReportStatus(0, statusInfo);
                         
-                        formitembytes = Encoding.ASCII.GetBytes(Environment.NewLine);
-                        reqStream.Write(formitembytes, 0, formitembytes.Length);
-                        fileStream.Close();
+                            const int bufferLength = UPLOAD_PACKET_SIZE;
+                            byte[] buffer = new byte[bufferLength];
+                            int bytesRead = fileStream.Read(buffer, 0, UPLOAD_PACKET_SIZE);
+                        
+                            statusInfo.status = DownUploadStatus.Doing;   
+                            statusInfo.currentSize += bytesRead;
+                            while (bytesRead > 0)
+                            {
+                                ReportStatus(0, statusInfo);
+                                reqStream.Write(buffer, 0, bytesRead);
+                                bytesRead = fileStream.Read(buffer, 0, bufferLength);
+                                statusInfo.currentSize +=  bytesRead;
+                            }
+                            statusInfo.status = DownUploadStatus.Finish;
+                            ReportStatus(0, statusInfo);
+                        
+                            formitembytes = Encoding.ASCII.GetBytes(Environment.NewLine);
+                            reqStream.Write(formitembytes, 0, formitembytes.Length);
+                            fileStream.Close();
+                        }
                     }
                      
                     byte[] endBoundaryBytes = Encoding.ASCII.GetBytes(formDataBoundary + "--");
