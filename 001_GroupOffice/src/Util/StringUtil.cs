@@ -45,6 +45,8 @@ namespace GroupOffice.Util
             try
             {
                 int idxDot = strPath.LastIndexOf(".");
+                if (idxDot <= strPath.LastIndexOfAny(new char[] { '\\', '/' }))
+                    return "";
                 return strPath.Substring(idxDot + 1, strPath.Length - (idxDot + 1));
             }
             catch (Exception ex)

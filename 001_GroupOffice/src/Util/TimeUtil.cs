@@ -113,7 +113,7 @@ namespace GroupOffice.Util
         public static string GetUnixtimeMilisenconds()
         {
             TimeSpan t = (DateTime.UtcNow - new DateTime(1970, 1, 1));
-            return t.TotalMilliseconds.ToString();
+            return ((long)t.TotalMilliseconds).ToString();
         }
 
         public static string GetCreateTime()

@@ -252,6 +252,11 @@ namespace GroupOffice.Util
             {
                 Logger.writeError("ControlUtil/ResetMaxConnection thisProc=" + thisProc + ", registryKey=" + registryKey + ", " + e1.Message);
             }
+            finally
+            {
+                if (registryKey != null)
+                    registryKey.Close();
+            }
         }
 
         /// <summary>

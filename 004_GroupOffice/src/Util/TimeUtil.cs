@@ -174,7 +174,7 @@ namespace GroupOffice.Util
         // 밀리센컨즈 시간 가져오기
         public static string GetUnixtimeMilisenconds()
         {
-            return (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds.ToString();
+            return ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds).ToString();
         }
 
         // 생성일 가져오기 - DB스키마, UTC설정안됨
