@@ -74,7 +74,7 @@ namespace SecuCertToolGate
             objsecuTool = null;
             encCert = null;
 
-            Console.WriteLine("{\"sn\":\""+ SERIAL + "\", \"dn\":\"" + DN + "\"}");
+            Console.WriteLine("{\"sn\":\""+ SERIAL + "\", \"dn\":\"" + DN.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}");
         }
     }
 }
