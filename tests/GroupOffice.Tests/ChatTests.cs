@@ -106,6 +106,30 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void ARoomThatCouldNotBeCreatedFailsItsMessageAndTheNextIsStillSent()
+        {
+            // the first room creation gets an empty reply (unreadable), then the room and the message are made
+            mServer.InTurn("", "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"roomSeq\":\"556\"}}",
+                "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"messageId\":\"m2\"}}");
+            List<Chat.Model.ChatMemberModelItem> members = new List<Chat.Model.ChatMemberModelItem> { new Chat.Model.ChatMemberModelItem { memberSeq = "11" } };
+            ChatSendWorker worker = new ChatSendWorker(ChatType.room, null);
+            List<CommandResultTO> results = new List<CommandResultTO>();
+            Commands.Wait<CommandResultTO>(done =>
+            {
+                worker.SendComplete += (r) => { lock (results) { results.Add(r); if (results.Count == 2) done(r); } };
+                worker.SendMessageRoomCommand(TextEntity("1765400000004", null, "first"), members);
+                worker.SendMessageRoomCommand(TextEntity("1765400000005", null, "second"), members);
+            });
+            worker.CancelWorker();
+
+            Assert.Equal(GOExCode.ERR_C_JSONPARSER, results[0].code);
+            Assert.Equal(SendMessageStatus.Fail, ((SendMessageEntity)results[0].obj).SendState);
+            Assert.Equal(GOExCode.SUCCESS, results[1].code);
+            Assert.Equal("556", ((SendMessageEntity)results[1].obj).ChatSeq);
+            Assert.Equal("second", mServer.Requests[2].Form["message"]);
+        }
+
+        [Fact]
         public void FailedSendIsKeptForItsChatAndOfferedAgainUntilDeleted()
         {
             mServer.Reply = (req) => "{\"code\":\"" + GOExCode.ERR_S_BAD_REQUEST + "\",\"name\":\"x\",\"message\":\"refused\"}";

@@ -42,7 +42,7 @@ namespace GroupOffice.Chat.Worker
 
         public void SendMessageBuddyCommand(SendMessageEntity item)
         {
-            mQueue.Enqueue(item);
+            lock (mQueue) { mQueue.Enqueue(item); }
         }
 
         public void SendMessageRoomCommand(SendMessageEntity item, List<ChatMemberModelItem> members)
@@ -56,7 +56,7 @@ namespace GroupOffice.Chat.Worker
                 }
                 item.ReqMemberObject = reqCreate;
             }
-            mQueue.Enqueue(item);
+            lock (mQueue) { mQueue.Enqueue(item); }
         }
 
         private void run(object sender, DoWorkEventArgs e)
@@ -68,7 +68,9 @@ namespace GroupOffice.Chat.Worker
                     Thread.Sleep(1000);
                     continue;
                 }
-                startSendMessage(mQueue.Dequeue());
+                SendMessageEntity item;
+                lock (mQueue) { item = mQueue.Dequeue(); }
+                startSendMessage(item);
             }
         }
 
@@ -110,10 +112,10 @@ namespace GroupOffice.Chat.Worker
 
             ServerData csd = new ServerData();
             csd.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
-            CreateRoomTO responseData = csd.PostSyncCommand<CreateRoomTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_ROOMS, (CreateRoomReqTO)item.ReqMemberObject);
 
             try
             {
+                CreateRoomTO responseData = csd.PostSyncCommand<CreateRoomTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_ROOMS, (CreateRoomReqTO)item.ReqMemberObject);
                 if (IsUnAuthenticate(responseData))
                 {
                     CreateRoomToServer(item);
