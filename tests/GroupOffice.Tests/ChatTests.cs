@@ -245,6 +245,20 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void LinkPreviewIsReadInThePagesDeclaredCharset()
+        {
+            byte[] legacy = System.Text.Encoding.GetEncoding("euc-kr").GetBytes("<html><head><meta property=\"og:title\" content=\"주간 회의록\"></head></html>");
+            byte[] plain = System.Text.Encoding.UTF8.GetBytes("<html><head><title>공지 사항</title></head></html>");
+            mServer.Reply = (req) => req.Path == "/legacy"
+                ? new LocalServer.Response(200, "") { ContentType = "text/html; charset=euc-kr", Body = legacy }
+                : new LocalServer.Response(200, "") { ContentType = "text/html", Body = plain };
+
+            Assert.Equal("주간 회의록", Chat.UrlMeta.HtmlTool.FetchOG(mServer.Url + "/legacy").title);
+            // a page that names no charset is still read as UTF-8
+            Assert.Equal("공지 사항", Chat.UrlMeta.HtmlTool.FetchOG(mServer.Url + "/plain").title);
+        }
+
+        [Fact]
         public void RecentChatListAndItsSearchAreReadPageByPage()
         {
             mServer.Reply = (req) => "{\"code\":\"" + GOExCode.SUCCESS + "\",\"page\":{\"lastPage\":\"true\"},\"data\":["

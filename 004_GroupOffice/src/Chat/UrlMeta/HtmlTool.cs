@@ -30,7 +30,8 @@ namespace GroupOffice.Chat.UrlMeta
                 request.UserAgent = "Mozilla/5.0";
                 string html;
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(),
+                    response.ContentType.IndexOf("charset=", StringComparison.OrdinalIgnoreCase) >= 0 ? Encoding.GetEncoding(response.CharacterSet) : Encoding.UTF8))
                 {
                     char[] buffer = new char[MAX_READ_LENGTH];
                     html = new string(buffer, 0, reader.ReadBlock(buffer, 0, buffer.Length));

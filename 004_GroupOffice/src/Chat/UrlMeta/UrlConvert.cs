@@ -41,7 +41,11 @@ namespace GroupOffice.Chat.UrlMeta
             {
                 try
                 {
-                    ((Image)g.FindName("_image")).Source = new BitmapImage(new Uri(og.image));
+                    Uri image = new Uri(og.image);
+                    if (image.Scheme == Uri.UriSchemeHttp || image.Scheme == Uri.UriSchemeHttps)
+                    {
+                        ((Image)g.FindName("_image")).Source = new BitmapImage(image);
+                    }
                 }
                 catch (UriFormatException e)
                 {
