@@ -31,29 +31,29 @@ namespace GroupOffice.Chat
 
         public void AddUpload(DownUploadStatusInfo dsif)
         {
-            mQueue.Enqueue(new ChatStatusMsg(dsif, MsgType.Upload));
+            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(dsif, MsgType.Upload)); }
         }
 
         public void AddSemiCompleteMessage(SendMessageEntity sci)
         {
-            mQueue.Enqueue(new ChatStatusMsg(sci, MsgType.SemiComplete));
+            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(sci, MsgType.SemiComplete)); }
         }
 
         public void AddDownload(string messageId, ChatHistoryFileEntity fileEntity)
         {
             ChatStatusMsg csm = new ChatStatusMsg(fileEntity, MsgType.Download);
             csm.messageId = messageId;
-            mQueue.Enqueue(csm);
+            lock (mQueue) { mQueue.Enqueue(csm); }
         }
 
         public void AddConfirmMessage(ChatMessageTO cmto)
         {
-            mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.Confirm));
+            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.Confirm)); }
         }
 
         public void AddSendCompleteMessage(ChatMessageTO cmto)
         {
-            mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.SendComplete));
+            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.SendComplete)); }
         }
 
         public void destroy()
@@ -67,23 +67,24 @@ namespace GroupOffice.Chat
             {
                 if (mQueue.Count > 0)
                 {
-                    ChatStatusMsg csm = mQueue.Dequeue();
+                    ChatStatusMsg csm;
+                    lock (mQueue) { csm = mQueue.Dequeue(); }
                     switch (csm.type)
                     {
                         case MsgType.Upload:
-                            UpdateUpload(csm.msg as DownUploadStatusInfo);
+                            mChatWindow.Dispatcher.BeginInvoke((System.Action)(() => UpdateUpload(csm.msg as DownUploadStatusInfo)));
                             break;
                         case MsgType.SemiComplete:
-                            UpdateSemiComplete(csm.msg as SendMessageEntity);
+                            mChatWindow.Dispatcher.BeginInvoke((System.Action)(() => UpdateSemiComplete(csm.msg as SendMessageEntity)));
                             break;
                         case MsgType.Download:
-                            UpdateDownload(csm.messageId, csm.msg as ChatHistoryFileEntity);
+                            mChatWindow.Dispatcher.BeginInvoke((System.Action)(() => UpdateDownload(csm.messageId, csm.msg as ChatHistoryFileEntity)));
                             break;
                         case MsgType.Confirm:
-                            UpdateConfirm(csm.msg as ChatMessageTO);
+                            mChatWindow.Dispatcher.BeginInvoke((System.Action)(() => UpdateConfirm(csm.msg as ChatMessageTO)));
                             break;
                         case MsgType.SendComplete:
-                            UpdateSendComplete(csm.msg as ChatMessageTO);
+                            mChatWindow.Dispatcher.BeginInvoke((System.Action)(() => UpdateSendComplete(csm.msg as ChatMessageTO)));
                             break;
                     }
                 }
