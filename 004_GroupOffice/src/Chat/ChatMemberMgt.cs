@@ -73,7 +73,7 @@ namespace GroupOffice.Chat
             {
                 CommandResultTO result = obj;
                 ChatMemberTO ctto;
-                if (result.obj.GetType() == typeof(GOException))
+                if (result.obj != null && result.obj.GetType() == typeof(GOException))
                 {
                     GOMsgBox.Show(result.obj as GOException, mChatWindow);
                     mChatWindow.Close();
@@ -156,11 +156,11 @@ namespace GroupOffice.Chat
                     ChatMemberModelItem item = _ChatMemberSource[i] as ChatMemberModelItem;
                     if (i == 0)
                     {
-                        sb.Append(((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq]).Name);
+                        sb.Append(((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq])?.Name ?? item.memberName);
                     }
                     else
                     {
-                        sb.Append(", " + ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq]).Name);
+                        sb.Append(", " + (((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq])?.Name ?? item.memberName));
                     }
                     count++;
                 }
@@ -170,7 +170,7 @@ namespace GroupOffice.Chat
                     for (int i = 0; i < mPreChatMembers.items.Count; i++)
                     {
                         ChatMemberModelItem item = mPreChatMembers.items[i] as ChatMemberModelItem;
-                        sb.Append(", " + ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq]).Name);
+                        sb.Append((sb.Length > 0 ? ", " : "") + ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq]).Name);
                         count++;
                     }
                 }
