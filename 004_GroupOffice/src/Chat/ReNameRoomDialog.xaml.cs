@@ -90,7 +90,7 @@ namespace GroupOffice.Chat
         {
             if (e.Key == Key.Return)
             {
-                SetRoomName();
+                _Confirm_Click(sender, e);
             }
         }
 

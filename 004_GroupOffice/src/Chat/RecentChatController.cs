@@ -137,11 +137,13 @@ namespace GroupOffice.Chat
                 catch (GOException ex)
                 {
                     Logger.writeError("RecentChatPage/GetRecentChatList GOException code=" + ex.GoCode + " ChatListRequestType=" + type + " ", ex.GoMessage, ex.StackTrace);
+                    if (type == ChatListRequestType.More) page -= 1;
                     GOMsgBox.Show(Properties.Resources.MSG_ERR_WORKFLOW, null);
                 }
                 catch (Exception ex)
                 {
                     Logger.writeError("RecentChatPage/GetRecentChatList Exception ChatListRequestType=" + type + " ", ex.Message, ex.StackTrace);
+                    if (type == ChatListRequestType.More) page -= 1;
                     GOMsgBox.Show(Properties.Resources.MSG_ERR_WORKFLOW, null);
                 }
                 finally
@@ -313,7 +315,7 @@ namespace GroupOffice.Chat
                     GOMsgBox.Show(cmdResult);
                 }
             };
-            mChatWorker.SearchChatListCommand(LIST_COUNT.ToString(), page.ToString(), keyword);
+            mChatWorker.SearchChatListCommand(LIST_COUNT.ToString(), "0", keyword);
         }
     }
 }

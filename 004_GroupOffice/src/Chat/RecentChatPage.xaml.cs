@@ -106,6 +106,10 @@ namespace GroupOffice.Chat
                 {
                     Logger.writeError("ChatWindow Close TempPath Delete Exception ", ioe.Message);
                 }
+                catch (UnauthorizedAccessException uae)
+                {
+                    Logger.writeError("ChatWindow Close TempPath Delete Exception ", uae.Message);
+                }
             });
 
             t.Start();

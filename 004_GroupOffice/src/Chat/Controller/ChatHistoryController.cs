@@ -666,7 +666,7 @@ namespace GroupOffice.Chat.Controller
                         {
                             for (int i = 0; i <= 3; i++)
                             {
-                                if (scrollViewer.VerticalOffset == scrollViewer.ExtentHeight)
+                                if (mChatWindow.Dispatcher.Invoke(() => scrollViewer.VerticalOffset == scrollViewer.ExtentHeight))
                                 {
                                     break;
                                 }

@@ -16,6 +16,7 @@ namespace GroupOffice.Chat.Controller
         private int SEARCH_PAGE;
         private int SEARCH_OFFSET = 20;
         private string mKeyword;
+        private int mSearchCount;
 
         private CompositeCollection _chatSearchHistoryData = new CompositeCollection();
         private ChatWindow mParent;
@@ -32,6 +33,7 @@ namespace GroupOffice.Chat.Controller
         }
 
         public void SearchHistory(string keyword) {
+            int search = ++mSearchCount;
             if (keyword == null || keyword.Equals("")) {
                 this.ShowEmptyView(Resources.LAB_CHAT_SEARCH);
                 return;
@@ -44,6 +46,10 @@ namespace GroupOffice.Chat.Controller
             this.SEARCH_PAGE = 0;
             ChatWorker worker = new ChatWorker();
             worker.CommandComplete += ((CommandResultTO obj) => {
+                if (search != mSearchCount)
+                {
+                    return;
+                }
                 CommandResultTO commandResult = obj;
                 if (commandResult.code.Equals(GOExCode.SUCCESS))
                 {
@@ -77,8 +83,13 @@ namespace GroupOffice.Chat.Controller
         public void GetNextPage() {
             
             SEARCH_PAGE++;
+            int search = mSearchCount;
             ChatWorker worker = new ChatWorker();
             worker.CommandComplete += ((CommandResultTO obj) => {
+                if (search != mSearchCount)
+                {
+                    return;
+                }
                 CommandResultTO commandResult = obj;
                 if (commandResult.code.Equals(GOExCode.SUCCESS))
                 {
