@@ -78,9 +78,9 @@ namespace GroupOffice.Chat
                 }
             }
             
-            if (virtualScreen.Width - parent.Left - parent.Width > targetChatWindowWidth + 10) {
+            if (virtualScreen.Right - parent.Left - parent.Width > targetChatWindowWidth + 10) {
                 
-                if(LAST_RIGHT_WINDOW_POSITION_FROM_PARENT == 0 || (parent.Left + parent.Width + LAST_RIGHT_WINDOW_POSITION_FROM_PARENT + INTERVAL_CAHT_CHAT_WINDOW + targetChatWindowWidth)<virtualScreen.Width){
+                if(LAST_RIGHT_WINDOW_POSITION_FROM_PARENT == 0 || (parent.Left + parent.Width + LAST_RIGHT_WINDOW_POSITION_FROM_PARENT + INTERVAL_CAHT_CHAT_WINDOW + targetChatWindowWidth)<virtualScreen.Right){
 
                 
                     cw.Top = parent.Top;

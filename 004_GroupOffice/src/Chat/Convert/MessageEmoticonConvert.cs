@@ -23,6 +23,7 @@ namespace GroupOffice.Chat.Convert
           string path = FileUtil.GetApplicationPath() + @"/Chat/UIContent/emoticon_image.xaml";
           FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
           Grid g = XamlReader.Load(fs) as Grid;
+          fs.Close();
           var image = (Image)g.FindName("_image");
 
           var uri = new Uri(rs.emoticonFilePath);
@@ -37,6 +38,7 @@ namespace GroupOffice.Chat.Convert
           string path = FileUtil.GetApplicationPath() + @"/Chat/UIContent/emoticon_image.xaml";
           FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
           Grid g = XamlReader.Load(fs) as Grid;
+          fs.Close();
           var image = (Image)g.FindName("_image");
 
           var uri = new Uri(rs.emoticonFilePath);

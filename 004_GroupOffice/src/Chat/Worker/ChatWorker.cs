@@ -550,6 +550,11 @@ namespace GroupOffice.Chat.Worker
             }
             catch (Exception ie)
             {
+                if (mCommand == CMD_ROOM_CREATE)
+                {
+                    SetResult(MakeResult(GOExCode.ERR_C_WORKFLOW, Resources.MSG_ERR_WORKFLOW, ie));
+                    return;
+                }
                 mSendMessageItem.SendState = SendMessageStatus.Fail;
                 SetResult(MakeResult(GOExCode.ERR_C_WORKFLOW, Resources.MSG_ERR_WORKFLOW, mSendMessageItem));
             }
