@@ -106,6 +106,30 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void ARoomThatCouldNotBeCreatedFailsItsMessageAndTheNextIsStillSent()
+        {
+            // the first room creation gets an empty reply (unreadable), then the room and the message are made
+            mServer.InTurn("", "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"roomSeq\":\"556\"}}",
+                "{\"code\":\"" + GOExCode.SUCCESS + "\",\"data\":{\"messageId\":\"m2\"}}");
+            List<Chat.Model.ChatMemberModelItem> members = new List<Chat.Model.ChatMemberModelItem> { new Chat.Model.ChatMemberModelItem { memberSeq = "11" } };
+            ChatSendWorker worker = new ChatSendWorker(ChatType.room, null);
+            List<CommandResultTO> results = new List<CommandResultTO>();
+            Commands.Wait<CommandResultTO>(done =>
+            {
+                worker.SendComplete += (r) => { lock (results) { results.Add(r); if (results.Count == 2) done(r); } };
+                worker.SendMessageRoomCommand(TextEntity("1765400000004", null, "first"), members);
+                worker.SendMessageRoomCommand(TextEntity("1765400000005", null, "second"), members);
+            });
+            worker.CancelWorker();
+
+            Assert.Equal(GOExCode.ERR_C_JSONPARSER, results[0].code);
+            Assert.Equal(SendMessageStatus.Fail, ((SendMessageEntity)results[0].obj).SendState);
+            Assert.Equal(GOExCode.SUCCESS, results[1].code);
+            Assert.Equal("556", ((SendMessageEntity)results[1].obj).ChatSeq);
+            Assert.Equal("second", mServer.Requests[2].Form["message"]);
+        }
+
+        [Fact]
         public void FailedSendIsKeptForItsChatAndOfferedAgainUntilDeleted()
         {
             mServer.Reply = (req) => "{\"code\":\"" + GOExCode.ERR_S_BAD_REQUEST + "\",\"name\":\"x\",\"message\":\"refused\"}";
@@ -218,6 +242,20 @@ namespace GroupOffice.Tests
             Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/" + UrlManager.URL_ROOM_RENAME_SUB, mServer.Requests[4].Path);
             Assert.Equal("PUT", mServer.Requests[5].Method);
             Assert.EndsWith(UrlManager.URL_CHAT_BUDDY + "/42/m5/before", mServer.Requests[5].Path);
+        }
+
+        [Fact]
+        public void LinkPreviewIsReadInThePagesDeclaredCharset()
+        {
+            byte[] legacy = System.Text.Encoding.GetEncoding("euc-kr").GetBytes("<html><head><meta property=\"og:title\" content=\"주간 회의록\"></head></html>");
+            byte[] plain = System.Text.Encoding.UTF8.GetBytes("<html><head><title>공지 사항</title></head></html>");
+            mServer.Reply = (req) => req.Path == "/legacy"
+                ? new LocalServer.Response(200, "") { ContentType = "text/html; charset=euc-kr", Body = legacy }
+                : new LocalServer.Response(200, "") { ContentType = "text/html", Body = plain };
+
+            Assert.Equal("주간 회의록", Chat.UrlMeta.HtmlTool.FetchOG(mServer.Url + "/legacy").title);
+            // a page that names no charset is still read as UTF-8
+            Assert.Equal("공지 사항", Chat.UrlMeta.HtmlTool.FetchOG(mServer.Url + "/plain").title);
         }
 
         [Fact]
