@@ -170,7 +170,7 @@ namespace GroupOffice.Chat
                     for (int i = 0; i < mPreChatMembers.items.Count; i++)
                     {
                         ChatMemberModelItem item = mPreChatMembers.items[i] as ChatMemberModelItem;
-                        sb.Append((sb.Length > 0 ? ", " : "") + ((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq]).Name);
+                        sb.Append((sb.Length > 0 ? ", " : "") + (((UserInfoModel)UsersInfoMap.Instance().usersInfoMap[item.memberSeq])?.Name ?? item.memberName));
                         count++;
                     }
                 }
