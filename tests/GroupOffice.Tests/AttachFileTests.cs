@@ -65,6 +65,22 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void DownloadOfANameWithAFolderPartStaysInTheDownloadFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            ApplicationConfigData.GetConfig().SetDownloadPath(folder);
+            byte[] served = Encoding.ASCII.GetBytes("served bytes");
+            mServer.Reply = (req) => served;
+
+            AttachFileWorker worker = new AttachFileWorker();
+            CommandResultTO result = Commands.Run(worker, () => worker.DownLoadFile("a1", "sub/a.txt", "m1", "9"));
+            Assert.Equal(GOExCode.SUCCESS, result.code);
+            Assert.Equal(served, File.ReadAllBytes(Path.Combine(folder, "a.txt")));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void DownloadTheServerRefusesEndsWithItsCodeAndWritesNothing()
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));

@@ -411,7 +411,7 @@ namespace GroupOffice.attchFile
                 DownFileDeQueue();
             };
 
-            affe.attFilePath = FileUtil.GetUniqueDownFileName(dfe.attName);
+            affe.attFilePath = FileUtil.GetUniqueDownFileName(System.IO.Path.GetFileName(dfe.attName));
             mDownFileWorker.DownLoadFile(dfe.attId, affe.attFilePath, dfe.messageId, userSeq);
 
             IsDownWorkerActivated = true;

@@ -49,12 +49,12 @@ namespace GroupOffice.AttchFile.Worker
             initCommand(CMD_ATTACH_IMAGE_LIST, false);
         }
 
-        /// <remarks>다운로드 폴더(ApplicationConfigData.GetDownloadPath)에 attName 으로 받는다</remarks>
+        /// <remarks>다운로드 폴더(ApplicationConfigData.GetDownloadPath)에 attName 의 파일 이름으로 받는다</remarks>
         public void DownLoadFile(string attId, string attName, string messageId, string userSeq)
         {
             mDownMessageId = messageId;
             mParamMap.Add(F_ATTID, attId);
-            mParamMap.Add(F_ATTPATH, Path.Combine(ApplicationConfigData.GetConfig().GetDownloadPath(), attName));
+            mParamMap.Add(F_ATTPATH, Path.Combine(ApplicationConfigData.GetConfig().GetDownloadPath(), Path.GetFileName(attName)));
             mParamMap.Add(F_USERSEQ, userSeq);
             initCommand(CMD_FILE_DOWNLOAD, true);
         }
@@ -173,7 +173,7 @@ namespace GroupOffice.AttchFile.Worker
                 {
                     return;
                 }
-                ret = DownLoadFileToServer(afs.uploadFile.attId, Path.Combine(folder, afs.uploadFile.attName), userSeq);
+                ret = DownLoadFileToServer(afs.uploadFile.attId, Path.Combine(folder, Path.GetFileName(afs.uploadFile.attName)), userSeq);
                 if (ret.GetType() == typeof(GOException) || !((BaseTransObject)ret).code.Equals(GOExCode.SUCCESS))
                 {
                     Logger.writeError("AttachFileWorker/MultiDownLoadFileToServer fail attId=" + afs.uploadFile.attId + ", ret=" + ret);
