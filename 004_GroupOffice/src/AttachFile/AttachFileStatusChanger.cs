@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
@@ -14,7 +15,7 @@ namespace GroupOffice.AttachFile
     {
         AttachFileWindow mAttachFileWindow;
         System.Windows.Data.CompositeCollection _attchFileListData;
-        Queue<AttachFileStatusMsg> mQueue = new Queue<AttachFileStatusMsg>();
+        ConcurrentQueue<AttachFileStatusMsg> mQueue = new ConcurrentQueue<AttachFileStatusMsg>();
         bool isRun = true;
 
         public AttachFileStatusChanger(AttachFileWindow win, System.Windows.Data.CompositeCollection data)
@@ -44,7 +45,8 @@ namespace GroupOffice.AttachFile
             {
                 if (mQueue.Count > 0)
                 {
-                    AttachFileStatusMsg afsm = this.mQueue.Dequeue();
+                    AttachFileStatusMsg afsm;
+                    this.mQueue.TryDequeue(out afsm);
                     UpdateDownloadChatHistoryView(afsm.messageId, afsm.msg as AttachFileFileEntity);
                 }
                 else
