@@ -9,8 +9,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Interop;
-using System.Windows.Media.Imaging;
 
 namespace GroupOffice.ImageViewer.Convert
 {
@@ -24,11 +22,7 @@ namespace GroupOffice.ImageViewer.Convert
         {
             if (value == null || value.Count() < 2 || value[0] == null || value[0].ToString().Equals(""))
             {
-                return Imaging.CreateBitmapSourceFromHBitmap(
-                    Resources.avata_s.GetHbitmap(),
-                    IntPtr.Zero,
-                    System.Windows.Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions());
+                return ImageUtil.ResourceToBitmapImage(Resources.avata_s);
             }
             else
             {
@@ -68,11 +62,7 @@ namespace GroupOffice.ImageViewer.Convert
                                 }
                                 else
                                 {
-                                    ib.Source = Imaging.CreateBitmapSourceFromHBitmap(
-                                            Resources.avata_s.GetHbitmap(),
-                                            IntPtr.Zero,
-                                            System.Windows.Int32Rect.Empty,
-                                            BitmapSizeOptions.FromEmptyOptions());
+                                    ib.Source = ImageUtil.ResourceToBitmapImage(Resources.avata_s);
                                 }
                             };
 
@@ -92,22 +82,14 @@ namespace GroupOffice.ImageViewer.Convert
                 {
                     if (value[0].Equals("res:groupchat_thumb"))
                     {
-                        return Imaging.CreateBitmapSourceFromHBitmap(
-                        Resources.groupchat_thumb.GetHbitmap(),
-                        IntPtr.Zero,
-                        System.Windows.Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
+                        return ImageUtil.ResourceToBitmapImage(Resources.groupchat_thumb);
                     }
 
                     return value[0].ToString();
                 }
             }
 
-            return Imaging.CreateBitmapSourceFromHBitmap(
-                Resources.avata_s.GetHbitmap(),
-                IntPtr.Zero,
-                System.Windows.Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+            return ImageUtil.ResourceToBitmapImage(Resources.avata_s);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
