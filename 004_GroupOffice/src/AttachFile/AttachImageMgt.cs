@@ -129,7 +129,7 @@ namespace GroupOffice.AttachFile
 
         private void AddHeaderAttachImageList(AttachFilListTO aflto)
         {
-            if (aflto.data.Count == 0)
+            if (aflto.data == null || aflto.data.Count == 0)
             {
                 _attachtImageListData.RemoveAt(0);
                 return;

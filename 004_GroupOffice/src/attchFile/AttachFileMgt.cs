@@ -143,7 +143,7 @@ namespace GroupOffice.attchFile
         private void AddHeaderChatHistory(AttachFilListTO aflto)
         {
             
-            if (aflto.data.Count == 0)
+            if (aflto.data == null || aflto.data.Count == 0)
             {
                 _attachtFileListData.RemoveAt(0);
                 return;
