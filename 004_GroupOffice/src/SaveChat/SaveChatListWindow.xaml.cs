@@ -145,6 +145,7 @@ namespace GroupOffice.SaveChat
                     else if (reqType == RequestType.SEARCH || reqType == RequestType.REFRESH)
                     {
                         saveChatListData.Clear();
+                        isLastPage = false;
 
                         SaveChatListModel searchSaveChatModel = (SaveChatListModel)resultTO.obj;
                         if (searchSaveChatModel != null && searchSaveChatModel.Children.Count > 0)
