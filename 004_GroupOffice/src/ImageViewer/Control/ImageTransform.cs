@@ -109,7 +109,7 @@ namespace GroupOffice.ImageViewer.Control
                 ViewBox.Width = ImageElement.Source.Width;
                 ViewBox.Height = ImageElement.Source.Height;
                 ImageElement.Stretch = Stretch.None;
-                if (ViewBox.Width > restoreViewBoxWidth)
+                if (ViewBox.Width > restoreViewBoxWidth || ViewBox.Height > restoreViewBoxHeight)
                 {
                     if ((restoreViewBoxWidth / ViewBox.Width) > (restoreViewBoxHeight / ViewBox.Height))
                     {
