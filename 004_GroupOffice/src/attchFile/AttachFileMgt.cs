@@ -213,7 +213,7 @@ namespace GroupOffice.attchFile
                 int i = 0;
                 while (true)
                 {
-                    if (sv.VerticalOffset == sv.ExtentHeight || i > 3)
+                    if (mAttachFileWindow.Dispatcher.Invoke(() => sv.VerticalOffset == sv.ExtentHeight) || i > 3)
                     {
                         break;
                     }
