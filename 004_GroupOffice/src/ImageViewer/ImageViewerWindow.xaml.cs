@@ -2,6 +2,7 @@ using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Common.Control;
 using GroupOffice.Common.Server;
+using GroupOffice.Config;
 using GroupOffice.Define;
 using GroupOffice.ImageViewer.Control;
 using GroupOffice.ImageViewer.Entity;
@@ -134,6 +135,7 @@ namespace GroupOffice.ImageViewer
             //Thumbnail Reload
             ImageListBox.SelectedIndex = idx;
             ChangeImage();
+            this.prevSelectIndex = idx;
 
         }
 
@@ -380,6 +382,7 @@ namespace GroupOffice.ImageViewer
                 catch (Exception ex)
                 {
                     Logger.writeError("ImageViewerWindow/saveButton_Click Exception=" + ex.Message);
+                    GOMsgBox.Show(Properties.Resources.MSG_ERR_SYSTEM, this);
                 }
             }
         }

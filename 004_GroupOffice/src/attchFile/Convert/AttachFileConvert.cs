@@ -30,6 +30,7 @@ namespace GroupOffice.AttchFile.Convert
 
 
                 Grid bmpImage = XamlReader.Load(fs) as Grid;
+                fs.Close();
 
 
                 TextBlock ima = (TextBlock)bmpImage.FindName("_tb");
@@ -122,6 +123,7 @@ namespace GroupOffice.AttchFile.Convert
 
 
                     Grid bmpImage = XamlReader.Load(fs) as Grid;
+                    fs.Close();
 
 
                     Image ima = (Image)bmpImage.FindName("_image");
