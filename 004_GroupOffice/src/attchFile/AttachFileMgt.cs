@@ -143,7 +143,7 @@ namespace GroupOffice.attchFile
         private void AddHeaderChatHistory(AttachFilListTO aflto)
         {
             
-            if (aflto.data.Count == 0)
+            if (aflto.data == null || aflto.data.Count == 0)
             {
                 _attachtFileListData.RemoveAt(0);
                 return;
@@ -213,7 +213,7 @@ namespace GroupOffice.attchFile
                 int i = 0;
                 while (true)
                 {
-                    if (sv.VerticalOffset == sv.ExtentHeight || i > 3)
+                    if (mAttachFileWindow.Dispatcher.Invoke(() => sv.VerticalOffset == sv.ExtentHeight) || i > 3)
                     {
                         break;
                     }
@@ -411,7 +411,7 @@ namespace GroupOffice.attchFile
                 DownFileDeQueue();
             };
 
-            affe.attFilePath = FileUtil.GetUniqueDownFileName(dfe.attName);
+            affe.attFilePath = FileUtil.GetUniqueDownFileName(System.IO.Path.GetFileName(dfe.attName));
             mDownFileWorker.DownLoadFile(dfe.attId, affe.attFilePath, dfe.messageId, userSeq);
 
             IsDownWorkerActivated = true;
