@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Security;
 using System.Threading;
@@ -223,6 +224,49 @@ namespace GroupOffice.Tests
             finally
             {
                 second.Close();
+                xms.close();
+            }
+        }
+
+        // the XMPP port first answers as a web server would: the connection fails (OnError) and is dropped; open() makes
+        // a new one, and that one is watched, not the closed one
+        [Fact]
+        public void ConnectionReopenedAfterAnErrorIsTheOneWatched()
+        {
+            TcpListener web = new TcpListener(IPAddress.Loopback, 0);
+            web.Start();
+            new Thread(() =>
+            {
+                using (TcpClient client = web.AcceptTcpClient())
+                {
+                    byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\n\r\n");
+                    client.GetStream().Write(reply, 0, reply.Length);
+                    Thread.Sleep(2000);
+                }
+            }) { IsBackground = true }.Start();
+            ApplicationConfigData.GetConfig().SetXmppPort(((IPEndPoint)web.LocalEndpoint).Port.ToString());
+            XmppConnectionResult result;
+            XmppService xms = Login(ProsodyServer.LoginId, out result);
+            web.Stop();
+            Assert.Equal(XmppConnectionResult.SOCKET_ERROR, result);
+            Thread.Sleep(500); // OnError drops the connection after reporting
+
+            ApplicationConfigData.GetConfig().SetXmppPort(mServer.Port.ToString());
+            AutoResetEvent done = new AutoResetEvent(false);
+            xms.OnXmppConnectionResult += xcr => { result = xcr; done.Set(); };
+            xms.open();
+            XmppConnectionCloseType? closed = null;
+            try
+            {
+                Assert.True(done.WaitOne(10000));
+                Assert.Equal(XmppConnectionResult.StartSession, result);
+                xms.OnNetworkConnectionClose += xcct => closed = xcct;
+                xms.StartXmppEvent();
+                Thread.Sleep(3000); // the watcher looks every 2 s
+                Assert.Null(closed);
+            }
+            finally
+            {
                 xms.close();
             }
         }

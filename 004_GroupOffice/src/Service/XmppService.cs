@@ -125,6 +125,7 @@ namespace GroupOffice.Service
             {
                 initXmppConnection();
                 setXmppConnection(mUserName);
+                serviceWorker.connection = XmppCon;
                 XmppCon.Open();
                 return;
             }
@@ -404,7 +405,7 @@ namespace GroupOffice.Service
                 if (Logger.isInfo())
                 {
                     Logger.writeInfo(new String[] { "XmppCon_OnMessage :: Type=", msg.Type.ToString(), ", From="  , msg.From != null ? msg.From.ToString() : "" , ", To=" , msg.To != null ? msg.To.ToString() : "" ,
-                        ", TagName=", msg.TagName != null ? msg.TagName.ToString() : "", ", resource = ",msg.From.Resource != null ?  msg.From.Resource.ToString() : "" });
+                        ", TagName=", msg.TagName != null ? msg.TagName.ToString() : "", ", resource = ",msg.From != null && msg.From.Resource != null ?  msg.From.Resource.ToString() : "" });
                 }
                 if(msg.Type == MessageType.chat)
                 {
@@ -523,7 +524,7 @@ namespace GroupOffice.Service
 
     public class XmppConnectionManager
     {
-        private XmppClientConnection connection;
+        internal XmppClientConnection connection;
         private XmppService parent;
         private int EventWorkSleepIndex = 0;
         private int EventWorkSleepCount = 20;
