@@ -4,8 +4,10 @@ using System.Linq;
 using System.Security;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
+using GroupOffice.Common.Sqlite;
 using GroupOffice.Login.TransObject;
 using GroupOffice.Login.Worker;
+using GroupOffice.Organization.Data;
 using Xunit;
 
 namespace GroupOffice.Tests
@@ -112,6 +114,35 @@ namespace GroupOffice.Tests
 
             Assert.Equal("401", result.code);
             Assert.Equal(new[] { "GET /api/user/session " }, mServer.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
+        }
+
+        // 조직도 다시 받기 (settings) with an empty org chart, when the apns token list cannot be read: the company root
+        // is still made, and the failure is what the window is told
+        [Fact]
+        public void MemberSyncWhoseApnsRequestFailsStillMakesTheCompanyRootAndEndsInAnError()
+        {
+            ApplicationConfigData.GetConfig().SetCompanyConfigs(new List<CompanyConfigInfo> { new CompanyConfigInfo { CompanyId = "1" } });
+            ApplicationCommonData.data.CurruntCompany.CompanyId = "1";
+            ApplicationCommonData.data.GroupCompany.clearCompanies();
+            ApplicationCommonData.data.GroupCompany.GetCompanyInfo("1").CompanyName = "다우";
+            new SqliteData().CheckDatabaseVersion();
+            string empty = "{\"code\":\"200\",\"page\":{\"lastPage\":\"true\"},\"data\":[]}";
+            Reply("GET /api/messenger/org/depts", 200, empty);
+            Reply("GET /api/messenger/org/users", 200, empty);
+            Reply("GET /api/messenger/org/relation", 200, empty);
+            Reply("GET /api/messenger/org/positions", 200, "{\"code\":\"200\",\"data\":{\"companyId\":\"1\",\"positions\":[],\"grades\":[],\"duties\":[]}}");
+            Reply("GET /api/messenger/profile/visible", 200, "{\"code\":\"200\",\"data\":{\"allowed\":\"true\",\"visibleProfileItems\":\"\"}}");
+            Reply("GET /api/messenger/favorite", 200, empty);
+            Reply("GET /api/messenger/apns/tokens", 502, "");
+
+            LoginWorker worker = new LoginWorker();
+            CommandResultTO result = Commands.Run(worker, worker.MemberSyncCommand);
+
+            Assert.Equal(GOExCode.ERR_C_SYSTEM, result.code);
+            OrganizationSqliteData data = new OrganizationSqliteData();
+            Assert.Equal(new[] { "1", "다우" }, data.selectCompanies("").Single());
+            data.Close();
+            ApplicationCommonData.data.GroupCompany.clearCompanies();
         }
 
         // switching company (title menu): the server's session moves, then the current company follows

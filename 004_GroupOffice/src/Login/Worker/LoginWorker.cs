@@ -1202,7 +1202,7 @@ namespace GroupOffice.Login.Worker
             if (mCommand == CMD_MEMBERSYNC)
             {
                 MakeSiteRootOrg(0);
-                SetResult(MakeResult(_object.code, _object.message, _object));
+                SetResult(_object == null ? MakeResult(GOExCode.ERR_C_SYSTEM, Resources.MSG_ERR_SYSTEM, null) : MakeResult(_object.code, _object.message, _object));
             }
             else
             {
