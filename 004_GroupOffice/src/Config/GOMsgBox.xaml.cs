@@ -51,7 +51,7 @@ namespace GroupOffice.Config
 
             if (parent != null)
             {
-                parentWindowQueue.Add(parent, this);
+                parentWindowQueue[parent] = this;
             }
 
             this.Icon = ImageUtil.IconToBitmapFram(Properties.Resources.icon32, 0);
@@ -295,7 +295,7 @@ namespace GroupOffice.Config
 
                 if (ButtonType == MsgBoxButtonType.OK)
                 {
-                    this.Close();
+                    OK_Click(this, null);
                 }
                 else if (ButtonType == MsgBoxButtonType.YESNO)
                 {
@@ -315,7 +315,7 @@ namespace GroupOffice.Config
                 e.Handled = true;
                 if (ButtonType == MsgBoxButtonType.OK)
                 {
-                    this.Close();
+                    OK_Click(this, null);
                 }
                 else if (ButtonType == MsgBoxButtonType.YESNO)
                 {
