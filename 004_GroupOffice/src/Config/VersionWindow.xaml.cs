@@ -100,7 +100,16 @@ namespace GroupOffice.Config
             //로그파일을 분리하여 관리 시작
             string originalLogPath = FileUtil.GetApplicationLogPath() + "\\groupoffice.log";
             string storedLogPath = FileUtil.GetApplicationLogPath() + "\\groupoffice-" + ApplicationCommonData.data.CurruntCompany.CompanyName + ".log";
-            File.Copy(originalLogPath, storedLogPath, true);
+            try
+            {
+                File.Copy(originalLogPath, storedLogPath, true);
+            }
+            catch (Exception ex)
+            {
+                Logger.writeError(ex.ToString());
+                GOMsgBox.Show(Properties.Resources.MSG_SEND_LOG_ERROR);
+                return;
+            }
 
             Attachment attach = new Attachment(storedLogPath);
             message.Attachments.Add(attach);
@@ -108,7 +117,6 @@ namespace GroupOffice.Config
             String host = StringUtil.isEmpty(ApplicationConfigData.GetConfig().GetSmtpHost()) == true ? ApplicationCommonData.data.WasHost : ApplicationConfigData.GetConfig().GetSmtpHost();
             SmtpClient smtp = new SmtpClient(host);
             smtp.Host = host;
-            smtp.Port = int.Parse(ApplicationConfigData.GetConfig().GetSmtpPort());
             smtp.UseDefaultCredentials = false;
             smtp.EnableSsl = ApplicationCommonData.data.IsHttps;
             smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
@@ -116,6 +124,7 @@ namespace GroupOffice.Config
 
             try
             {
+                smtp.Port = int.Parse(ApplicationConfigData.GetConfig().GetSmtpPort());
                 smtp.Send(message);
             }
             catch (Exception ex)
