@@ -143,7 +143,7 @@ namespace GroupOffice.NoteMail
                     Domain = cookie.Domain,
                     Name = cookie.Name,
                     Value = cookie.Value,
-                    Expires = cookie.TimeStamp.AddHours(2)
+                    Expires = DateTime.Now.AddHours(2)
                 };
                 Cef.GetGlobalCookieManager().SetCookieAsync(mRequestUrl, cefCookie).Wait();
             }

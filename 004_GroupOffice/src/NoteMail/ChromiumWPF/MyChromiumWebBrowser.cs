@@ -114,7 +114,7 @@ namespace GroupOffice.NoteMail.ChromiumWPF
         }
         protected override void OnKeyUp(KeyEventArgs e)
         {
-            Console.WriteLine("MyChromiumWebBrowser/OnKeyUp key=" + GetCharFromKey(e.Key));
+            Console.WriteLine("MyChromiumWebBrowser/OnKeyUp key=" + e.Key);
             base.OnKeyUp(e);
         }
 
@@ -143,7 +143,10 @@ namespace GroupOffice.NoteMail.ChromiumWPF
                     lastChar = t[i];
                     if(Char.GetUnicodeCategory(lastChar) == System.Globalization.UnicodeCategory.OtherLetter)
                     {
-                        base.GetBrowser().GetHost().SendKeyEvent(258, (int)lastChar, 0);
+                        foreach (char c in t)
+                        {
+                            base.GetBrowser().GetHost().SendKeyEvent(258, (int)c, 0);
+                        }
                         return;
                     }
                 }

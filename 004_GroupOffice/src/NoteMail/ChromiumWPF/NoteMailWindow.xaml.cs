@@ -473,7 +473,7 @@ namespace GroupOffice.NoteMail.ChromiumWPF
                         Domain = cookie.Domain,
                         Name = cookie.Name,
                         Value = cookie.Value,
-                        Expires = cookie.TimeStamp.AddHours(2)
+                        Expires = DateTime.Now.AddHours(2)
 
                     };
 
