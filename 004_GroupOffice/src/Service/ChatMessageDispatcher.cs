@@ -98,10 +98,13 @@ namespace GroupOffice.Service
                 }
 
 
-                cw.ChatMessageEvent(cmto);
+                if (cw != null)
+                {
+                    cw.ChatMessageEvent(cmto);
+                }
 
                 //새로운 안읽은 메시지가 들어옴을 최근대화목록에 Event를 보내준다.
-                bool isNew = (cw.IsActive) ? false : true;
+                bool isNew = (cw != null && cw.IsActive) ? false : true;
                 notifyRecentChatContent(cmto, isNew);
                 ChatEventHandler.Instance().notyReflashRecentChatPage( cmto.subtype+cmto.toSeq);
                 TaskBarNotiEventHandler.Instance().MyNewUpdateEvent(null);
