@@ -39,6 +39,7 @@ namespace GroupOffice.Common
             systemWatcher.NotifyFilter = (NotifyFilters.Size | NotifyFilters.LastWrite);
             systemWatcher.Changed += new FileSystemEventHandler(OnChanged);
             systemWatcher.EnableRaisingEvents = true;
+            Closed += delegate { systemWatcher.Dispose(); };
         }
 
         //ESC 또는 ALT+F4를 누르면 로그창을 닫으며. 로그작업을 중지한다.

@@ -58,7 +58,7 @@ namespace GroupOffice.Login
             set
             {
                 idValue = value;
-                OnPropertyChanged("Companys");
+                OnPropertyChanged("id");
             }
 
         }
@@ -73,7 +73,7 @@ namespace GroupOffice.Login
             set
             {
                 nameValue = value;
-                OnPropertyChanged("Companys");
+                OnPropertyChanged("name");
             }
 
         }
