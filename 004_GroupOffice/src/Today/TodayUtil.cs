@@ -58,41 +58,37 @@ namespace GroupOffice.Today
 
         public static System.Windows.Media.ImageSource getAppIcon(string appName)
         {
-            IntPtr image = Properties.Resources.today_icon_mail.GetHbitmap();
+            System.Drawing.Bitmap image = Properties.Resources.today_icon_mail;
             if (appName.Equals(TODAY_MAIL))
             {
-                image = Properties.Resources.today_icon_mail.GetHbitmap();
+                image = Properties.Resources.today_icon_mail;
             }
             else if (appName.Equals(TODAY_BOARD))
             {
-                image = Properties.Resources.today_icon_board.GetHbitmap();
+                image = Properties.Resources.today_icon_board;
             }
             else if (appName.Equals(TODAY_CALENDAR))
             {
-                image = Properties.Resources.today_icon_calendar.GetHbitmap();
+                image = Properties.Resources.today_icon_calendar;
             }
             else if (appName.Equals(TODAY_APPROVAL))
             {
-                image = Properties.Resources.today_icon_approval.GetHbitmap();
+                image = Properties.Resources.today_icon_approval;
             }
             else if (appName.Equals(TODAY_SURVEY))
             {
-                image = Properties.Resources.today_icon_survey.GetHbitmap();
+                image = Properties.Resources.today_icon_survey;
             }
             else if (appName.Equals(TODAY_TASK))
             {
-                image = Properties.Resources.today_icon_work.GetHbitmap();
+                image = Properties.Resources.today_icon_work;
             }
             else if (appName.Equals(TODAY_REPORT))
             {
-                image = Properties.Resources.today_icon_report.GetHbitmap();
+                image = Properties.Resources.today_icon_report;
             }
 
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                        image,
-                        IntPtr.Zero,
-                        System.Windows.Int32Rect.Empty,   // select all
-                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            return ImageUtil.ResourceToBitmapImage(image);
         }
 
         public static string getTime(string receiveTime)

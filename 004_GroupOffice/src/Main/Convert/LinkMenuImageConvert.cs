@@ -17,7 +17,7 @@ namespace GroupOffice.Main.Convert
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (value == null || value.Count() < 2 || value[0] == null || value[0].ToString().Equals(""))
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resources.icon_rink.GetHbitmap(), System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                return ImageUtil.ResourceToBitmapImage(Resources.icon_rink);
 
             if (value[0].ToString().ToLower().Contains("http://") == false && value[0].ToString().ToLower().Contains("https://") == false)
                 return value[0].ToString();
@@ -44,7 +44,7 @@ namespace GroupOffice.Main.Convert
                         if (dfto != null && dfto.code.Equals(GOExCode.SUCCESS) == true)
                             ib.ImageSource = (ImageSource)ImageUtil.GetBitmapImageFromLocalPath(downfile, Resources.icon_rink);
                         else
-                            ib.ImageSource = (ImageSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resources.icon_rink.GetHbitmap(), System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                            ib.ImageSource = (ImageSource)ImageUtil.ResourceToBitmapImage(Resources.icon_rink);
 
                     });
                     serverData.DownloadFile<DownloadFileTO>(reqURL, downfile, new DownloadFileTO());
@@ -54,7 +54,7 @@ namespace GroupOffice.Main.Convert
                 }
             }
 
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resources.icon_rink.GetHbitmap(), System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            return ImageUtil.ResourceToBitmapImage(Resources.icon_rink);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

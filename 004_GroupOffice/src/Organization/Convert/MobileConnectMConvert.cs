@@ -38,12 +38,9 @@ namespace GroupOffice.Organization.Convert
                             if (mobileConnect == null)
                             {
                                 // 修改转换的方式可以释放图片占用的资源
-                                IntPtr hBitmap = Resources.icon_state_mobile_on.GetHbitmap();
-                                Resources.icon_state_mobile_on.Dispose();
-                            mobileConnect = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
-                                             System.Windows.Int32Rect.Empty,
-                                             BitmapSizeOptions.FromEmptyOptions());
-                            hBitmap = IntPtr.Zero;
+                                System.Drawing.Bitmap bitmap = Resources.icon_state_mobile_on;
+                            mobileConnect = ImageUtil.ResourceToBitmapImage(bitmap);
+                                bitmap.Dispose();
                             ApplicationCommonData.data.ConnectIconMap.setConnectBitmap("icon_state_mobile_on", mobileConnect);
                         }
                         }
@@ -53,12 +50,9 @@ namespace GroupOffice.Organization.Convert
                             if (mobileConnect == null)
                             {
                                 // 修改转换的方式可以释放图片占用的资源
-                                IntPtr hBitmap = Resources.icon_state_mobile_off.GetHbitmap();
-                                Resources.icon_state_mobile_off.Dispose();
-                            mobileConnect = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
-                                             System.Windows.Int32Rect.Empty,
-                                             BitmapSizeOptions.FromEmptyOptions());
-                            hBitmap = IntPtr.Zero;
+                                System.Drawing.Bitmap bitmap = Resources.icon_state_mobile_off;
+                            mobileConnect = ImageUtil.ResourceToBitmapImage(bitmap);
+                                bitmap.Dispose();
                             ApplicationCommonData.data.ConnectIconMap.setConnectBitmap("icon_state_mobile_off", mobileConnect);
                         }
                     }

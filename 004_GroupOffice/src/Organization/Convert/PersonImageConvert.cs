@@ -27,9 +27,7 @@ namespace GroupOffice.Organization.Convert
                 value[0] == null ||
                 value[0].ToString().Equals(""))
             {
-                return Imaging.CreateBitmapSourceFromHBitmap(Resources.avata_s.GetHbitmap(), IntPtr.Zero,
-                              Int32Rect.Empty,
-                              BitmapSizeOptions.FromEmptyOptions());
+                return ImageUtil.ResourceToBitmapImage(Resources.avata_s);
             }
 
             // 检查头像如果是Res形式的图片直接在此处理
@@ -38,9 +36,7 @@ namespace GroupOffice.Organization.Convert
                 if (value[0].Equals("res:groupchat_thumb") || value[0].Equals("Image/groupchat_thumb22.png"))
                 {
                     // 返回群组图表
-                    return Imaging.CreateBitmapSourceFromHBitmap(Resources.groupchat_thumb.GetHbitmap(), IntPtr.Zero,
-                              Int32Rect.Empty,
-                              BitmapSizeOptions.FromEmptyOptions());
+                    return ImageUtil.ResourceToBitmapImage(Resources.groupchat_thumb);
                 } else 
                 {
                     // DEBUG: 得到头像的实际位置，根据输出判断是否正确
@@ -90,15 +86,11 @@ namespace GroupOffice.Organization.Convert
                         {
                             if (downloadViewer != null)
                             {
-                                downloadViewer.ImageSource = Imaging.CreateBitmapSourceFromHBitmap(Resources.avata_s.GetHbitmap(), IntPtr.Zero,
-                                              Int32Rect.Empty,
-                                              BitmapSizeOptions.FromEmptyOptions());
+                                downloadViewer.ImageSource = ImageUtil.ResourceToBitmapImage(Resources.avata_s);
                             }
                             else if (ctlViewer != null)
                             {
-                                ctlViewer.Source = Imaging.CreateBitmapSourceFromHBitmap(Resources.avata_s.GetHbitmap(), IntPtr.Zero,
-                                              Int32Rect.Empty,
-                                              BitmapSizeOptions.FromEmptyOptions());
+                                ctlViewer.Source = ImageUtil.ResourceToBitmapImage(Resources.avata_s);
                             }
                         }
                     };
@@ -111,9 +103,7 @@ namespace GroupOffice.Organization.Convert
                     Logger.writeDebug("OrganizationConvert/PersonImageConvert DownloadFile url=" + subUrl);
                 }
             }
-            return Imaging.CreateBitmapSourceFromHBitmap(Resources.avata_s.GetHbitmap(), IntPtr.Zero,
-                                          Int32Rect.Empty,
-                                          BitmapSizeOptions.FromEmptyOptions());
+            return ImageUtil.ResourceToBitmapImage(Resources.avata_s);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

@@ -99,17 +99,9 @@ namespace GroupOffice.Today.Convert
             else
             {
                 state.Text = GroupOffice.Properties.Resources.LABEL_NONE;
-                nodata_img1.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                Properties.Resources.today_card_badge_delay.GetHbitmap(),
-                IntPtr.Zero,
-                Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+                nodata_img1.Source = ImageUtil.ResourceToBitmapImage(Properties.Resources.today_card_badge_delay);
 
-                nodata_img1_1.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                Properties.Resources.today_card_badge_delay_bg.GetHbitmap(),
-                IntPtr.Zero,
-                Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+                nodata_img1_1.Source = ImageUtil.ResourceToBitmapImage(Properties.Resources.today_card_badge_delay_bg);
             }
         }
 

@@ -80,9 +80,9 @@ namespace GroupOffice.Today.Convert
             {
                 nodata_txt1.Text    = Resources.LABEL_DELAY;
                 nodata_img1.Source  
-                    = Imaging.CreateBitmapSourceFromHBitmap(Resources.today_card_badge_delay.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    = ImageUtil.ResourceToBitmapImage(Resources.today_card_badge_delay);
                 nodata_img1_1.Source
-                    = Imaging.CreateBitmapSourceFromHBitmap(Resources.today_card_badge_delay_bg.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    = ImageUtil.ResourceToBitmapImage(Resources.today_card_badge_delay_bg);
             }
             else {
                 nodata_txt1.Text = entity.status.name;
