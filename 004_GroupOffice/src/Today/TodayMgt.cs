@@ -72,8 +72,9 @@ namespace GroupOffice.Today
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     orderedTodaySequence = (List<MobileMenu>)result.obj;
-                    if (!isRefresh)
+                    if (!isRefresh || _todayListData.Count != orderedTodaySequence.Count)
                     {
+                        _todayListData.Clear();
                         setDefaultView(orderedTodaySequence);
                     }
                     getTodayData(orderedTodaySequence);
