@@ -24,6 +24,7 @@ namespace GroupOffice.Notice
         private const string OFFSET = "15";
         private int page;
         private String lastPage = "";
+        private bool isMoreRequestIng = false;
         private MainPage mMainPage;
         public CompositeCollection _noticeListData;
 
@@ -142,21 +143,22 @@ namespace GroupOffice.Notice
 
         private void MoreNoticeData()
         {
-            if (lastPage.Equals("false") && _noticeListData.Count >= 15)
+            if (isMoreRequestIng == false && lastPage.Equals("false") && _noticeListData.Count >= 15)
             {
-                page++;
+                isMoreRequestIng = true;
                 NoticeReqTO nrto = new NoticeReqTO();
                 nrto.offset = OFFSET;
-                nrto.page = page.ToString();
+                nrto.page = (page + 1).ToString();
 
                 NotiWorker worker = new NotiWorker();
                 worker.CommandComplete += delegate(CommandResultTO obj)
                 {
+                    isMoreRequestIng = false;
                     CommandResultTO result = obj;
                     if (result.code.Equals(GOExCode.SUCCESS))
                     {
                         NoticeTO data = result.obj as NoticeTO;
-                        
+                        page++;
                         NoticeModel noticeList = NoticeModel.ConvertFromTO(data, ((NoticeItem)_noticeListData[_noticeListData.Count - 1]).createdAt);
                         for (int i = 0; i < noticeList.Children.Count; i++)
                         {
@@ -283,6 +285,10 @@ namespace GroupOffice.Notice
                             if (ni.id.Equals(id))
                             {
                                 _noticeListData.RemoveAt(i);
+                                if (_noticeListData[i - 1] is TimeLineItem && (i == _noticeListData.Count || _noticeListData[i] is TimeLineItem))
+                                {
+                                    _noticeListData.RemoveAt(i - 1);
+                                }
                                 break;
                             }
                         }
