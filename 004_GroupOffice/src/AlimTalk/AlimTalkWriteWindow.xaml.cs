@@ -241,6 +241,7 @@ namespace GroupOffice.AlimTalk
                     this.mCircleCollectionManager.GetItemsSource().Clear();
                 }
             }
+            this.targetCompanyId = ((ComboBoxItem)((ComboBox)sender).SelectedItem).Tag.ToString();
         }
     }
 }

@@ -1111,7 +1111,7 @@ namespace GroupOffice.Oranization
             }
             else if (e.Key == Key.Up)
             {
-                if (this._OrganizationTree.SelectedItem.GetType() == typeof(OrgaCategoryViewModel))
+                if (this._OrganizationTree.SelectedItem != null && this._OrganizationTree.SelectedItem.GetType() == typeof(OrgaCategoryViewModel))
                 {
                     OrgaCategoryViewModel ocvm = (OrgaCategoryViewModel)this._OrganizationTree.SelectedItem;
                     if ((ocvm.CategoryName.Contains(Properties.Resources.LAB_SEARCH_RESULT) == true)

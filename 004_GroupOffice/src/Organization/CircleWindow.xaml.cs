@@ -235,7 +235,7 @@ namespace GroupOffice.Organization
             else
             {
                 _SearchLayer.Visibility = Visibility.Collapsed;
-                getDomainCodes(DomainCodeCombo.SelectedValue.ToString(), ApplicationCommonData.data.CurruntCompany.CompanyId);
+                getDomainCodes(DomainCodeCombo.SelectedValue.ToString(), mCompanyId);
             }
         }
 
