@@ -28,6 +28,7 @@ namespace GroupOffice.AlimTalk {
 			pageManager = new AlimTalkPageManager(mDataCtx, PrePage, NextPage);
 
             AlimTalkEventHandler.Instance().ReLoadEvent += ReloadTalkList;
+            this.Closed += (sender, e) => AlimTalkEventHandler.Instance().ReLoadEvent -= ReloadTalkList;
 		}
 
 		private void BaseWindow_Loaded(object sender, RoutedEventArgs e) {

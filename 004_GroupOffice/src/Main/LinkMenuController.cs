@@ -63,6 +63,7 @@ namespace GroupOffice.Main
                 Process P = new Process();
                 P.StartInfo.FileName = item.Url;
                 P.Start();
+                P.Dispose();
             }
             catch (Win32Exception ex)
             {
