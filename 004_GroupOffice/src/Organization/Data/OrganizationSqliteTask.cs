@@ -98,11 +98,11 @@ namespace GroupOffice.Organization.Data
 
         public override void worker(object sender, DoWorkEventArgs e)
         {
+            var data = new OrganizationSqliteData();
             var result = new SqliteResultTO();
             result.code = GOExCode.SUCCESS;
             try
             {
-                var data = new OrganizationSqliteData();
                 string companyId = mParamMap[F_COMPANYID] as string;
                 switch (mCommand)
                 {
@@ -169,8 +169,6 @@ namespace GroupOffice.Organization.Data
                         result.obj = data.selectProfileItems(mParamMap[F_USERID] as string, config == null ? "" : config.ProfileVisibleItems);
                         break;
                 }
-
-                data.Close();
             }
             catch (SQLiteException se)
             {
@@ -183,6 +181,10 @@ namespace GroupOffice.Organization.Data
                 result.code = GOExCode.ERR_C_SQL;
                 result.message = Resources.MSG_ERR_SQL;
                 Logger.writeError("OrganizationSqliteTask/worker Command=" + mCommand + ", NullReferenceException msg - " + ne.Message + ", Source=" + ne.Source);
+            }
+            finally
+            {
+                data.Close();
             }
 
             mResultObject = result;
