@@ -72,6 +72,12 @@ namespace GroupOffice.Config
                                 }
                             }
                         }
+                        // gmsg에서 새로 받아오는 app은 저장된 순서 뒤에
+                        foreach (MobileMenu todayMobileMenu in todayMobileMenus)
+                        {
+                            if (!localOrderedAppNames.Contains(todayMobileMenu.appName))
+                                _todayOrderListData.Add(todayMobileMenu);
+                        }
                     }
                     else
                     {
