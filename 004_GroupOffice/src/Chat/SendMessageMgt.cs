@@ -779,7 +779,7 @@ namespace GroupOffice.Chat
             else
             {
                 FileUtil.CreatePath(ApplicationConfigData.GetConfig().GetDownloadPath());
-                chfe.attFilePath = ApplicationConfigData.GetConfig().GetDownloadPath() + "\\" + FileUtil.GetUniqueDownFileName(dfe.attName);
+                chfe.attFilePath = ApplicationConfigData.GetConfig().GetDownloadPath() + "\\" + FileUtil.GetUniqueDownFileName(Path.GetFileName(dfe.attName));
             }
 
             mDownFileWorker.DownLoadFile(dfe.attId, chfe.attFilePath, dfe.messageId, userSeq);
