@@ -17,7 +17,7 @@ namespace GOUpdate.Worker
     {
         //exe다운 및 실행
         private const int CMD_UPDATE = 1;
-        private const string F_DOWNURL = "DOWNURL";
+        private const string F_UPDATEARG = "UPDATEARG";
         //맵에서 case별 키값으로 쓰일키값
 
 
@@ -27,9 +27,9 @@ namespace GOUpdate.Worker
 
 
         //업데이트 클래스 모듈처리객체에 맵에담음.
-        public void UpdateCommand(UpdateArgEntity downUrl)
+        public void UpdateCommand(UpdateArgEntity updateArg)
         {
-            mParamMap.Add(F_DOWNURL, downUrl);
+            mParamMap.Add(F_UPDATEARG, updateArg);
             initCommand(CMD_UPDATE, true);
         }
 
@@ -46,14 +46,14 @@ namespace GOUpdate.Worker
                         //기존 다운받아진 temp파일 삭제
                         TempDirClear();
 
-                        UpdateArgEntity downUrl = (UpdateArgEntity)mParamMap[F_DOWNURL];
+                        UpdateArgEntity updateArg = (UpdateArgEntity)mParamMap[F_UPDATEARG];
                         //전달받은 경로에서 다운로드 실패시 서버 URL 경로로 exe다운 진행
-                        if (!DownLoadUpdateFile(downUrl.downURL, downUrl.version))
+                        if (!DownLoadUpdateFile(updateArg.downURL, updateArg.version))
                         {
                             SetResult(GOExCode.ERR_C_WORKFLOW, Resources.MSG_ERR_HTTP, null);
                             //Download_extern
-                            string urlStr1 = downUrl.serverUrl + downUrl.downURL + "?deviceType=" + downUrl.deviceType;
-                            if (!DownLoadUpdateFile(urlStr1, downUrl.version))
+                            string urlStr1 = updateArg.serverUrl + updateArg.downURL + "?deviceType=" + updateArg.deviceType;
+                            if (!DownLoadUpdateFile(urlStr1, updateArg.version))
                             {
                                 SetResult(GOExCode.ERR_C_WORKFLOW, Resources.MSG_ERR_HTTP, null);
                                 return;
@@ -62,7 +62,7 @@ namespace GOUpdate.Worker
                        
 
                         //exe파일 다운로드 경로
-                        string DownPath = FileUtil.GetTempPath() + "\\" + downUrl.version + ".exe";
+                        string DownPath = FileUtil.GetTempPath() + "\\" + updateArg.version + ".exe";
 
                         SetResult(GOExCode.SUCCESS, string.Empty, DownPath);
                         break;
