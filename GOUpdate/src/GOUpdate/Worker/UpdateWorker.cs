@@ -108,7 +108,7 @@ namespace GOUpdate.Worker
             UpdateServerData server = new UpdateServerData();
             server.delegateUpdate += (Object obj) =>
             {
-                result = obj as Object;
+                result = obj;
                 waitHandle.Set();
             };
 
