@@ -43,8 +43,8 @@ namespace GOUpdate.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("icon16", resourceCulture);
-                return (Icon)obj2;
+                object obj = ResourceManager.GetObject("icon16", resourceCulture);
+                return (Icon)obj;
             }
         }
 
@@ -52,8 +52,8 @@ namespace GOUpdate.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("icon256", resourceCulture);
-                return (Icon)obj2;
+                object obj = ResourceManager.GetObject("icon256", resourceCulture);
+                return (Icon)obj;
             }
         }
 
@@ -61,8 +61,8 @@ namespace GOUpdate.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("icon32", resourceCulture);
-                return (Icon)obj2;
+                object obj = ResourceManager.GetObject("icon32", resourceCulture);
+                return (Icon)obj;
             }
         }
 
@@ -70,8 +70,8 @@ namespace GOUpdate.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("icon48", resourceCulture);
-                return (Icon)obj2;
+                object obj = ResourceManager.GetObject("icon48", resourceCulture);
+                return (Icon)obj;
             }
         }
 
