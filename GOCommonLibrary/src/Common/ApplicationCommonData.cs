@@ -2,7 +2,7 @@ using System.Net;
 
 namespace GroupOffice.Common
 {
-    // GOCommonLibrary's slice of GroupOffice's ApplicationCommonData (004 Common/Common.cs): what ServerData uses
+    // GOCommonLibrary's slice of GroupOffice's ApplicationCommonData (GroupOffice/src/Common/Common.cs): what ServerData uses
     class ApplicationCommonData
     {
         private static ApplicationCommonData instance;

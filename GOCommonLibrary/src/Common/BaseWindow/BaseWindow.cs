@@ -8,7 +8,7 @@ namespace GroupOffice.Common.BaseWindow
 {
     /// <summary>
     /// 모든 창의 기본 클래스: 타이틀바(BaseWindow.xaml 스타일)와 닫기 버튼, 부모 창 기준 위치
-    /// GroupOffice 전용 부분은 004 Common/BaseWindow/BaseWindow.cs (partial)
+    /// GroupOffice 전용 부분은 GroupOffice/src/Common/BaseWindow/BaseWindow.cs (partial)
     /// </summary>
     public partial class BaseWindow : Window
     {
