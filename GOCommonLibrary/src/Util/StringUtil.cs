@@ -30,8 +30,8 @@ namespace GroupOffice.Util
         {
             try
             {
-                int idxDot = strPath.LastIndexOfAny(new char[] { '\\', '/' });
-                return strPath.Substring(idxDot + 1, strPath.Length - (idxDot + 1));
+                int idxSlash = strPath.LastIndexOfAny(new char[] { '\\', '/' });
+                return strPath.Substring(idxSlash + 1, strPath.Length - (idxSlash + 1));
             }
             catch (Exception ex)
             {
