@@ -13,9 +13,9 @@ namespace GroupOffice.Util
         private static int getChoSungOfWord(char word)
         {
             int uniVal = (word - HANGUL_BEGIN_UNICODE);
-            int ieung = uniVal/(21*28) ; // 초성 추출 
+            int choSungIndex = uniVal/(21*28) ; // 초성 추출 
 
-            return ieung;
+            return choSungIndex;
         }
 
         private static int isChoSung(char word)
