@@ -36,7 +36,7 @@ namespace GroupOffice.Oranization
         private OrgDragNDrop dragNDropComponent;
 
         private bool isCtrKeyPress = false;
-        private OrgaPersonViewModel isCurrentClickOrgaPersonViewModel = null;
+        private OrgaPersonViewModel currentClickOrgaPersonViewModel = null;
         private TreeViewItemViewModel mPreSelectedItem = null;
         private bool isLoadingFirst = true;
 
@@ -583,7 +583,7 @@ namespace GroupOffice.Oranization
                 //Shift Key Clicked PersonViewModel Set
                 if (Keyboard.IsKeyDown(Key.LeftShift) == false && currentTVI.Header.GetType() != typeof(OrgaFavViewModel)) //Personviewmodel
                 {
-                    this.isCurrentClickOrgaPersonViewModel = opvm;
+                    this.currentClickOrgaPersonViewModel = opvm;
                 }
                 
 
@@ -605,12 +605,12 @@ namespace GroupOffice.Oranization
                     this.ClearMultiSelected();
                 }
 
-                if (this.isCurrentClickOrgaPersonViewModel != null)
+                if (this.currentClickOrgaPersonViewModel != null)
                 {
-                    if (Keyboard.IsKeyDown(Key.LeftShift) == true && this.isCurrentClickOrgaPersonViewModel.GetType() == typeof(OrgaPersonViewModel) && currentTVI.Header.GetType() == typeof(OrgaPersonViewModel))
+                    if (Keyboard.IsKeyDown(Key.LeftShift) == true && this.currentClickOrgaPersonViewModel.GetType() == typeof(OrgaPersonViewModel) && currentTVI.Header.GetType() == typeof(OrgaPersonViewModel))
                     {
                         OrgaPersonViewModel temp = (OrgaPersonViewModel)currentTVI.Header;
-                        if (this.isCurrentClickOrgaPersonViewModel.parentDeptId.Equals(temp.parentDeptId) == true)
+                        if (this.currentClickOrgaPersonViewModel.parentDeptId.Equals(temp.parentDeptId) == true)
                         {
                             object group = this.findDeptInOrganizationDataSource(this._OrganizationDataSource, temp.parentDeptId);
                             if (group.GetType() == typeof(OrgaDepartmentViewModel))
@@ -629,7 +629,7 @@ namespace GroupOffice.Oranization
                                 InsertShiftSelectedPerson(temp, orvm.Children);
                             }
                         }
-                    } else if(Keyboard.IsKeyDown(Key.LeftShift) == true && this.isCurrentClickOrgaPersonViewModel.GetType() == typeof(SearchOrgaPersonViewModel)
+                    } else if(Keyboard.IsKeyDown(Key.LeftShift) == true && this.currentClickOrgaPersonViewModel.GetType() == typeof(SearchOrgaPersonViewModel)
                             && currentTVI.Header.GetType() == typeof(SearchOrgaPersonViewModel))
                     {
                         SearchOrgaPersonViewModel temp = (SearchOrgaPersonViewModel)currentTVI.Header;
@@ -667,13 +667,13 @@ namespace GroupOffice.Oranization
                 if (childData[i].GetType() == typeof(OrgaPersonViewModel))
                 {
                     OrgaPersonViewModel tempPersonViewModel = (OrgaPersonViewModel)childData[i];
-                    if(this.isCurrentClickOrgaPersonViewModel.UserInfo.UserId.Equals(tempPersonViewModel.UserInfo.UserId) == true || 
+                    if(this.currentClickOrgaPersonViewModel.UserInfo.UserId.Equals(tempPersonViewModel.UserInfo.UserId) == true || 
                         selectPersonViewModel.UserInfo.UserId.Equals(tempPersonViewModel.UserInfo.UserId) == true)
                     {
                         if(isStartSelected == false)
                         {
                             isStartSelected = true;
-                            if (this.isCurrentClickOrgaPersonViewModel.UserInfo.UserId.Equals(selectPersonViewModel.UserInfo.UserId) == true)
+                            if (this.currentClickOrgaPersonViewModel.UserInfo.UserId.Equals(selectPersonViewModel.UserInfo.UserId) == true)
                             {
                                 tempPersonViewModel.IsMultiSelected = true;
                                 this.mMultiSelectedUser.Add(tempPersonViewModel);
@@ -708,13 +708,13 @@ namespace GroupOffice.Oranization
                 else if (childData[i].GetType() == typeof(SearchOrgaPersonViewModel))
                 {
                     SearchOrgaPersonViewModel tempPersonViewModel = (SearchOrgaPersonViewModel)childData[i];
-                    if (this.isCurrentClickOrgaPersonViewModel.UserInfo.UserId.Equals(tempPersonViewModel.UserInfo.UserId) == true ||
+                    if (this.currentClickOrgaPersonViewModel.UserInfo.UserId.Equals(tempPersonViewModel.UserInfo.UserId) == true ||
                         selectPersonViewModel.UserInfo.UserId.Equals(tempPersonViewModel.UserInfo.UserId) == true)
                     {
                         if (isStartSelected == false)
                         {
                             isStartSelected = true;
-                            if (this.isCurrentClickOrgaPersonViewModel.UserInfo.UserId.Equals(selectPersonViewModel.UserInfo.UserId) == true)
+                            if (this.currentClickOrgaPersonViewModel.UserInfo.UserId.Equals(selectPersonViewModel.UserInfo.UserId) == true)
                             {
                                 tempPersonViewModel.IsMultiSelected = true;
                                 this.mMultiSelectedUser.Add(tempPersonViewModel);
