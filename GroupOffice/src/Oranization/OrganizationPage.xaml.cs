@@ -257,7 +257,7 @@ namespace GroupOffice.Oranization
                                 }
                             }
 
-                            AddFavoriteEmptyView();
+                            RemoveEmptyFavoriteCategory();
 
                         }
                     }
@@ -476,7 +476,7 @@ namespace GroupOffice.Oranization
         /// <summary>
         /// Organization TreeView에 즐겨찾기 이름의 OrgaCategoryViewModel 비어 있음이 있는지 체크 하고 제거 하기
         /// </summary>
-        private void AddFavoriteEmptyView()
+        private void RemoveEmptyFavoriteCategory()
         {
             for (int i = 0; i < _OrganizationDataSource.Count; i++)
             {
