@@ -108,7 +108,7 @@ namespace GroupOffice.Today.Worker
             {
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                TodayReportTO to = (TodayReportTO)serverData.GetSyncCommand<TodayReportTO>(UrlManager.GetServerContext() + "/api/report/undone/today?page=0&offset=5", null);
+                TodayReportTO to = serverData.GetSyncCommand<TodayReportTO>(UrlManager.GetServerContext() + "/api/report/undone/today?page=0&offset=5", null);
 
                 if (IsUnAuthenticate(to))
                 {
@@ -142,7 +142,7 @@ namespace GroupOffice.Today.Worker
             {
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                TodayTaskTO to = (TodayTaskTO)serverData.GetSyncCommand<TodayTaskTO>(UrlManager.GetServerContext() + "/api/task/associated?page=0&offset=5", null);
+                TodayTaskTO to = serverData.GetSyncCommand<TodayTaskTO>(UrlManager.GetServerContext() + "/api/task/associated?page=0&offset=5", null);
 
                 if (IsUnAuthenticate(to))
                 {
@@ -175,7 +175,7 @@ namespace GroupOffice.Today.Worker
             {
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                TodaySurveyTO to = (TodaySurveyTO)serverData.GetSyncCommand<TodaySurveyTO>(UrlManager.GetServerContext() + "/api/survey/list/todo?page=0&offset=5&property=id&direction=desc", null);
+                TodaySurveyTO to = serverData.GetSyncCommand<TodaySurveyTO>(UrlManager.GetServerContext() + "/api/survey/list/todo?page=0&offset=5&property=id&direction=desc", null);
 
                 if (IsUnAuthenticate(to))
                 {
@@ -209,7 +209,7 @@ namespace GroupOffice.Today.Worker
             {
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                TodayApprovalTO to = (TodayApprovalTO)serverData.GetSyncCommand<TodayApprovalTO>(UrlManager.GetServerContext() + "/api/approval/todo?page=0&offset=5&property=document.draftedAt&direction=desc", null);
+                TodayApprovalTO to = serverData.GetSyncCommand<TodayApprovalTO>(UrlManager.GetServerContext() + "/api/approval/todo?page=0&offset=5&property=document.draftedAt&direction=desc", null);
 
                 if (IsUnAuthenticate(to))
                 {
@@ -243,7 +243,7 @@ namespace GroupOffice.Today.Worker
             {
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                TodayCalendarTO to = (TodayCalendarTO)serverData.GetSyncCommand<TodayCalendarTO>(UrlManager.GetServerContext() + "/api/calendar/user/me/event/today?page=0&offset=5", null);
+                TodayCalendarTO to = serverData.GetSyncCommand<TodayCalendarTO>(UrlManager.GetServerContext() + "/api/calendar/user/me/event/today?page=0&offset=5", null);
 
                 if (IsUnAuthenticate(to))
                 {
@@ -277,7 +277,7 @@ namespace GroupOffice.Today.Worker
             {
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                TodayBoardTO to = (TodayBoardTO)serverData.GetSyncCommand<TodayBoardTO>(UrlManager.GetServerContext() + "/api/board/myhome/gadget?offset=5&page=0", null);
+                TodayBoardTO to = serverData.GetSyncCommand<TodayBoardTO>(UrlManager.GetServerContext() + "/api/board/myhome/gadget?offset=5&page=0", null);
 
                 if (IsUnAuthenticate(to))
                 {
@@ -311,7 +311,7 @@ namespace GroupOffice.Today.Worker
             {
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                TodayMailTO to = (TodayMailTO)serverData.GetSyncCommand<TodayMailTO>(UrlManager.GetServerContext() + "/api/mail/message/gadget/today?count=5&type=today" + getMailRequestUrl(), null);
+                TodayMailTO to = serverData.GetSyncCommand<TodayMailTO>(UrlManager.GetServerContext() + "/api/mail/message/gadget/today?count=5&type=today" + getMailRequestUrl(), null);
 
                 if (IsUnAuthenticate(to))
                 {
@@ -376,7 +376,7 @@ namespace GroupOffice.Today.Worker
                 
                 ServerData serverData = new ServerData();
                 serverData.SetContentType(CONTENTTYPE_FORM_URLENCODE);
-                HomeMenuTO homeMenuTO = (HomeMenuTO)serverData.GetSyncCommand<HomeMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_HOME_MENU, null);
+                HomeMenuTO homeMenuTO = serverData.GetSyncCommand<HomeMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_HOME_MENU, null);
 
                 if (IsUnAuthenticate(homeMenuTO))
                 {
