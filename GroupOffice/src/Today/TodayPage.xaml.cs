@@ -108,8 +108,8 @@ namespace GroupOffice.Today
             else if (((Grid)sender).Tag.GetType() == typeof(Today.TransObject.TodayReportEntity))
             {
 
-                Today.TransObject.TodayReportEntity taskEntity       = ((Grid)sender).Tag as Today.TransObject.TodayReportEntity;
-                restURL                                              = "/app/report/series/" + taskEntity.series.id;
+                Today.TransObject.TodayReportEntity reportEntity     = ((Grid)sender).Tag as Today.TransObject.TodayReportEntity;
+                restURL                                              = "/app/report/series/" + reportEntity.series.id;
             }
 
             ControlUtil.OpenGOGate(StringUtil.UrlEncode(restURL));
