@@ -27,7 +27,7 @@ namespace GroupOffice.Today.Convert
                     for (int i = 0; i < data.data.Count; i++)
                     {
                         bool isLast                  = (i == data.data.Count - 1);
-                        TodayReportEntity entity     = data.data[i] as TodayReportEntity;
+                        TodayReportEntity entity     = data.data[i];
                         string path                  = System.Windows.Forms.Application.StartupPath + @"/Today/UIContent/today_mail.xaml";
                         System.IO.FileStream fs      = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                         Grid grid                    = System.Windows.Markup.XamlReader.Load(fs) as Grid;
