@@ -10,10 +10,7 @@ namespace GroupOffice.Notice.Convert
         public Object Convert(Object value, Type targetType, Object parameter,
                 System.Globalization.CultureInfo culture)
         {
-            String retVal;
-            retVal = TimeUtil.GetSocialTime((string)value);
-            
-            return retVal;
+            return TimeUtil.GetSocialTime((string)value);
 
         }
 
