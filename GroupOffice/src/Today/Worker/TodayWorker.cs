@@ -443,10 +443,10 @@ namespace GroupOffice.Today.Worker
             return appNames;
         }
 
-        private bool isModifyTodayData(List<String> localOrderedAppNames, List<MobileMenu> serverAppNames)
+        private bool isModifyTodayData(List<String> localOrderedAppNames, List<MobileMenu> serverMenus)
         {
 
-            if (localOrderedAppNames.Count != serverAppNames.Count)
+            if (localOrderedAppNames.Count != serverMenus.Count)
             {
                 return true;
             }
