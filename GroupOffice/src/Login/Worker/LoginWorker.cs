@@ -187,7 +187,7 @@ namespace GroupOffice.Login.Worker
             for (int i = sec; i > 0; i--)
             {
                 if (isWorkerCancel) return;
-                this.mBaseCommandWorker.ReportProgress(i, (object)i);
+                this.mBaseCommandWorker.ReportProgress(i, i);
                 System.Threading.Thread.Sleep(1000);
             }
             LoginToServer();
@@ -470,7 +470,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 UserSessionTO usto = new UserSessionTO();
-                usto = (UserSessionTO)xData.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION);
+                usto = xData.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION);
                 if (SuccessCheckProc(usto))
                 {
                     ApplicationCommonData.data.My.UserId = usto.data.id;
