@@ -42,9 +42,9 @@ namespace GroupOffice.Main.Convert
                         dfto = obj as DownloadFileTO;
                         ApplicationCommonData.data.UserImageReqManager.removeDownloadRequest(reqURL);
                         if (dfto != null && dfto.code.Equals(GOExCode.SUCCESS) == true)
-                            ib.ImageSource = (ImageSource)ImageUtil.GetBitmapImageFromLocalPath(downfile, Resources.icon_rink);
+                            ib.ImageSource = ImageUtil.GetBitmapImageFromLocalPath(downfile, Resources.icon_rink);
                         else
-                            ib.ImageSource = (ImageSource)ImageUtil.ResourceToBitmapImage(Resources.icon_rink);
+                            ib.ImageSource = ImageUtil.ResourceToBitmapImage(Resources.icon_rink);
 
                     });
                     serverData.DownloadFile<DownloadFileTO>(reqURL, downfile, new DownloadFileTO());
