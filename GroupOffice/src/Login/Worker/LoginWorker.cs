@@ -237,7 +237,7 @@ namespace GroupOffice.Login.Worker
             if (param.data != null)
             {
                 isRes = true;
-                if (param.data.importance.Equals("urgent") && param.data.version.Equals(ControlUtil.GetAppVersionString()))
+                if (param.data.importance.Equals(VersionTO.IMPORTANT_URGENT) && param.data.version.Equals(ControlUtil.GetAppVersionString()))
                 {
                     isRes = false;
                 }
