@@ -200,7 +200,7 @@ namespace GroupOffice.Login.Worker
 
             Object _object = null;
             VersionReqTO versionrto = new VersionReqTO();
-            versionrto.deviceType = "pc";
+            versionrto.deviceType = Define.DefineString.DeviceType;
             versionrto.version = ControlUtil.GetAppVersionString();
 
             try
