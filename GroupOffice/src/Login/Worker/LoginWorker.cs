@@ -617,10 +617,10 @@ namespace GroupOffice.Login.Worker
                 CompanyConfigInfo item = new CompanyConfigInfo();
                 item.CompanyId = ApplicationCommonData.data.CurruntCompany.CompanyId;
 
-                CompanyConfigInfo todoitem = ApplicationConfigData.GetConfig().GetCompanyConfig(ApplicationCommonData.data.CurruntCompany.CompanyId);
-                item.OrgDeptsRevNum = todoitem.OrgDeptsRevNum;
-                item.OrgRelationRevNum = todoitem.OrgRelationRevNum;
-                item.OrgUsersRevNum = todoitem.OrgUsersRevNum;
+                CompanyConfigInfo savedItem = ApplicationConfigData.GetConfig().GetCompanyConfig(ApplicationCommonData.data.CurruntCompany.CompanyId);
+                item.OrgDeptsRevNum = savedItem.OrgDeptsRevNum;
+                item.OrgRelationRevNum = savedItem.OrgRelationRevNum;
+                item.OrgUsersRevNum = savedItem.OrgUsersRevNum;
 
                 syncCompanyList.Add(item);
             }
