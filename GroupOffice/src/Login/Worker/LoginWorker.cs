@@ -187,7 +187,7 @@ namespace GroupOffice.Login.Worker
             for (int i = sec; i > 0; i--)
             {
                 if (isWorkerCancel) return;
-                this.mBaseCommandWorker.ReportProgress(i, (object)i);
+                this.mBaseCommandWorker.ReportProgress(i, i);
                 System.Threading.Thread.Sleep(1000);
             }
             LoginToServer();
@@ -200,7 +200,7 @@ namespace GroupOffice.Login.Worker
 
             Object _object = null;
             VersionReqTO versionrto = new VersionReqTO();
-            versionrto.deviceType = "pc";
+            versionrto.deviceType = Define.DefineString.DeviceType;
             versionrto.version = ControlUtil.GetAppVersionString();
 
             try
@@ -237,7 +237,7 @@ namespace GroupOffice.Login.Worker
             if (param.data != null)
             {
                 isRes = true;
-                if (param.data.importance.Equals("urgent") && param.data.version.Equals(ControlUtil.GetAppVersionString()))
+                if (param.data.importance.Equals(VersionTO.IMPORTANT_URGENT) && param.data.version.Equals(ControlUtil.GetAppVersionString()))
                 {
                     isRes = false;
                 }
@@ -470,7 +470,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 UserSessionTO usto = new UserSessionTO();
-                usto = (UserSessionTO)xData.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION);
+                usto = xData.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION);
                 if (SuccessCheckProc(usto))
                 {
                     ApplicationCommonData.data.My.UserId = usto.data.id;
@@ -617,10 +617,10 @@ namespace GroupOffice.Login.Worker
                 CompanyConfigInfo item = new CompanyConfigInfo();
                 item.CompanyId = ApplicationCommonData.data.CurruntCompany.CompanyId;
 
-                CompanyConfigInfo todoitem = ApplicationConfigData.GetConfig().GetCompanyConfig(ApplicationCommonData.data.CurruntCompany.CompanyId);
-                item.OrgDeptsRevNum = todoitem.OrgDeptsRevNum;
-                item.OrgRelationRevNum = todoitem.OrgRelationRevNum;
-                item.OrgUsersRevNum = todoitem.OrgUsersRevNum;
+                CompanyConfigInfo savedItem = ApplicationConfigData.GetConfig().GetCompanyConfig(ApplicationCommonData.data.CurruntCompany.CompanyId);
+                item.OrgDeptsRevNum = savedItem.OrgDeptsRevNum;
+                item.OrgRelationRevNum = savedItem.OrgRelationRevNum;
+                item.OrgUsersRevNum = savedItem.OrgUsersRevNum;
 
                 syncCompanyList.Add(item);
             }
