@@ -90,7 +90,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker = new ChatWorker();
             mChatWorker.CommandComplete += obj =>
             {
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     if (result.obj.GetType() == typeof(GOException))
@@ -189,7 +189,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker.CommandComplete += new WorkerBase.DelegateCommandComplete(delegate(CommandResultTO obj)
             {
                 mChatWindow._LoadingGrid.Visibility = Visibility.Collapsed;
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     if (result.obj.GetType() == typeof(GOException))
@@ -285,7 +285,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker = new ChatWorker();
             mChatWorker.CommandComplete += new WorkerBase.DelegateCommandComplete(obj =>
             {
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     mChatWindow.mDataCtx.PushSetting = !mChatWindow.mDataCtx.PushSetting;
@@ -400,7 +400,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker = new ChatWorker();
             mChatWorker.CommandComplete += obj =>
             {
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     mChatWindow._LoadingGrid.Visibility = Visibility.Collapsed;
