@@ -571,7 +571,7 @@ namespace GroupOffice.Chat
             };
             mUploadFileWorker.CommandComplete += delegate (CommandResultTO obj)
             {
-                CommandResultTO crt = obj as CommandResultTO;
+                CommandResultTO crt = obj;
                 if (crt.code.Equals(GOExCode.SUCCESS))
                 {
                     SendMessageEntity successResult = crt.obj as SendMessageEntity;
@@ -729,7 +729,7 @@ namespace GroupOffice.Chat
             };
             mDownFileWorker.CommandComplete += delegate (CommandResultTO obj)
             {
-                CommandResultTO crt = obj as CommandResultTO;
+                CommandResultTO crt = obj;
                 if (crt.code.Equals(GOExCode.SUCCESS))
                 {
                     if (dfe.type == FileDownType.DOWNFILE)
