@@ -312,8 +312,7 @@ namespace GroupOffice.Chat
                     ChatWorker chatWorker = new ChatWorker();
                     chatWorker.CommandComplete += (GroupOffice.Common.CommandResultTO result) =>
                     {
-                        object obj = result as object;
-                        GroupOffice.Common.CommandResultTO cto = obj as GroupOffice.Common.CommandResultTO;
+                        GroupOffice.Common.CommandResultTO cto = result;
                         if (cto.code.Equals(GroupOffice.Common.GOExCode.SUCCESS))
                         {
                             chatListController.LeaveChatListView(cri.roomSeq);
@@ -483,7 +482,7 @@ namespace GroupOffice.Chat
             }
             else
             {
-                chatListController.SearchChatList((String)_SearchTextBox.Text);
+                chatListController.SearchChatList(_SearchTextBox.Text);
             }
         }
 
