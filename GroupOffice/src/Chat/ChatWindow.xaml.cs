@@ -210,10 +210,10 @@ namespace GroupOffice.Chat
             ChatContextMenuManager.SetChatContextMenuType(ChatContextMenuType.TYPE_MULTIOFF);
         }
 
-        public void SetSearchMode(bool flag)
+        public void SetSearchMode(bool searchMode)
         {
-            _SearchModeGrid.Visibility = flag ? Visibility.Visible : Visibility.Collapsed;
-            _InputGrid.Visibility = flag ? Visibility.Collapsed : Visibility.Visible;
+            _SearchModeGrid.Visibility = searchMode ? Visibility.Visible : Visibility.Collapsed;
+            _InputGrid.Visibility = searchMode ? Visibility.Collapsed : Visibility.Visible;
         }
 
         /// <summary>
