@@ -461,18 +461,18 @@ namespace GroupOffice.Chat
             }
         }
 
-        private void SetUploadWorkerActivated(Boolean flag)
+        private void SetUploadWorkerActivated(Boolean activated)
         {
             lock (mQueueUpload)
             {
-                IsUploadWorkerActivated = flag;
+                IsUploadWorkerActivated = activated;
             }
         }
-        private void SetDownWorkerActivated(Boolean flag)
+        private void SetDownWorkerActivated(Boolean activated)
         {
             lock (mQueueDown)
             {
-                IsDownWorkerActivated = flag;
+                IsDownWorkerActivated = activated;
             }
         }
 
