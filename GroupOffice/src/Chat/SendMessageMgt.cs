@@ -594,12 +594,12 @@ namespace GroupOffice.Chat
 
 
                     ChatSqliteTask cst = new ChatSqliteTask();
-                    cst.delegateTaskComplete += delegate (object obj2)
+                    cst.delegateTaskComplete += delegate (object taskResult)
                     {
                         if (Util.Logger.isInfo())
                             Logger.writeInfo("SendMessageMgt/SendFile ::InsertSendFailMessage :: response ");
 
-                        SqliteResultTO srt = obj2 as SqliteResultTO;
+                        SqliteResultTO srt = taskResult as SqliteResultTO;
                         if (!GOExCode.SUCCESS.Equals(srt.code))
                         {
                             GOMsgBox.Show(GroupOffice.Properties.Resources.INSERT_SEND_FAIL_MSG_ERROR, mChatWindow);
