@@ -141,9 +141,9 @@ namespace GroupOffice.Chat.Worker
             if (members != null)
             {
                 CreateRoomReqTO content = new CreateRoomReqTO();
-                foreach (var item1 in members)
+                foreach (var member in members)
                 {
-                    content.memberSeq.Add(item1.memberSeq);
+                    content.memberSeq.Add(member.memberSeq);
                 }
                 mParamMap.Add(F_CREATEROOMREQTO, content);
             }
@@ -237,9 +237,9 @@ namespace GroupOffice.Chat.Worker
             if (members != null)
             {
                 CreateRoomReqTO content = new CreateRoomReqTO();
-                foreach (var item1 in members)
+                foreach (var member in members)
                 {
-                    content.memberSeq.Add(item1.memberSeq);
+                    content.memberSeq.Add(member.memberSeq);
                 }
                 mParamMap.Add(F_CREATEROOMREQTO, content);
             }
