@@ -584,29 +584,29 @@ namespace GroupOffice.Chat.Model
         {
             ChatHistoryModel chmodel = new ChatHistoryModel();
 
-            NotyLine lts = new NotyLine();
+            NotyLine noty = new NotyLine();
 
             if (cmto.subtype != null && cmto.subtype.ToUpper().Equals(ChatMessageTO.SUBTYPE_ROOMJOIN))
             {
-                lts.message = cmto.from.userName + Properties.Resources.LAB_CHAT_ROOMJOIN;
+                noty.message = cmto.from.userName + Properties.Resources.LAB_CHAT_ROOMJOIN;
             }
             else if (cmto.subtype != null && cmto.subtype.ToUpper().Equals(ChatMessageTO.SUBTYPE_ROOMLEAVE))
             {
-                lts.message = cmto.from.userName + Properties.Resources.LAB_CHAT_ROOMLEAVE;
+                noty.message = cmto.from.userName + Properties.Resources.LAB_CHAT_ROOMLEAVE;
             }
             else if (cmto.subtype != null && cmto.subtype.ToUpper().Equals(ChatMessageTO.SUBTYPE_ROOMKICKOUT))
             {
-                lts.message = string.Format(Properties.Resources.KICKOUT_TITLE, cmto.toName, cmto.from.userName); 
+                noty.message = string.Format(Properties.Resources.KICKOUT_TITLE, cmto.toName, cmto.from.userName); 
             }
             else
             {
-                lts.message = cmto.message;
+                noty.message = cmto.message;
             }
 
-            lts.createdTime = TimeUtil.GetCreateTime();
-            lts.createdAt = TimeUtil.GetCreateTime();
-            lts.messageId = cmto.messageId;
-            chmodel.items.Add(lts);
+            noty.createdTime = TimeUtil.GetCreateTime();
+            noty.createdAt = TimeUtil.GetCreateTime();
+            noty.messageId = cmto.messageId;
+            chmodel.items.Add(noty);
 
             return chmodel;
         }
