@@ -524,7 +524,7 @@ namespace GroupOffice.Chat.Controller
         /// <returns></returns>
         private int GetNewMessagePosition()
         {
-            int sendingState = _chatHistoryData.Count;
+            int position = _chatHistoryData.Count;
             for (int i = _chatHistoryData.Count - 1; i >= 0; i--)
             {
                 object obj = _chatHistoryData[i];
@@ -541,10 +541,10 @@ namespace GroupOffice.Chat.Controller
 
                 if (textSpeech.SendState == SendMessageStatus.Sending || textSpeech.SendState == SendMessageStatus.Uploading)
                 {
-                    sendingState = i;
+                    position = i;
                 }
             }
-            return sendingState;
+            return position;
         }
 
         private void AddTailChatHistoryOnNew(ChatHistoryModel chm)
