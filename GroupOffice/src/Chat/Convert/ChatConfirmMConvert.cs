@@ -50,7 +50,7 @@ namespace GroupOffice.Chat.Convert
         )
         {
           LeftTextSpeech ts = value[1] as LeftTextSpeech;
-          if (ts.chatType == 0)
+          if (ts.chatType == GroupOffice.Define.ChatType.single)
           {
             return "";
           }
