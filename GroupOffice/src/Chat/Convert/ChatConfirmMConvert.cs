@@ -23,7 +23,6 @@ namespace GroupOffice.Chat.Convert
         {
           RightTextSpeech ts = value[1] as RightTextSpeech;
           ConfirmCount = ts.chatConfirm;
-          var type = ts.chatType;
 
           var _messageTextBlock = value[2] as TextBlock;
           if (ts.SendState == SendMessageStatus.Uploading
@@ -57,7 +56,6 @@ namespace GroupOffice.Chat.Convert
           else
           {
             ConfirmCount = ts.chatConfirm;
-            var type = ts.chatType;
           }
         }
 
