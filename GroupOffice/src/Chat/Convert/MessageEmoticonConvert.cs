@@ -15,7 +15,6 @@ namespace GroupOffice.Chat.Convert
     {
       try
       {
-        var teat = value[1];
         if (value[0].GetType() == typeof(RightEmoticonSpeech))
         {
           var rs = value[0] as RightEmoticonSpeech;
