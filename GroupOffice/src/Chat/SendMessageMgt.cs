@@ -461,18 +461,18 @@ namespace GroupOffice.Chat
             }
         }
 
-        private void SetUploadWorkerActivated(Boolean flag)
+        private void SetUploadWorkerActivated(Boolean activated)
         {
             lock (mQueueUpload)
             {
-                IsUploadWorkerActivated = flag;
+                IsUploadWorkerActivated = activated;
             }
         }
-        private void SetDownWorkerActivated(Boolean flag)
+        private void SetDownWorkerActivated(Boolean activated)
         {
             lock (mQueueDown)
             {
-                IsDownWorkerActivated = flag;
+                IsDownWorkerActivated = activated;
             }
         }
 
@@ -571,7 +571,7 @@ namespace GroupOffice.Chat
             };
             mUploadFileWorker.CommandComplete += delegate (CommandResultTO obj)
             {
-                CommandResultTO crt = obj as CommandResultTO;
+                CommandResultTO crt = obj;
                 if (crt.code.Equals(GOExCode.SUCCESS))
                 {
                     SendMessageEntity successResult = crt.obj as SendMessageEntity;
@@ -594,12 +594,12 @@ namespace GroupOffice.Chat
 
 
                     ChatSqliteTask cst = new ChatSqliteTask();
-                    cst.delegateTaskComplete += delegate (object obj2)
+                    cst.delegateTaskComplete += delegate (object taskResult)
                     {
                         if (Util.Logger.isInfo())
                             Logger.writeInfo("SendMessageMgt/SendFile ::InsertSendFailMessage :: response ");
 
-                        SqliteResultTO srt = obj2 as SqliteResultTO;
+                        SqliteResultTO srt = taskResult as SqliteResultTO;
                         if (!GOExCode.SUCCESS.Equals(srt.code))
                         {
                             GOMsgBox.Show(GroupOffice.Properties.Resources.INSERT_SEND_FAIL_MSG_ERROR, mChatWindow);
@@ -729,7 +729,7 @@ namespace GroupOffice.Chat
             };
             mDownFileWorker.CommandComplete += delegate (CommandResultTO obj)
             {
-                CommandResultTO crt = obj as CommandResultTO;
+                CommandResultTO crt = obj;
                 if (crt.code.Equals(GOExCode.SUCCESS))
                 {
                     if (dfe.type == FileDownType.DOWNFILE)

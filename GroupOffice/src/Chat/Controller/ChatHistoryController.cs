@@ -90,7 +90,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker = new ChatWorker();
             mChatWorker.CommandComplete += obj =>
             {
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     if (result.obj.GetType() == typeof(GOException))
@@ -170,10 +170,10 @@ namespace GroupOffice.Chat.Controller
             RangeChatHistory(ChatHistoryRangeArrow.down, GetLateMessageId(), userSeq);
         }
 
-        private void SetSearchMode(bool flag)
+        private void SetSearchMode(bool searchMode)
         {
-            _isSearchMode = flag;
-            mChatWindow.SetSearchMode(flag);
+            _isSearchMode = searchMode;
+            mChatWindow.SetSearchMode(searchMode);
         }
 
         public void RangeChatHistory(ChatHistoryRangeArrow arrow, string criteriaMessageId, string userSeq)
@@ -189,7 +189,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker.CommandComplete += new WorkerBase.DelegateCommandComplete(delegate(CommandResultTO obj)
             {
                 mChatWindow._LoadingGrid.Visibility = Visibility.Collapsed;
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     if (result.obj.GetType() == typeof(GOException))
@@ -285,7 +285,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker = new ChatWorker();
             mChatWorker.CommandComplete += new WorkerBase.DelegateCommandComplete(obj =>
             {
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     mChatWindow.mDataCtx.PushSetting = !mChatWindow.mDataCtx.PushSetting;
@@ -400,7 +400,7 @@ namespace GroupOffice.Chat.Controller
             mChatWorker = new ChatWorker();
             mChatWorker.CommandComplete += obj =>
             {
-                CommandResultTO result = (CommandResultTO)obj;
+                CommandResultTO result = obj;
                 if (result.code.Equals(GOExCode.SUCCESS))
                 {
                     mChatWindow._LoadingGrid.Visibility = Visibility.Collapsed;
@@ -524,7 +524,7 @@ namespace GroupOffice.Chat.Controller
         /// <returns></returns>
         private int GetNewMessagePosition()
         {
-            int sendingState = _chatHistoryData.Count;
+            int position = _chatHistoryData.Count;
             for (int i = _chatHistoryData.Count - 1; i >= 0; i--)
             {
                 object obj = _chatHistoryData[i];
@@ -541,10 +541,10 @@ namespace GroupOffice.Chat.Controller
 
                 if (textSpeech.SendState == SendMessageStatus.Sending || textSpeech.SendState == SendMessageStatus.Uploading)
                 {
-                    sendingState = i;
+                    position = i;
                 }
             }
-            return sendingState;
+            return position;
         }
 
         private void AddTailChatHistoryOnNew(ChatHistoryModel chm)

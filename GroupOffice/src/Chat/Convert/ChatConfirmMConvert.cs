@@ -23,7 +23,6 @@ namespace GroupOffice.Chat.Convert
         {
           RightTextSpeech ts = value[1] as RightTextSpeech;
           ConfirmCount = ts.chatConfirm;
-          var type = ts.chatType;
 
           var _messageTextBlock = value[2] as TextBlock;
           if (ts.SendState == SendMessageStatus.Uploading
@@ -50,14 +49,13 @@ namespace GroupOffice.Chat.Convert
         )
         {
           LeftTextSpeech ts = value[1] as LeftTextSpeech;
-          if (ts.chatType == 0)
+          if (ts.chatType == GroupOffice.Define.ChatType.single)
           {
             return "";
           }
           else
           {
             ConfirmCount = ts.chatConfirm;
-            var type = ts.chatType;
           }
         }
 
