@@ -210,10 +210,10 @@ namespace GroupOffice.Chat
             ChatContextMenuManager.SetChatContextMenuType(ChatContextMenuType.TYPE_MULTIOFF);
         }
 
-        public void SetSearchMode(bool searchMode)
+        public void SetSearchMode(bool flag)
         {
-            _SearchModeGrid.Visibility = searchMode ? Visibility.Visible : Visibility.Collapsed;
-            _InputGrid.Visibility = searchMode ? Visibility.Collapsed : Visibility.Visible;
+            _SearchModeGrid.Visibility = flag ? Visibility.Visible : Visibility.Collapsed;
+            _InputGrid.Visibility = flag ? Visibility.Collapsed : Visibility.Visible;
         }
 
         /// <summary>

@@ -461,18 +461,18 @@ namespace GroupOffice.Chat
             }
         }
 
-        private void SetUploadWorkerActivated(Boolean activated)
+        private void SetUploadWorkerActivated(Boolean flag)
         {
             lock (mQueueUpload)
             {
-                IsUploadWorkerActivated = activated;
+                IsUploadWorkerActivated = flag;
             }
         }
-        private void SetDownWorkerActivated(Boolean activated)
+        private void SetDownWorkerActivated(Boolean flag)
         {
             lock (mQueueDown)
             {
-                IsDownWorkerActivated = activated;
+                IsDownWorkerActivated = flag;
             }
         }
 

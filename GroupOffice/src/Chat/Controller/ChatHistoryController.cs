@@ -170,10 +170,10 @@ namespace GroupOffice.Chat.Controller
             RangeChatHistory(ChatHistoryRangeArrow.down, GetLateMessageId(), userSeq);
         }
 
-        private void SetSearchMode(bool searchMode)
+        private void SetSearchMode(bool flag)
         {
-            _isSearchMode = searchMode;
-            mChatWindow.SetSearchMode(searchMode);
+            _isSearchMode = flag;
+            mChatWindow.SetSearchMode(flag);
         }
 
         public void RangeChatHistory(ChatHistoryRangeArrow arrow, string criteriaMessageId, string userSeq)
