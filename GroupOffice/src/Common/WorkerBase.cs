@@ -20,7 +20,7 @@ namespace GroupOffice.Common
 
         protected CommandResultTO mResultObject;
 
-        private DelegateCommandComplete CommandCompleteDel = delegate (CommandResultTO param0) { };
+        private DelegateCommandComplete CommandCompleteDel = delegate (CommandResultTO commandResult) { };
 
         public event DelegateCommandComplete CommandComplete
         {
@@ -31,7 +31,7 @@ namespace GroupOffice.Common
 
         public delegate void DelegateCommandStatus(object status);
 
-        private DelegateCommandStatus CommanadStatusDel = delegate (object param0) { };
+        private DelegateCommandStatus CommanadStatusDel = delegate (object status) { };
 
         private ArrayList mChildWorker;
 
@@ -65,7 +65,7 @@ namespace GroupOffice.Common
 
         public void ClearCommandCompleteDelegate()
         {
-            CommandCompleteDel = delegate (CommandResultTO param0) { };
+            CommandCompleteDel = delegate (CommandResultTO commandResult) { };
         }
 
         

@@ -15,8 +15,8 @@ namespace GroupOffice.Common.Sqlite
         protected Hashtable mParamMap = new Hashtable();
         protected Object mResultObject;
         public delegate void TaskComplete(Object resultObj);
-        public event TaskComplete CompleteDelegate = delegate(System.Object param0) { return; };
-        public event TaskComplete delegateTaskComplete = delegate(System.Object param0) { return; };
+        public event TaskComplete CompleteDelegate = delegate(System.Object resultObj) { return; };
+        public event TaskComplete delegateTaskComplete = delegate(System.Object resultObj) { return; };
         /// <summary>
         /// 워커 쓰레드 시작
         /// </summary>
