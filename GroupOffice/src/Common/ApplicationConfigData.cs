@@ -57,9 +57,7 @@ namespace GroupOffice.Common
 
         public String GetInitProtocal()
         {
-            String returnValue = ConfigXml.GetInitProtocal();
-   
-            return returnValue;
+            return ConfigXml.GetInitProtocal();
         }
 
         public void SetInitProtocal(String protocal)
@@ -69,9 +67,7 @@ namespace GroupOffice.Common
 
         public String GetHost()
         {
-            String returnValue = ConfigXml.GetHost();
-
-            return returnValue;
+            return ConfigXml.GetHost();
         }
 
         public void SetHost(String host)
@@ -81,9 +77,7 @@ namespace GroupOffice.Common
 
         public String GetXmppHost()
         {
-            String returnValue = ConfigXml.GetXmppHost();
-
-            return returnValue;
+            return ConfigXml.GetXmppHost();
         }
 
         public void SetXmppHost(String xmppHost)
@@ -93,9 +87,7 @@ namespace GroupOffice.Common
 
         public String GetSmtpHost()
         {
-            String returnValue = ConfigXml.GetSmtpHost();
-
-            return returnValue;
+            return ConfigXml.GetSmtpHost();
         }
 
         public void SetSmtpHost(String host)
@@ -105,9 +97,7 @@ namespace GroupOffice.Common
 
         public String GetSmtpPort()
         {
-            String returnValue = ConfigXml.GetSmtpPort();
-
-            return returnValue;
+            return ConfigXml.GetSmtpPort();
         }
 
         public void SetSmtpPort(String port)
@@ -117,9 +107,7 @@ namespace GroupOffice.Common
 
         public String GetHostContext()
         {
-            String returnValue = ConfigXml.GetHostContext();
-            
-            return returnValue;
+            return ConfigXml.GetHostContext();
         }
 
         public void SetHostContext(String context)
@@ -129,9 +117,7 @@ namespace GroupOffice.Common
 
         public String GetCompanyId()
         {
-            String returnValue = ConfigXml.GetCompanyID();
-            
-            return returnValue;
+            return ConfigXml.GetCompanyID();
         }
 
         public void SetCompanyId(String companyId)
@@ -141,9 +127,7 @@ namespace GroupOffice.Common
 
         public String GetCompanyName()
         {
-            String returnValue = ConfigXml.GetCompanyName();
-
-            return returnValue;
+            return ConfigXml.GetCompanyName();
         }
 
         public void SetCompanyName(String companyName)
@@ -153,9 +137,7 @@ namespace GroupOffice.Common
 
         public String GetCompanyDomain()
         {
-            String returnValue = ConfigXml.GetCompanyDomain();
-
-            return returnValue;
+            return ConfigXml.GetCompanyDomain();
         }
 
         public void SetCompanyDomain(String companyDomain)
@@ -165,9 +147,7 @@ namespace GroupOffice.Common
 
         public String GetCompanyLoginMode()
         {
-            String returnValue = ConfigXml.GetCompanyLoginMode();
-
-            return returnValue;
+            return ConfigXml.GetCompanyLoginMode();
         }
 
         public void SetCompanyLoginMode(String loginMode)
@@ -177,9 +157,7 @@ namespace GroupOffice.Common
 
         public String GetUserID()
         {
-            String returnValue = ConfigXml.GetUserID();
-
-            return returnValue;
+            return ConfigXml.GetUserID();
         }
 
         public void SetUserID(String userid)
