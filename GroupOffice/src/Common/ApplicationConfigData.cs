@@ -754,7 +754,7 @@ namespace GroupOffice.Common
 
             if (todaySeqs != null && todaySeqs.ContainsKey(companySeq))
             {
-                String strToadySequence = (String)todaySeqs[companySeq];
+                String strToadySequence = todaySeqs[companySeq];
                 JavaScriptSerializer Jss = new JavaScriptSerializer();
                 return Jss.Deserialize<List<string>>(strToadySequence);
             }
@@ -780,7 +780,7 @@ namespace GroupOffice.Common
 
         public void ClearTodaySequence()
         {
-            Dictionary<string, string> todaySeqs = ConfigXml.GetTodaySequence() as Dictionary<string, string>;
+            Dictionary<string, string> todaySeqs = ConfigXml.GetTodaySequence();
 
             if(todaySeqs != null)
             {
