@@ -510,9 +510,9 @@ namespace GroupOffice.Common
             return ConfigXml.GetCompanyConfigInfos();
         }
 
-        public void SetCompanyConfigs(List<CompanyConfigInfo> revisions)
+        public void SetCompanyConfigs(List<CompanyConfigInfo> configs)
         {
-            ConfigXml.SetCompanyConfigInfos(revisions);
+            ConfigXml.SetCompanyConfigInfos(configs);
         }
 
         public void ClearCompanyConfigs()
