@@ -32,8 +32,7 @@ namespace GroupOffice.Common
             }
             transObjectInfo.Append(" }");
 
-            string result = base.ToString() + transObjectInfo.ToString();
-            return result;
+            return base.ToString() + transObjectInfo.ToString();
         }
 
         public static T DeserializeJson<T>(Stream stream)
