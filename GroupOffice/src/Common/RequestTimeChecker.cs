@@ -40,8 +40,7 @@ namespace GroupOffice.Common
     {
         public double GetLastAccessDiffSec()
         {
-            double diffSec = DateTime.Now.Subtract(lastAccessTime).TotalSeconds;
-            return diffSec;
+            return DateTime.Now.Subtract(lastAccessTime).TotalSeconds;
         }
 
         public DateTime GetLastedAccessTime()
