@@ -192,9 +192,7 @@ namespace GroupOffice.Util
         {
             Assembly ass = Assembly.GetExecutingAssembly();
 
-            string name = ass.GetName().Name;
-
-            return name;
+            return ass.GetName().Name;
         }
 
         /// <summary>
