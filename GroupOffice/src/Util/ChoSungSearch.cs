@@ -17,8 +17,7 @@ namespace GroupOffice.Util
         {
 
             int diff = word - HANGUL_BEGIN_UNICODE;
-            int result1 = diff / 588;
-            return result1;
+            return diff / 588;
         }
 
         private static int isChoSung(char word)
