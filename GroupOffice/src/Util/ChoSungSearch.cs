@@ -35,10 +35,10 @@ namespace GroupOffice.Util
 
         public static bool isHangul(char unicode)
         {
-            if (unicode < 0xAC00)
+            if (unicode < HANGUL_BEGIN_UNICODE)
                 return false;
 
-            if (unicode > 0xD7A3)
+            if (unicode > HANGUL_END_UNICODE)
                 return false;
 
             return true;
