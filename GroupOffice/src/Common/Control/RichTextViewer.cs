@@ -217,16 +217,16 @@ namespace GroupOffice.Common.Control
 
             String longestLine = string.Empty;
 
-            foreach (string j in content.Split(new char[2] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string line in content.Split(new char[2] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 if (longestLine == string.Empty)
                 {
-                    longestLine = j;
+                    longestLine = line;
                 }
 
-                if (System.Text.Encoding.Default.GetBytes(longestLine).Length < System.Text.Encoding.Default.GetBytes(j).Length)
+                if (System.Text.Encoding.Default.GetBytes(longestLine).Length < System.Text.Encoding.Default.GetBytes(line).Length)
                 {
-                    longestLine = j;
+                    longestLine = line;
                 }
             }
 
