@@ -9,7 +9,7 @@ using System.Web.Script.Serialization;
 namespace GroupOffice.Common.Server
 {
     /// <summary>
-    /// GroupOffice's API on ServerData (001): synchronous requests for the workers' own threads (a reply is read into T,
+    /// GroupOffice's API on ServerData (GOCommonLibrary): synchronous requests for the workers' own threads (a reply is read into T,
     /// a failure throws GOException), and asynchronous ones that report through delegateServerData (T or GOException)
     /// and delegateServerDataStatus (DownUploadStatusInfo).
     /// </summary>

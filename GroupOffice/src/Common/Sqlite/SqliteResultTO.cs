@@ -1,7 +1,7 @@
 namespace GroupOffice.Common.Sqlite
 {
     /// <summary>
-    /// Result of an SqliteTask (the 001 copy sits in 001's SqliteTask.cs, which GroupOffice does not compile).
+    /// Result of an SqliteTask (the GOCommonLibrary copy sits in GOCommonLibrary's SqliteTask.cs, which GroupOffice does not compile).
     /// </summary>
     public class SqliteResultTO
     {
