@@ -17,8 +17,7 @@ namespace GroupOffice.Util
         {
 
             int diff = word - HANGUL_BEGIN_UNICODE;
-            int result1 = diff / 588;
-            return result1;
+            return diff / 588;
         }
 
         private static int isChoSung(char word)
@@ -36,10 +35,10 @@ namespace GroupOffice.Util
 
         public static bool isHangul(char unicode)
         {
-            if (unicode < 0xAC00)
+            if (unicode < HANGUL_BEGIN_UNICODE)
                 return false;
 
-            if (unicode > 0xD7A3)
+            if (unicode > HANGUL_END_UNICODE)
                 return false;
 
             return true;
