@@ -567,7 +567,7 @@ namespace GroupOffice.Chat
 
         private void MenuAttachFiles_Click(object sender, RoutedEventArgs e)
         {
-            new AttachFileWindowManager().ShowImageViewerWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
+            new AttachFileWindowManager().ShowAttachFileWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
         }
 
         private void MenuAttachImages_Click(object sender, RoutedEventArgs e)

@@ -213,7 +213,7 @@ namespace GroupOffice.attchFile
             }
         }
 
-        internal bool ShowImageViewerWindow(Window parent, ChatWindowDataContext mDataCtx, string chatRoomName, string chatUserSeq)
+        internal bool ShowAttachFileWindow(Window parent, ChatWindowDataContext mDataCtx, string chatRoomName, string chatUserSeq)
         {
             bool isNewCreate = false;
             AttachFileWindow afw = GetAttachFileWindow(mDataCtx.mChatType, mDataCtx.ChatSeq, chatUserSeq);
