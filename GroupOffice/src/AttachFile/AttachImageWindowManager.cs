@@ -21,7 +21,7 @@ namespace GroupOffice.AttachFile
             return "AIW-" + DefineString.GetDescription<ChatType>(chatType) + chatSeq + chatUserSeq;
         }
 
-        internal bool ShowImageViewerWindow(System.Windows.Window parent, ChatWindowDataContext mDataCtx, String chatRoomName, string chatUserSeq)
+        internal bool ShowAttachImageWindow(System.Windows.Window parent, ChatWindowDataContext mDataCtx, String chatRoomName, string chatUserSeq)
         {
            
             var isNewWindow = false;

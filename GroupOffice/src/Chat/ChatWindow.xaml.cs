@@ -572,7 +572,7 @@ namespace GroupOffice.Chat
 
         private void MenuAttachImages_Click(object sender, RoutedEventArgs e)
         {
-            new AttachImageWindowManager().ShowImageViewerWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
+            new AttachImageWindowManager().ShowAttachImageWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
         }
 
         private void MenuSaveChat_Click(object sender, RoutedEventArgs e)
