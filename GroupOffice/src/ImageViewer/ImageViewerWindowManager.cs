@@ -66,31 +66,31 @@ namespace GroupOffice.ImageViewer
 
         public static ImageViewerWindow GetImageViewerWindow(ChatType chatType, string chatWindowSeq)
         {
-            ImageViewerWindow chatWindow = null;
+            ImageViewerWindow imageViewerWindow = null;
             foreach (Window window in Application.Current.Windows)
             {
                 if (window.Tag != null && window.Tag.ToString().Equals(
                     GetImageViewerWindowUniqueName(chatType, chatWindowSeq)))
                 {
-                    chatWindow = window as ImageViewerWindow;
+                    imageViewerWindow = window as ImageViewerWindow;
                     break;
                 }
             }
-            return chatWindow;
+            return imageViewerWindow;
         }
 
         public static ImageViewerWindow GetImageViewerWindowByUniqueName(string uniqueName)
         {
-            ImageViewerWindow chatWindow = null;
+            ImageViewerWindow imageViewerWindow = null;
             foreach (Window window in Application.Current.Windows)
             {
                 if (window.Tag != null && window.Tag.ToString().Equals(uniqueName))
                 {
-                    chatWindow = window as ImageViewerWindow;
+                    imageViewerWindow = window as ImageViewerWindow;
                     break;
                 }
             }
-            return chatWindow;
+            return imageViewerWindow;
         }
 
         public static void AllCloseImageViewerWindow()
