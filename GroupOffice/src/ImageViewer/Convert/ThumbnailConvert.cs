@@ -41,11 +41,11 @@ namespace GroupOffice.ImageViewer.Convert
                     }
 
                     //Background Download  *.중복 다운로드 될 수 있으므로 관리를 필요로한다.
-                    bool __lockTaken = false;
-                    UserImageDownloadManager __lock = null;
+                    bool lockTaken = false;
+                    UserImageDownloadManager lockedManager = null;
                     try
                     {
-                        Monitor.Enter(__lock = ApplicationCommonData.data.UserImageReqManager, ref __lockTaken);
+                        Monitor.Enter(lockedManager = ApplicationCommonData.data.UserImageReqManager, ref lockTaken);
 
                         if (ApplicationCommonData.data.UserImageReqManager.getDownloadRequest(url) == null)
                         {
@@ -74,7 +74,7 @@ namespace GroupOffice.ImageViewer.Convert
                     }
                     finally
                     {
-                        if (__lockTaken) Monitor.Exit(__lock);
+                        if (lockTaken) Monitor.Exit(lockedManager);
                     }
 
                 }
