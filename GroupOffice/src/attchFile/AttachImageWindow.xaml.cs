@@ -96,8 +96,8 @@ namespace GroupOffice.attchFile
             if (item.IsSelected || getSelectedItems().Count < DOWN_LOAD_MAX_COUNT)
             {
                 item.IsSelected = !item.IsSelected;
-                var vd = getSelectedItems();
-                if (vd.Count > 0)
+                var selectedItems = getSelectedItems();
+                if (selectedItems.Count > 0)
                 {
                     SaveImageButton.IsEnabled = true;
                 } else
