@@ -123,7 +123,7 @@ namespace GroupOffice.attchFile
             List<ImageViewerItem> imageList = new List<ImageViewerItem>();
 
             var list = AttachImageManager._attachtImageListData;
-                int s = 0;
+                int nonImageCount = 0;
             for (int i=0; i<list.Count; i++)
                 {
                 if (typeof(AttachFileSpeech) == list[i].GetType())
@@ -132,7 +132,7 @@ namespace GroupOffice.attchFile
                 }
                 else
                 {
-                    s += 1;
+                    nonImageCount += 1;
                 }
                     
 
@@ -141,7 +141,7 @@ namespace GroupOffice.attchFile
 
           
 
-            imageViewerMgt.ShowImageViewerWindow(this, imageList, _attchImageList.SelectedIndex-s, mDataCtx.mChatType, Tag as string, GroupOffice.Properties.Resources.LAB_IMAGE_VIEWER, chatUserSeq);
+            imageViewerMgt.ShowImageViewerWindow(this, imageList, _attchImageList.SelectedIndex-nonImageCount, mDataCtx.mChatType, Tag as string, GroupOffice.Properties.Resources.LAB_IMAGE_VIEWER, chatUserSeq);
             setSelectedTitleText();
         }
 
