@@ -29,16 +29,16 @@ namespace GroupOffice.AttchFile.Convert
                 fs = new FileStream(res, FileMode.Open, FileAccess.Read);
 
 
-                Grid bmpImage = XamlReader.Load(fs) as Grid;
+                Grid grid = XamlReader.Load(fs) as Grid;
                 fs.Close();
 
 
-                TextBlock ima = (TextBlock)bmpImage.FindName("_tb");
+                TextBlock textBlock = (TextBlock)grid.FindName("_tb");
                 string sSize = value[1] as string;
 
                 double supplySize = double.Parse(sSize);
-                ima.Text = (value[0] as string) + " ( " + StringUtil.byteToStr(supplySize) + " )";
-                return bmpImage;
+                textBlock.Text = (value[0] as string) + " ( " + StringUtil.byteToStr(supplySize) + " )";
+                return grid;
 
             } catch(Exception e)
             {
