@@ -416,9 +416,9 @@ namespace GroupOffice.NoteMail.ChromiumWPF
             });
         }
 
-        public void SetRecvMail(Boolean flag)
+        public void SetRecvMail(Boolean isRecvMail)
         {
-            this.isRecvMail = flag;
+            this.isRecvMail = isRecvMail;
         }
 
         private Boolean isLogoutByClose(object obj)
