@@ -66,7 +66,7 @@ namespace GroupOffice.attchFile
             mAttachFileWorker.CommandComplete += delegate (CommandResultTO obj)
             {
                 mAttachFileWindow._LoadingGrid.Visibility = Visibility.Collapsed;
-                CommandResultTO r = obj as CommandResultTO;
+                CommandResultTO r = obj;
                 if (r.code.Equals(GOExCode.SUCCESS))
                 {
 
@@ -105,7 +105,7 @@ namespace GroupOffice.attchFile
             mAttachFileWorker = new AttachFileWorker();
             mAttachFileWorker.CommandComplete += delegate (CommandResultTO obj)
             {
-                CommandResultTO r = obj as CommandResultTO;
+                CommandResultTO r = obj;
                 if (r.code.Equals(GOExCode.SUCCESS))
                 {
                     mAttachFileWindow._LoadingGrid.Visibility = Visibility.Collapsed;
@@ -369,7 +369,7 @@ namespace GroupOffice.attchFile
 
             mDownFileWorker.CommandComplete += delegate (CommandResultTO obj)
             {
-                CommandResultTO r = obj as CommandResultTO;
+                CommandResultTO r = obj;
                 if (r.code.Equals(GOExCode.SUCCESS))
                 {
                     if (dfe.type == FileDownType.DOWNFILE)
