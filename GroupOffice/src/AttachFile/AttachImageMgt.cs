@@ -56,7 +56,7 @@ namespace GroupOffice.AttachFile
             mAttachFileWorker.CommandComplete += delegate(CommandResultTO obj)
             {
                 mAttachImageWindow._LoadingGridImage.Visibility = Visibility.Collapsed;
-                CommandResultTO retTO = obj as CommandResultTO;
+                CommandResultTO retTO = obj;
                 if (retTO.code.Equals(GOExCode.SUCCESS))
                 {
                     if (retTO.obj.GetType() == typeof(GOException))
@@ -95,7 +95,7 @@ namespace GroupOffice.AttachFile
             mAttachFileWorker = new AttachFileWorker();
             mAttachFileWorker.CommandComplete += delegate(CommandResultTO obj)
             {
-                CommandResultTO retTO = obj as CommandResultTO;
+                CommandResultTO retTO = obj;
                 if (retTO.code.Equals(GOExCode.SUCCESS))
                 {
                     mAttachImageWindow._LoadingGridImage.Visibility = Visibility.Collapsed;
