@@ -53,7 +53,7 @@ namespace GroupOffice.SaveChat.Data
                     host.Value = UrlManager.getDefaultServerURL();
                     userid.Value = ApplicationCommonData.data.My.LoginId;
 
-                    result = (int)cmd.ExecuteNonQuery();
+                    result = cmd.ExecuteNonQuery();
                 }
                 catch (SQLiteException e)
                 {
