@@ -110,7 +110,7 @@ namespace GroupOffice.SaveChat.Data
             using (SQLiteCommand command = mConnection.CreateCommand())
             {
                 command.CommandText = txtQuery;
-                return (int)command.ExecuteNonQuery();
+                return command.ExecuteNonQuery();
             }
         }
 
