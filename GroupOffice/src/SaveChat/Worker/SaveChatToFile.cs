@@ -19,7 +19,7 @@ namespace GroupOffice.SaveChat.Worker
 
         public void SaveChatFileFromID(string id, System.Windows.Window parent)
         {
-            //2. save file from db String
+            // save file from db String
             SaveChatSqliteTask sct = new SaveChatSqliteTask();
             sct.delegateTaskComplete += delegate (object ret)
             {
