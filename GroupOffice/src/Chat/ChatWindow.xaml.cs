@@ -567,12 +567,12 @@ namespace GroupOffice.Chat
 
         private void MenuAttachFiles_Click(object sender, RoutedEventArgs e)
         {
-            new AttachFileWindowManager().ShowImageViewerWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
+            new AttachFileWindowManager().ShowAttachFileWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
         }
 
         private void MenuAttachImages_Click(object sender, RoutedEventArgs e)
         {
-            new AttachImageWindowManager().ShowImageViewerWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
+            new AttachImageWindowManager().ShowAttachImageWindow(this, mDataCtx, mDataCtx.ChatTitle, GetChatUserSeq());
         }
 
         private void MenuSaveChat_Click(object sender, RoutedEventArgs e)
