@@ -416,9 +416,9 @@ namespace GroupOffice.NoteMail.ChromiumWPF
             });
         }
 
-        public void SetRecvMail(Boolean isRecvMail)
+        public void SetRecvMail(Boolean flag)
         {
-            this.isRecvMail = isRecvMail;
+            this.isRecvMail = flag;
         }
 
         private Boolean isLogoutByClose(object obj)
