@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Data;
@@ -17,7 +18,7 @@ namespace GroupOffice.Chat
     {
         ChatWindow mChatWindow;
         CompositeCollection _chatHistoryData;
-        Queue<ChatStatusMsg> mQueue = new Queue<ChatStatusMsg>();
+        ConcurrentQueue<ChatStatusMsg> mQueue = new ConcurrentQueue<ChatStatusMsg>();
         bool isRun = true;
 
         public ChatStatusChanger(ChatWindow cw, CompositeCollection chatHistoryData)
@@ -31,29 +32,29 @@ namespace GroupOffice.Chat
 
         public void AddUpload(DownUploadStatusInfo dsif)
         {
-            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(dsif, MsgType.Upload)); }
+            mQueue.Enqueue(new ChatStatusMsg(dsif, MsgType.Upload));
         }
 
         public void AddSemiCompleteMessage(SendMessageEntity sci)
         {
-            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(sci, MsgType.SemiComplete)); }
+            mQueue.Enqueue(new ChatStatusMsg(sci, MsgType.SemiComplete));
         }
 
         public void AddDownload(string messageId, ChatHistoryFileEntity fileEntity)
         {
             ChatStatusMsg csm = new ChatStatusMsg(fileEntity, MsgType.Download);
             csm.messageId = messageId;
-            lock (mQueue) { mQueue.Enqueue(csm); }
+            mQueue.Enqueue(csm);
         }
 
         public void AddConfirmMessage(ChatMessageTO cmto)
         {
-            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.Confirm)); }
+            mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.Confirm));
         }
 
         public void AddSendCompleteMessage(ChatMessageTO cmto)
         {
-            lock (mQueue) { mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.SendComplete)); }
+            mQueue.Enqueue(new ChatStatusMsg(cmto, MsgType.SendComplete));
         }
 
         public void destroy()
@@ -68,7 +69,7 @@ namespace GroupOffice.Chat
                 if (mQueue.Count > 0)
                 {
                     ChatStatusMsg csm;
-                    lock (mQueue) { csm = mQueue.Dequeue(); }
+                    mQueue.TryDequeue(out csm);
                     switch (csm.type)
                     {
                         case MsgType.Upload:

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
@@ -20,7 +21,7 @@ namespace GroupOffice.Chat.Worker
         private string mChatSeq;
         private BackgroundWorker mWorker;
 
-        private Queue<SendMessageEntity> mQueue = new Queue<SendMessageEntity>();
+        private ConcurrentQueue<SendMessageEntity> mQueue = new ConcurrentQueue<SendMessageEntity>();
 
         public ChatSendWorker(ChatType chatType, string chatSeq)
         {
@@ -42,7 +43,7 @@ namespace GroupOffice.Chat.Worker
 
         public void SendMessageBuddyCommand(SendMessageEntity item)
         {
-            lock (mQueue) { mQueue.Enqueue(item); }
+            mQueue.Enqueue(item);
         }
 
         public void SendMessageRoomCommand(SendMessageEntity item, List<ChatMemberModelItem> members)
@@ -56,7 +57,7 @@ namespace GroupOffice.Chat.Worker
                 }
                 item.ReqMemberObject = reqCreate;
             }
-            lock (mQueue) { mQueue.Enqueue(item); }
+            mQueue.Enqueue(item);
         }
 
         private void run(object sender, DoWorkEventArgs e)
@@ -69,7 +70,7 @@ namespace GroupOffice.Chat.Worker
                     continue;
                 }
                 SendMessageEntity item;
-                lock (mQueue) { item = mQueue.Dequeue(); }
+                mQueue.TryDequeue(out item);
                 startSendMessage(item);
             }
         }
