@@ -348,7 +348,6 @@ namespace GroupOffice.Common.Server
                         
                             formitembytes = Encoding.ASCII.GetBytes(Environment.NewLine);
                             reqStream.Write(formitembytes, 0, formitembytes.Length);
-                            fileStream.Close();
                         }
                     }
                      
